@@ -1,0 +1,109 @@
+using System;
+using UnityEngine;
+
+namespace PolicePatrol2
+{
+    /// <summary>
+    /// Text conversion and field-by-field arithmetic on DateTime values.
+    /// </summary>
+    public static class DateTimeHelper
+    {
+        /// <summary>
+        /// Fields are written without padding, in the order year, month, day, hour, minute, second,
+        /// e.g. 2024-03-05 07:08:09 gives "2024|3|5|7|8|9".
+        /// </summary>
+        public static string GetString(DateTime time)
+        {
+            return time.Year + "|" + time.Month + "|" + time.Day + "|" + time.Hour + "|" + time.Minute + "|" +
+                   time.Second;
+        }
+
+        /// <summary>
+        /// Expects exactly the GetString layout; any of the first five separators missing makes the
+        /// index negative and Substring throws.
+        /// </summary>
+        public static DateTime Parse(string time)
+        {
+            int left = 0;
+            int right = 0;
+
+            Debug.Log("Time : " + time);
+            
+            right = time.IndexOf('|', left);
+            Debug.Log(time.Substring(left, right - left));
+            int year = int.Parse(time.Substring(left, right - left));
+
+            left = right + 1;
+            right = time.IndexOf('|', left);
+            Debug.Log(time.Substring(left, right - left));
+            int month = int.Parse(time.Substring(left, right - left));
+
+            left = right + 1;
+            right = time.IndexOf('|', left);
+            Debug.Log(time.Substring(left, right - left));
+            int day = int.Parse(time.Substring(left, right - left));
+
+            left = right + 1;
+            right = time.IndexOf('|', left);
+            Debug.Log(time.Substring(left, right - left));
+            int hour = int.Parse(time.Substring(left, right - left));
+
+            left = right + 1;
+            right = time.IndexOf('|', left);
+            Debug.Log(time.Substring(left, right - left));
+            int minute = int.Parse(time.Substring(left, right - left));
+            
+            left = right + 1;
+            right = time.IndexOf('|', left);
+            // The last field has no trailing separator, so it runs to the end of the string.
+            if (right < 0)
+                right = time.Length;
+            Debug.Log(time.Substring(left, right - left));
+            int second = int.Parse(time.Substring(left, right - left));
+
+            left = right;
+
+            return new DateTime(year, month, day, hour, minute, second);
+        }
+
+        public static DateTime Span(DateTime a, DateTime b)
+        {
+            // Each field is combined on its own with no carry, so results such as year 0 or month
+            // 0 make the DateTime constructor throw; the same holds for the methods below.
+            var time = new DateTime(Math.Abs(a.Year - b.Year), Math.Abs(a.Month - b.Month), Math.Abs(a.Day - b.Day), Math.Abs(a.Hour - b.Hour),
+               Math.Abs(a.Minute - b.Minute), Math.Abs(a.Second - b.Second));
+            return time;
+        }
+        
+        public static DateTime Mines(DateTime a, DateTime b)
+        {
+            var time = new DateTime(a.Year - b.Year, a.Month - b.Month, a.Day - b.Day, a.Hour - b.Hour,
+                a.Minute - b.Minute, a.Second - b.Second);
+            return time;
+        }
+        
+        public static DateTime Plus(DateTime a, DateTime b)
+        {
+            var time = new DateTime(a.Year + b.Year, a.Month + b.Month, a.Day + b.Day, a.Hour + b.Hour,
+                a.Minute + b.Minute, a.Second + b.Second);
+            return time;
+        }
+        
+        public static DateTime Multiply(DateTime a, int multiply)
+        {
+            var time = new DateTime(a.Year*multiply, a.Month*multiply, a.Day*multiply, a.Hour*multiply,
+                a.Minute*multiply, a.Second*multiply);
+            return time;
+        }
+
+        public static DateTime Devide(DateTime a, int Devide)
+        {
+            // A Devide of zero throws a division error before any DateTime is built.
+            var time = new DateTime(a.Year/Devide, a.Month/Devide, a.Day/Devide, a.Hour/Devide,
+                a.Minute/Devide, a.Second/Devide);
+            return time;
+        }
+
+        
+    }
+}
