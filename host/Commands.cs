@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace PolicePatrol2.Host
+{
+    /// <summary>A player's taps as typed commands: press, click, type, key, wait, screen, quit.</summary>
+    public class Commands
+    {
+        readonly TextWriter output;
+        public bool quit;
+
+        public Commands(TextWriter output) { this.output = output; }
+
+        public void Run(string line)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#")) return;
+            string[] parts = line.Split(new[] { ' ' }, 2);
+            string rest = parts.Length > 1 ? parts[1].Trim() : "";
+            try
+            {
+                switch (parts[0])
+                {
+                    case "press": Press(rest); break;
+                    case "click": Click(rest); break;
+                    case "type": Type(rest); break;
+                    case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
+                    case "wait": Engine.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); return;
+                    case "screen": output.Write(Screen()); return;
+                    case "quit": quit = true; return;
+                    default: output.WriteLine("unknown command: " + parts[0]); return;
+                }
+            }
+            catch (Exception ex)
+            {
+                output.WriteLine("error: " + (ex is TargetInvocationException ? ex.InnerException : ex).Message);
+            }
+            Engine.Step();
+        }
+
+        /// <summary>press Type.Method [args]: an inspector-wired button, the scene's instance of Type.</summary>
+        void Press(string rest)
+        {
+            string[] words = rest.Split(' ');
+            int dot = words[0].LastIndexOf('.');
+            string typeName = words[0].Substring(0, dot), methodName = words[0].Substring(dot + 1);
+            Type type = GameScene.GameAssembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName)
+                ?? throw new ArgumentException("no type " + typeName);
+            var target = UnityEngine.Object.FindObjectOfType(type, true) ?? throw new ArgumentException("no " + typeName + " in the scene");
+            string[] args = words.Skip(1).ToArray();
+            MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length)
+                ?? throw new ArgumentException("no " + typeName + "." + methodName + " taking " + args.Length + " arguments");
+            object[] values = method.GetParameters().Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i])
+                : Convert.ChangeType(args[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            method.Invoke(target, values);
+        }
+
+        /// <summary>click path: a button wired in code, or an IMGUI button by its label.</summary>
+        void Click(string path)
+        {
+            GameObject go = Find(path);
+            if (go == null) { GUI.PressButton(path); return; }
+            Button button = go.GetComponent<Button>() ?? throw new ArgumentException(path + " has no Button");
+            button.Press();
+        }
+
+        void Type(string rest)
+        {
+            string[] parts = rest.Split(new[] { ' ' }, 2);
+            GameObject go = Find(parts[0]) ?? throw new ArgumentException("no object " + parts[0]);
+            InputField field = go.GetComponent<InputField>() ?? throw new ArgumentException(parts[0] + " has no InputField");
+            field.Type(parts.Length > 1 ? parts[1] : "");
+        }
+
+        /// <summary>An object by its path from a root object, e.g. MainMenu/Footer/ShopBtn.</summary>
+        public static GameObject Find(string path)
+        {
+            string[] names = path.Split(new[] { '/' }, 2);
+            Transform root = UnityEngine.Object.FindObjectsOfType<Transform>(true).FirstOrDefault(t => t.parent == null && t.name == names[0]);
+            if (root == null) return null;
+            Transform found = names.Length > 1 ? root.Find(names[1]) : root;
+            return found == null ? null : found.gameObject;
+        }
+
+        /// <summary>What the player sees: the shown objects and their visible texts, and the IMGUI window.</summary>
+        public static string Screen()
+        {
+            var sb = new System.Text.StringBuilder();
+            foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>(false).Where(t => t.parent == null))
+            {
+                var texts = root.GetComponentsInChildren<Text>().Where(t => t.enabled && t.text.Trim().Length > 0).ToList();
+                var fields = root.GetComponentsInChildren<InputField>();
+                if (texts.Count == 0 && fields.Length == 0) continue;
+                sb.AppendLine("[" + root.name + "]");
+                foreach (var field in fields) sb.AppendLine("  " + Path(field.transform) + " (input): " + field.text);
+                foreach (var text in texts) sb.AppendLine("  " + Path(text.transform) + ": " + text.text);
+            }
+            if (GUI.LastDrawn.Count > 0)
+            {
+                sb.AppendLine("[GUI]");
+                foreach (var item in GUI.LastDrawn) sb.AppendLine("  " + item);
+            }
+            return sb.ToString();
+        }
+
+        static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+    }
+}

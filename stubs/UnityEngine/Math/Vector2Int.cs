@@ -1,0 +1,18 @@
+// Stand-in for UnityEngine.Vector2Int (Unity is not on this machine): the integer pair the game stores.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Vector2Int
+    {
+        public int x;
+        public int y;
+
+        public Vector2Int(int x, int y)
+        {
+            this.x = x;
+            this.y = y;
+        }
+    }
+}
