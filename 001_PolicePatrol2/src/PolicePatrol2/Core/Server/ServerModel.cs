@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using PolicePatrol2.Core.VehicleDatabase;
 using System.Collections.Generic;
 using System;
 namespace PolicePatrol2.Core.Server
