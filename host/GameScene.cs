@@ -8,7 +8,8 @@ using UnityEngine.UI;
 namespace PolicePatrol2.Host
 {
     /// <summary>The game's one scene, as Unity would load it: its root objects, their wired references
-    /// (blank placeholders where the scene holds art or child objects) and the inspector data, then Awake.
+    /// (blank placeholders where the scene holds art or child objects) and the inspector data
+    /// (Resources/&lt;component type&gt;.json applied to that component), then Awake.
     /// The host and the tests boot the game through this class.</summary>
     public static class GameScene
     {
@@ -17,6 +18,16 @@ namespace PolicePatrol2.Host
         /// <summary>The scene's root objects: one per manager or page component the code reaches.</summary>
         static readonly List<KeyValuePair<string, Type[]>> roots = new List<KeyValuePair<string, Type[]>>
         {
+            Root("DatabaseManager", typeof(DatabaseManager)),
+            Root("AnalyticsManager", typeof(PolicePatrol2.Core.Managers.AnalyticsManager)),
+            Root("TimeAnticheat", typeof(PolicePatrol2.Core.TimeAnticheat)),
+            Root("AudioManager", typeof(AudioManager)),
+            Root("CoroutineManager", typeof(PolicePatrol2.Core.Managers.CoroutineManager)),
+            Root("BackEventManager", typeof(PolicePatrol2.UI.BackEventManager)),
+            Root("Canvas", typeof(RectTransform), typeof(PolicePatrol2.UI.BaseController)),
+            Root("UIHelper", typeof(PolicePatrol2.UI.UIHelper)),
+            Root("PopUp", typeof(RectTransform), typeof(PolicePatrol2.UI.PopUpController)),
+            Root("PopUpInfo", typeof(RectTransform), typeof(PolicePatrol2.UI.PopUpInfoController)),
             Root("PersianInput", typeof(InputField), typeof(InputFieldPersianFixer)),
         };
 
@@ -35,6 +46,11 @@ namespace PolicePatrol2.Host
                 var go = new GameObject(root.Key);
                 go.SetActive(false);
                 foreach (var type in root.Value) sceneComponents.Add(go.AddComponent(type));
+                foreach (var component in go.GetComponents<MonoBehaviour>())
+                {
+                    var data = Resources.Load<TextAsset>(component.GetType().Name);
+                    if (data != null) JsonUtility.FromJsonOverwrite(data.text, component);
+                }
                 created.Add(go);
             }
             foreach (var go in created) Wire(go, 0);

@@ -23,7 +23,7 @@ namespace UnityEngine
         {
             string text = message == null ? "Null" : message.ToString();
             string trace = message is Exception ex ? ex.StackTrace ?? "" : "";
-            if (Application.logToConsole) Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+            if (Application.logToConsole) System.Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
             Application.RaiseLog(text, trace, type);
         }
     }
@@ -59,12 +59,12 @@ namespace UnityEngine
         }
 
         public static void SetStackTraceLogType(LogType type, StackTraceLogType stackType) { }
-        public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
+        public static void OpenURL(string url) { System.Console.WriteLine("OpenURL: " + url); }
 
         public static void Quit()
         {
             PlayerPrefs.Save();
-            Console.WriteLine("Application.Quit");
+            System.Console.WriteLine("Application.Quit");
             quitHandler?.Invoke();
         }
 

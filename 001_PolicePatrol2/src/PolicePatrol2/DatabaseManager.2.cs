@@ -4,7 +4,6 @@ using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 #if UNITY_ANDROID
-using Unity.Notifications.Android;
 #endif 
 
 using PolicePatrol2.Core;

@@ -1,20 +1,16 @@
 using System;
 using UnityEngine;
 using System.Collections.Generic;
-using PolicePatrol2.Core.Extentions;
-using PolicePatrol2.Core.Helper;
 using PolicePatrol2.Core.Managers;
 using Random = UnityEngine.Random;
-using PolicePatrol2.Core.Managers.AnalyticsManager;
+using static PolicePatrol2.Core.Managers.AnalyticsManager;
 
 namespace PolicePatrol2 {
     public partial class DatabaseManager : MonoBehaviour {
 
         #region plus
-        [System.Serializable]
         public partial class VehiclesDataClass : DBItem {
 
-            [System.Serializable]
             public partial class VehicleDataClass : DBItem {
 
 
@@ -28,7 +24,6 @@ namespace PolicePatrol2 {
 
                 #region upgrade
                 #region UpgradeGearBoxClass
-                [System.Serializable]
                 public partial class UpgradeGearBoxClass : UpgradeCategoryClass<UpgradeClass> {
                     /// <summary>
                     /// Save key for gearbox upgrades. Renaming it leaves earlier saved progress

@@ -1,14 +1,6 @@
 using System;
-using MEC;
-using PolicePatrol2.Ad;
 using PolicePatrol2.Core.Managers;
-using PolicePatrol2.Core.Objects;
-using PolicePatrol2.Core.Objects.Task;
 using PolicePatrol2.Core.Server;
-using PolicePatrol2.Core.Server.misc;
-using PolicePatrol2.GUI;
-using PolicePatrol2.Map;
-using PolicePatrol2.Vehicles;
 using SleekRender;
 using UnityEngine;
 using UnityEngine.UI;
@@ -612,7 +604,7 @@ namespace PolicePatrol2
                 // The stored list is reloaded first so the new code is appended to what is on
                 // disk, not to a stale in-memory copy.
                 DecodeOnlineCodes();
-                onlineCodeUsed = ArrayHelper.AddNewItemAtLast(onlineCodeUsed, value);
+                onlineCodeUsed = Utility.ArrayHelper.AddItem(onlineCodeUsed, value);
                 Save();
             }
 
@@ -623,7 +615,7 @@ namespace PolicePatrol2
             public void RemoveLastOnlineCodeUsed()
             {
                 DecodeOnlineCodes();
-                onlineCodeUsed = ArrayHelper.RemoveItemAtLast(onlineCodeUsed);
+                onlineCodeUsed = Utility.ArrayHelper.GetChangeSizeArray(onlineCodeUsed, onlineCodeUsed.Length - 1);
                 Save();
             }
             

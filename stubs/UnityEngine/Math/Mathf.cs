@@ -19,6 +19,12 @@ namespace UnityEngine
             return Math.Abs(value);
         }
 
+        public static float Min(float a, float b) { return a < b ? a : b; }
+        public static int Min(int a, int b) { return a < b ? a : b; }
+        public static float Max(float a, float b) { return a > b ? a : b; }
+        public static int Max(int a, int b) { return a > b ? a : b; }
+        public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
+
         public static float Sin(float f)
         {
             return (float)Math.Sin(f);

@@ -1,4 +1,3 @@
-using PolicePatrol2.Serialize;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

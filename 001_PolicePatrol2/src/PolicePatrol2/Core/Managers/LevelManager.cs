@@ -796,7 +796,7 @@ namespace PolicePatrol2.Core.Managers
                 Health[] healths = LevelManager.Instance.TargetData.GetTargetLefts;
                 if (extraTarget)
                 {
-                    healths.AddNewItemAtLast(extraTarget);
+                    Utility.ArrayHelper.AddItem(healths, extraTarget);
                 }
                 if (healths.Length == 0) { return null; }
                 if (healths.Length == 1) { return healths[0]; }

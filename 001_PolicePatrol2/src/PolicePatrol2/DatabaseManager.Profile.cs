@@ -1,0 +1,117 @@
+using System;
+using CodeStage.AntiCheat.ObscuredTypes;
+using UnityEngine;
+
+namespace PolicePatrol2
+{
+    public partial class DatabaseManager : MonoBehaviour
+    {
+        /// <summary>
+        /// The player's account and settings.
+        /// </summary>
+        [Serializable]
+        public class ProfileDataClass : DBItem
+        {
+            public enum QualityTypeEnum
+            {
+                Low = 0, Normal = 1, High = 2
+            }
+
+            private const string UsernameKEY = "Profile_Username";
+            private const string NameKEY = "Profile_Name";
+            private const string LoginedKEY = "Profile_Logined";
+            private const string AskedForRatingUsKEY = "Profile_AskedForRatingUs";
+            private const string QualityTypeKEY = "Profile_QualityType";
+            private const string SFXVolumeKEY = "Profile_SFXVolume";
+            private const string MusicVolumeKEY = "Profile_MusicVolume";
+            private const string VoiceVolumeKEY = "Profile_VoiceVolume";
+            /// <summary>
+            /// Kept in ObscuredPrefs: it is the paid removal of forced ads.
+            /// </summary>
+            private const string NoForceAdsKEY = "NoForceAds";
+            private const string InstalledTimeKEY = "InstalledTime";
+
+            public string username;
+            public string name;
+
+            public bool Logined { get; private set; }
+
+            public bool askedForRatingUs { get; private set; }
+
+            public ObscuredBool noForceAds { get; private set; }
+
+            public QualityTypeEnum QualityType { get; private set; } = QualityTypeEnum.Normal;
+
+            /// <summary>
+            /// Volumes from 0 to 1.
+            /// </summary>
+            public float SFXVolume { get; private set; } = 1f;
+
+            public float MusicVolume { get; private set; } = 1f;
+
+            public float VoiceVolume { get; private set; } = 1f;
+
+            public void AskedForRateUs()
+            {
+                askedForRatingUs = true;
+                Save();
+            }
+
+            public string GetInstalledTimeKey()
+            {
+                return InstalledTimeKEY;
+            }
+
+            public void SaveInstalledDayTime()
+            {
+                PlayerPrefs.SetString(InstalledTimeKEY, DateTime.Now.ToBinary().ToString());
+            }
+
+            /// <summary>
+            /// Whole days since the install time was saved; 0 before it is.
+            /// </summary>
+            public int GetInstalledDayTime
+            {
+                get
+                {
+                    if (!long.TryParse(PlayerPrefs.GetString(InstalledTimeKEY, ""), out long installed))
+                        return 0;
+                    return (int)(DateTime.Now - DateTime.FromBinary(installed)).TotalDays;
+                }
+            }
+
+            public void Init()
+            {
+            }
+
+            public void Save()
+            {
+                PlayerPrefs.SetString(UsernameKEY, username);
+                PlayerPrefs.SetString(NameKEY, name);
+                PlayerPrefsHelper.SetBool(LoginedKEY, Logined);
+                PlayerPrefsHelper.SetBool(AskedForRatingUsKEY, askedForRatingUs);
+                PlayerPrefs.SetInt(QualityTypeKEY, (int)QualityType);
+                PlayerPrefs.SetFloat(SFXVolumeKEY, SFXVolume);
+                PlayerPrefs.SetFloat(MusicVolumeKEY, MusicVolume);
+                PlayerPrefs.SetFloat(VoiceVolumeKEY, VoiceVolume);
+                ObscuredPrefs.SetInt(NoForceAdsKEY, noForceAds ? 1 : 0);
+            }
+
+            /// <summary>
+            /// Values never saved keep what they hold.
+            /// </summary>
+            public void Load()
+            {
+                username = PlayerPrefs.GetString(UsernameKEY, username);
+                name = PlayerPrefs.GetString(NameKEY, name);
+                Logined = PlayerPrefsHelper.GetBool(LoginedKEY, Logined);
+                askedForRatingUs = PlayerPrefsHelper.GetBool(AskedForRatingUsKEY, askedForRatingUs);
+                QualityType = (QualityTypeEnum)PlayerPrefs.GetInt(QualityTypeKEY, (int)QualityType);
+                SFXVolume = PlayerPrefs.GetFloat(SFXVolumeKEY, SFXVolume);
+                MusicVolume = PlayerPrefs.GetFloat(MusicVolumeKEY, MusicVolume);
+                VoiceVolume = PlayerPrefs.GetFloat(VoiceVolumeKEY, VoiceVolume);
+                noForceAds = ObscuredPrefs.GetInt(NoForceAdsKEY, noForceAds ? 1 : 0) == 1;
+            }
+        }
+    }
+}

@@ -1,0 +1,268 @@
+using PolicePatrol2.Core.Managers;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace PolicePatrol2.UI
+{
+    /// <summary>
+    /// The game's common popups and UI data: each ShowPopUp... shows its message (set in the
+    /// inspector) through PopUpController; the back stack calls go to BackEventManager.
+    /// </summary>
+    public class UIHelper : MonoBehaviourSingletonEnable<UIHelper>
+    {
+        [System.Serializable]
+        public class SpriteListClass
+        {
+            public Sprite[] sprs;
+
+            /// <summary>
+            /// The sprite at index, clamped to the list; none for an empty list.
+            /// </summary>
+            public Sprite GetSpr(int index)
+            {
+                if (sprs.Length == 0)
+                {
+                    return null;
+                }
+                return sprs[Mathf.Clamp(index, 0, sprs.Length - 1)];
+            }
+        }
+
+        /// <summary>
+        /// Counts the result page's Next presses made while its check flag is set.
+        /// </summary>
+        public static int backActionDebuger;
+
+        /// <summary>
+        /// Star sprites by star count (0 to 3).
+        /// </summary>
+        public SpriteListClass StarData;
+        /// <summary>
+        /// Badge sprites by badge index.
+        /// </summary>
+        public SpriteListClass BadgeData;
+        public PopUpInsertController.DesignClass NamePopUpDesign;
+        public PopUpInsertController.DesignClass EmailPopUpDesign;
+        public PopUpListController.DesignClass CityPopUpDesign;
+        public PopUpListController.DesignClass GenderPopUpDesign;
+        public PopUpListController.DesignClass AgePopUpDesign;
+
+        public MessageClass popUpForBuyItem = "Do you want to buy this item?";
+        [SerializeField]
+        MessageClass neededCurrencyMessage = "You do not have enough coins.";
+        [SerializeField]
+        MessageClass neededGemCurrencyMessage = "You do not have enough gems.";
+        [SerializeField]
+        MessageClass existInNextUpdateMessage = "Coming in the next update.";
+        /// <summary>
+        /// {0} the item's name, {1} the level needed, {2} the gems that unlock it now.
+        /// </summary>
+        [SerializeField]
+        MessageClass levelAndGemMessage = "{0} opens at level {1}. Unlock it now for {2} gems?";
+        /// <summary>
+        /// {0} the level needed.
+        /// </summary>
+        [SerializeField]
+        MessageClass neededLevelMessage = "You need to reach level {0}.";
+        [SerializeField]
+        MessageClass lockLevelMessage = "This level is locked.";
+        [SerializeField]
+        MessageClass lockItemMessage = "This item is locked.";
+        [SerializeField]
+        MessageClass preDependencyLockItemMessage = "Buy the previous item first.";
+        [SerializeField]
+        MessageClass forceNetworkConnectionMessage = "An internet connection is needed to play.";
+        [SerializeField]
+        MessageClass networkConnectionProblemMessage = "Connection problem. Check your internet connection.";
+        [SerializeField]
+        MessageClass waitForNextTurnMessage = "No plays are left with this car. Wait for the next turn.";
+        [SerializeField]
+        MessageClass carFixedMessage = "This car does not need a repair.";
+        [SerializeField]
+        MessageClass firstBuyCarMessage = "Buy this car first.";
+        [SerializeField]
+        MessageClass exitGameMessage = "Do you want to exit the game?";
+        [SerializeField]
+        MessageClass askForRateUsMessage = "Do you enjoy the game? Please rate it.";
+        [SerializeField]
+        MessageClass removingAdsMessage = "Forced ads are removed. Thank you!";
+        /// <summary>
+        /// {0} the coins earned.
+        /// </summary>
+        [SerializeField]
+        MessageClass rewardCoinAdMessage = "You earned {0} coins.";
+        /// <summary>
+        /// {0} the gems the repair costs.
+        /// </summary>
+        [SerializeField]
+        MessageClass repairItemMessage = "Repair it now for {0} gems?";
+
+        /// <summary>
+        /// Whether any popup (message, info, list or input) is open.
+        /// </summary>
+        public bool IsShowingAPopUp
+        {
+            get
+            {
+                foreach (MonoBehaviourMinimalUI popup in FindObjectsOfType<MonoBehaviourMinimalUI>(true))
+                {
+                    if (popup.show)
+                    {
+                        return true;
+                    }
+                }
+                return false;
+            }
+        }
+
+        public void AddBack(UnityAction action)
+        {
+            BackEventManager.Instance.AddAction(action);
+        }
+
+        public void ClearBack()
+        {
+            BackEventManager.Instance.ClearActions();
+        }
+
+        public void ShowPopUpNeededCurrency()
+        {
+            PopUpController.Show(neededCurrencyMessage);
+        }
+
+        public void ShowPopUpNeededGemCurrency()
+        {
+            PopUpController.Show(neededGemCurrencyMessage);
+        }
+
+        public void ShowPopUpExistInNextUpdate()
+        {
+            PopUpController.Show(existInNextUpdateMessage);
+        }
+
+        /// <summary>
+        /// Offers to unlock a vehicle or gun below its level for gems. Yes pays the gems through
+        /// the item's UnlockLevelNeeded; without enough gems the gem popup follows.
+        /// </summary>
+        public void ShowPopUpLevelAndGem(string itemName, int level, int gem, int index, UnlockItem item)
+        {
+            PopUpController.Show(string.Format(levelAndGemMessage.message, itemName, level, gem), () =>
+            {
+                bool unlocked = item == UnlockItem.Vehicle
+                    ? DatabaseManager.Instance.VehiclesData.UnlockLevelNeeded(index)
+                    : DatabaseManager.Instance.GunsData.UnlockLevelNeeded(index);
+                if (unlocked)
+                {
+                    BaseController.Instance.UpdateData();
+                }
+                else
+                {
+                    ShowPopUpNeededGemCurrency();
+                }
+            }, () => { });
+        }
+
+        public void ShowPopUpNeededLevel(int level)
+        {
+            PopUpController.Show(string.Format(neededLevelMessage.message, level));
+        }
+
+        public void ShowPopUpLockLevel()
+        {
+            PopUpController.Show(lockLevelMessage);
+        }
+
+        public void ShowPopUpLockItem()
+        {
+            PopUpController.Show(lockItemMessage);
+        }
+
+        public void ShowPopUpPreDependencyLockItem()
+        {
+            PopUpController.Show(preDependencyLockItemMessage);
+        }
+
+        public void ShowPopUpForceNetworkConnection(UnityAction yes, UnityAction no)
+        {
+            PopUpController.Show(forceNetworkConnectionMessage, yes, no);
+        }
+
+        /// <summary>
+        /// The action, if any, runs when the popup is closed.
+        /// </summary>
+        public void ShowPopUpNetworkConnectionProblem(UnityAction action = null)
+        {
+            PopUpController.Show(networkConnectionProblemMessage, action);
+        }
+
+        public void ShowPopUpWaitForNextTurn()
+        {
+            PopUpController.Show(waitForNextTurnMessage);
+        }
+
+        public void ShowPopUpCarFixed()
+        {
+            PopUpController.Show(carFixedMessage);
+        }
+
+        public void FirstBuyCar()
+        {
+            PopUpController.Show(firstBuyCarMessage);
+        }
+
+        /// <summary>
+        /// Yes quits the game.
+        /// </summary>
+        public void ShowPopUpExitGame()
+        {
+            PopUpController.Show(exitGameMessage, Application.Quit, () => { });
+        }
+
+        /// <summary>
+        /// Yes runs rate; no only closes.
+        /// </summary>
+        public void ShowPopupAskForRateUs(UnityAction rate)
+        {
+            PopUpController.Show(askForRateUsMessage, rate, () => { });
+        }
+
+        public void ShowPopupForRemovingAds()
+        {
+            PopUpController.Show(removingAdsMessage);
+        }
+
+        /// <summary>
+        /// Grants the coins of a watched video and saves them; display also tells the player.
+        /// </summary>
+        public void RewardCoinAd(int reward, bool display)
+        {
+            DatabaseManager.Instance.CurrencyData.AddCoin(reward, AnalyticsManager.ResourceItems.AdReward, AnalyticsManager.ResourceID.UnForceAd);
+            DatabaseManager.Instance.CurrencyData.Save();
+            BaseController.Instance.UpdateData();
+            if (display)
+            {
+                PopUpController.Show(string.Format(rewardCoinAdMessage.message, reward));
+            }
+        }
+
+        /// <summary>
+        /// Asks to repair now for gem gems. Yes runs the action, which makes the repair and its
+        /// charge (ApplyRepairNow), so item, the charge's analytics kind, is not used here; without
+        /// enough gems the gem popup shows instead.
+        /// </summary>
+        public void RepairItem(int gem, UnityAction action, AnalyticsManager.ResourceItems item)
+        {
+            PopUpController.Show(string.Format(repairItemMessage.message, gem), () =>
+            {
+                if (DatabaseManager.Instance.CurrencyData.Gem < gem)
+                {
+                    ShowPopUpNeededGemCurrency();
+                }
+                else
+                {
+                    action();
+                }
+            }, () => { });
+        }
+    }
+}
