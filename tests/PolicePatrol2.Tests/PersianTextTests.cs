@@ -5,10 +5,10 @@ namespace PolicePatrol2.Tests
     public class PersianTextTests : GameTest
     {
         [Fact]
-        public void TypedPersianShowsShaped()
+        public void TypedPersianShowsShapedAndAnEmptyFieldStaysEmpty()
         {
-            string screen = Play("type PersianInput سلام", "screen");
-            Assert.Contains("PersianInput/PersianTxt: " + "\uFEE1\uFEFC\uFEB3" + " ", screen);
+            Assert.Contains("PersianInput/PersianTxt: " + "\uFEE1\uFEFC\uFEB3" + " ", Play("type PersianInput سلام", "screen"));
+            Assert.DoesNotContain("PersianInput/PersianTxt", Play("type PersianInput ", "screen"));
         }
     }
 }
