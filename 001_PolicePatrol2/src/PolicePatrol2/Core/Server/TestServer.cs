@@ -1,7 +1,6 @@
 using UnityEngine;
 using PolicePatrol2.Core.Server;
 using UnityEngine.Events;
-using PolicePatrol2.Core.Saving;
 
 namespace PolicePatrol2.Core.Server
 {
