@@ -10,11 +10,11 @@ namespace PolicePatrol2.Host
         {
             Application.logToConsole = true;
             GameScene.Boot();
-            var commands = new Commands(Console.Out);
+            var commands = new Commands(System.Console.Out);
             Application.quitHandler = () => commands.quit = true;
-            Console.WriteLine("ready (commands: press, click, type, key, wait, screen, quit)");
+            System.Console.WriteLine("ready (commands: press, click, type, key, wait, screen, quit)");
             string line;
-            while (!commands.quit && (line = Console.ReadLine()) != null)
+            while (!commands.quit && (line = System.Console.ReadLine()) != null)
             {
                 commands.Run(line);
             }

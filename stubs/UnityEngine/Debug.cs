@@ -17,6 +17,7 @@ namespace UnityEngine
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 
         static void Write(LogType type, object message)

@@ -1,3 +1,4 @@
+using PolicePatrol2.Core.Server;
 using UnityEngine;
 
 namespace PolicePatrol2
@@ -62,6 +63,9 @@ namespace PolicePatrol2
         public GunsDataClass GunsData;
         public ChapterClass ChapterData;
         public TimeTrialClass TimeTrialData;
+        public FreerideClass FreerideData;
+        public QuizClass QuizData;
+        public ColleagueClass Colleague;
         public LocalCheatCodeClass LocalCheatCodeData;
         public WeatherDataClass[] WeatherData;
 
@@ -71,7 +75,7 @@ namespace PolicePatrol2
         /// </summary>
         private DBItem[] Sections
         {
-            get { return new DBItem[] { ProfileData, CurrencyData, VehiclesData, GunsData, ChapterData, TimeTrialData, LocalCheatCodeData }; }
+            get { return new DBItem[] { ProfileData, CurrencyData, VehiclesData, GunsData, ChapterData, TimeTrialData, QuizData, Colleague, LocalCheatCodeData }; }
         }
 
         private void Awake()
@@ -92,6 +96,37 @@ namespace PolicePatrol2
             foreach (DBItem section in Sections)
                 section.Save();
             PlayerPrefs.Save();
+        }
+
+        /// <summary>
+        /// Takes the saved game the server keeps in the profile's data, one entry per section under
+        /// its JsonKEY; keys it does not know are skipped. Only memory changes: the caller saves.
+        /// </summary>
+        public void LoadOnline(Core.Server.ProfileDataClass profile)
+        {
+            if (profile == null || profile.data == null)
+                return;
+            foreach (ExtraData item in profile.data)
+            {
+                switch (item.key)
+                {
+                    case CurrencyDataClass.JsonKEY:
+                        CurrencyData.Json = item.value;
+                        break;
+                    case VehiclesDataClass.JsonKEY:
+                        VehiclesData.Json = item.value;
+                        break;
+                    case GunsDataClass.JsonKEY:
+                        GunsData.Json = item.value;
+                        break;
+                    case ChapterClass.JsonKEY:
+                        ChapterData.Json = item.value;
+                        break;
+                    case LocalCheatCodeClass.JsonKEY:
+                        LocalCheatCodeData.Json = item.value;
+                        break;
+                }
+            }
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace PolicePatrol2
         /// The player's account and settings.
         /// </summary>
         [Serializable]
-        public class ProfileDataClass : DBItem
+        public partial class ProfileDataClass : DBItem
         {
             public enum QualityTypeEnum
             {
@@ -19,6 +19,12 @@ namespace PolicePatrol2
 
             private const string UsernameKEY = "Profile_Username";
             private const string NameKEY = "Profile_Name";
+            private const string PasswordKEY = "Profile_Password";
+            private const string EmailKEY = "Profile_Email";
+            private const string CityKEY = "Profile_City";
+            private const string GenderKEY = "Profile_Gender";
+            private const string AgeKEY = "Profile_Age";
+            private const string RemainingVideoForGemKEY = "Profile_RemainingVideoForGem";
             private const string LoginedKEY = "Profile_Logined";
             private const string AskedForRatingUsKEY = "Profile_AskedForRatingUs";
             private const string QualityTypeKEY = "Profile_QualityType";
@@ -33,6 +39,21 @@ namespace PolicePatrol2
 
             public string username;
             public string name;
+            public string password;
+            /// <summary>
+            /// The profile page fills these from its pop-ups; empty until then.
+            /// </summary>
+            public string email;
+            public string city;
+            public string gender;
+            public string age;
+
+            /// <summary>
+            /// Scales the chance of a forced ad.
+            /// </summary>
+            public float ForceAdFactor = 1f;
+
+            public bool showFPSInGame;
 
             public bool Logined { get; private set; }
 
@@ -43,6 +64,11 @@ namespace PolicePatrol2
             public QualityTypeEnum QualityType { get; private set; } = QualityTypeEnum.Normal;
 
             /// <summary>
+            /// Reward videos still to watch before the shop pays its gem.
+            /// </summary>
+            public int remainingVideoForGem { get; private set; } = 5;
+
+            /// <summary>
             /// Volumes from 0 to 1.
             /// </summary>
             public float SFXVolume { get; private set; } = 1f;
@@ -50,6 +76,27 @@ namespace PolicePatrol2
             public float MusicVolume { get; private set; } = 1f;
 
             public float VoiceVolume { get; private set; } = 1f;
+
+            public void ApplyLogined()
+            {
+                Logined = true;
+                Save();
+            }
+
+            /// <summary>
+            /// The paid removal of forced ads.
+            /// </summary>
+            public void RemoveForceAds()
+            {
+                noForceAds = true;
+                Save();
+            }
+
+            public void SetVideoShownForGem(int remaining)
+            {
+                remainingVideoForGem = remaining;
+                Save();
+            }
 
             public void AskedForRateUs()
             {
@@ -88,6 +135,12 @@ namespace PolicePatrol2
             {
                 PlayerPrefs.SetString(UsernameKEY, username);
                 PlayerPrefs.SetString(NameKEY, name);
+                PlayerPrefs.SetString(PasswordKEY, password);
+                PlayerPrefs.SetString(EmailKEY, email);
+                PlayerPrefs.SetString(CityKEY, city);
+                PlayerPrefs.SetString(GenderKEY, gender);
+                PlayerPrefs.SetString(AgeKEY, age);
+                PlayerPrefs.SetInt(RemainingVideoForGemKEY, remainingVideoForGem);
                 PlayerPrefsHelper.SetBool(LoginedKEY, Logined);
                 PlayerPrefsHelper.SetBool(AskedForRatingUsKEY, askedForRatingUs);
                 PlayerPrefs.SetInt(QualityTypeKEY, (int)QualityType);
@@ -104,6 +157,12 @@ namespace PolicePatrol2
             {
                 username = PlayerPrefs.GetString(UsernameKEY, username);
                 name = PlayerPrefs.GetString(NameKEY, name);
+                password = PlayerPrefs.GetString(PasswordKEY, password);
+                email = PlayerPrefs.GetString(EmailKEY, email);
+                city = PlayerPrefs.GetString(CityKEY, city);
+                gender = PlayerPrefs.GetString(GenderKEY, gender);
+                age = PlayerPrefs.GetString(AgeKEY, age);
+                remainingVideoForGem = PlayerPrefs.GetInt(RemainingVideoForGemKEY, remainingVideoForGem);
                 Logined = PlayerPrefsHelper.GetBool(LoginedKEY, Logined);
                 askedForRatingUs = PlayerPrefsHelper.GetBool(AskedForRatingUsKEY, askedForRatingUs);
                 QualityType = (QualityTypeEnum)PlayerPrefs.GetInt(QualityTypeKEY, (int)QualityType);

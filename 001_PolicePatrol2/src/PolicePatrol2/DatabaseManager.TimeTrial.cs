@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PolicePatrol2.Core;
+using PolicePatrol2.Core.Managers;
 using UnityEngine;
 
 namespace PolicePatrol2
@@ -48,9 +49,22 @@ namespace PolicePatrol2
                 private const string WaitStartKEY = "_WaitStart";
 
                 public int pistNumer;
+                public string Title;
+                [TextArea]
+                public string description;
+                /// <summary>
+                /// The Resources path of the track's prefab, which carries its TimeTrialManager.
+                /// </summary>
+                public string prefabAddress;
                 public int levelStateNeeded;
                 public int playCountPerCar = 3;
                 public int waitMinutes = 60;
+                /// <summary>
+                /// Coins for a gold, silver and bronze medal.
+                /// </summary>
+                public int goldCoin;
+                public int silverCoin;
+                public int bronzeCoin;
 
                 /// <summary>
                 /// Server records fetched this session; not saved.
@@ -82,6 +96,47 @@ namespace PolicePatrol2
                 private TimeSpan CurrentCarWaitLeft
                 {
                     get { return CurrentCar.waitStart.AddMinutes(waitMinutes) - TimeAnticheat.Instance.Now(); }
+                }
+
+                public GameObject GetLevel
+                {
+                    get { return Resources.Load<GameObject>(prefabAddress); }
+                }
+
+                /// <summary>
+                /// Counts a play of the current car; its last play starts the wait.
+                /// </summary>
+                public void Played()
+                {
+                    CarStateClass car = CurrentCar;
+                    car.playedCount++;
+                    if (car.playedCount >= playCountPerCar)
+                        car.waitStart = TimeAnticheat.Instance.Now();
+                    Save();
+                }
+
+                /// <summary>
+                /// Keeps the time (seconds) when it beats the current car's best; true if it did.
+                /// The caller saves.
+                /// </summary>
+                public bool AddRecord(float time, int stars)
+                {
+                    CarStateClass car = CurrentCar;
+                    if (car.record > 0f && time >= car.record)
+                        return false;
+                    car.record = time;
+                    return true;
+                }
+
+                /// <summary>
+                /// Pays the medal's coins (stars 3 gold, 2 silver, else bronze) and returns them.
+                /// </summary>
+                public int EarnedCoin(int stars)
+                {
+                    int coin = stars >= 3 ? goldCoin : stars == 2 ? silverCoin : bronzeCoin;
+                    if (coin > 0)
+                        DatabaseManager.Instance.CurrencyData.AddCoin(coin, AnalyticsManager.ResourceItems.LevelReward, AnalyticsManager.ResourceID.Test);
+                    return coin;
                 }
 
                 /// <summary>

@@ -626,7 +626,7 @@ namespace PolicePatrol2
                 {
                     // In Standard free-ride mode, or for an offline event, the free-ride target is
                     // cleared. Otherwise the level's extra target is cleared.
-                    if (FreeRideManager.Instance && (FreeRideManager.Instance.GetFreerideMode == cfUIMain.FreerideModes.Standard || offlineEvent))
+                    if (FreeRideManager.Instance && (FreeRideManager.Instance.GetFreerideMode == FreeRideManager.FreerideMode.Standard || offlineEvent))
                     {
                         FreeRideManager.Instance.DynamicTarget = null;
                     }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using PolicePatrol2.Core.Managers;
 using PolicePatrol2.Core.Pool;
-using PolicePatrol2.LocationEditor;
 using PolicePatrol2.UI;
 using UnityEngine;
 using UnityEngine.Events;
@@ -452,7 +451,7 @@ namespace PolicePatrol2
         }
             #endregion
             #region Nitro
-        public bool CarTryNitro(bool shifting)
+        public bool CarTryNitro(bool shifting = true)
         {
             // Nitro can start only when it is inactive and fully refilled. The request is carried
             // out on the next Update through the shift flag.

@@ -52,4 +52,13 @@ namespace UnityEngine
             return transform.position + transform.rotation * local;
         }
     }
+
+    /// <summary>Stand-in for UnityEngine.RectTransformUtility: the screen point of a world position.</summary>
+    public static class RectTransformUtility
+    {
+        public static Vector2 WorldToScreenPoint(Camera cam, Vector3 worldPoint)
+        {
+            return cam != null ? (Vector2)cam.WorldToScreenPoint(worldPoint) : new Vector2(worldPoint.x, worldPoint.y);
+        }
+    }
 }

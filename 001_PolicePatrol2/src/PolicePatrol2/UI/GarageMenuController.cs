@@ -1,6 +1,6 @@
-using static DatabaseManager;
-using static DatabaseManager.VehiclesDataClass;
-using static DatabaseManager.VehiclesDataClass.VehicleDataClass;
+using static PolicePatrol2.DatabaseManager;
+using static PolicePatrol2.DatabaseManager.VehiclesDataClass;
+using static PolicePatrol2.DatabaseManager.VehiclesDataClass.VehicleDataClass;
 using PolicePatrol2.Core.Managers;
 using System.Collections;
 using System.Linq;

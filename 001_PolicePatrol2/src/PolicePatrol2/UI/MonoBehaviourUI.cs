@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
+using UnityEngine.UI;
 
 namespace PolicePatrol2.UI
 {
@@ -32,6 +33,8 @@ namespace PolicePatrol2.UI
         /// </summary>
         [SerializeField]
         GameObject footer;
+        [SerializeField]
+        Button nextFooterBtn;
 
         GameObject Root
         {
@@ -104,6 +107,19 @@ namespace PolicePatrol2.UI
         public void SetSelfStateFooter(bool value)
         {
             footer.SetActive(value);
+        }
+
+        /// <summary>
+        /// The footer's next button runs the action; with none the button is hidden.
+        /// </summary>
+        public void SetNextActionFooter(UnityAction action)
+        {
+            nextFooterBtn.onClick.RemoveAllListeners();
+            if (action != null)
+            {
+                nextFooterBtn.onClick.AddListener(action);
+            }
+            nextFooterBtn.gameObject.SetActive(action != null);
         }
     }
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using static UnityEngine.Object;
 using PolicePatrol2.Core.Managers;
+using ItemsType = PolicePatrol2.TriggerController.ItemsType;
 
 namespace PolicePatrol2.UI
 {

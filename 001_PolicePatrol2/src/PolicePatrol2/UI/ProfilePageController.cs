@@ -1,7 +1,5 @@
 using System.Collections;
-using I2.Loc;
 using Newtonsoft.Json;
-using PolicePatrol2.Core.Contents;
 using PolicePatrol2.Core.Managers;
 using PolicePatrol2.Core.Server;
 using PolicePatrol2.UI;

@@ -1,4 +1,3 @@
-using Core.Managers;
 using PolicePatrol2;
 using PolicePatrol2.Core.Managers;
 using System.Collections;

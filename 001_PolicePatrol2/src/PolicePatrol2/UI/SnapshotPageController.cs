@@ -1,5 +1,3 @@
-using Core.Managers;
-using DG.Tweening;
 using PolicePatrol2;
 using PolicePatrol2.Core.Managers;
 using System.Collections;

@@ -29,6 +29,28 @@ namespace PolicePatrol2.UI
         }
 
         /// <summary>
+        /// The map's list icons and titles, by MapChapteList value.
+        /// </summary>
+        [System.Serializable]
+        public class MapChapterListIconClass
+        {
+            public Sprite[] icons;
+            public string[] titles;
+
+            public Sprite ReturnIcon(MapChapteList item)
+            {
+                return (int)item < icons.Length ? icons[(int)item] : null;
+            }
+
+            public string ReturnText(MapChapteList item)
+            {
+                return (int)item < titles.Length ? titles[(int)item] : "";
+            }
+        }
+
+        public MapChapterListIconClass mapChapterListICON;
+
+        /// <summary>
         /// Counts the result page's Next presses made while its check flag is set.
         /// </summary>
         public static int backActionDebuger;

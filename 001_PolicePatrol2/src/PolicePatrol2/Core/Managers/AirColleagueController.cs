@@ -37,7 +37,7 @@ namespace PolicePatrol2.Core.Managers
         public AudioSource audioSource;
         void Start()
         {
-            player = SingltonPersistantMonoBehaviour<PolicePatrol2.Core.Managers.VehicleCarPlayerManager>.Instance.transform;
+            player = SingltonPersistantMonoBehaviour<PolicePatrol2.VehicleCarPlayerManager>.Instance.transform;
             tr = transform;
             if (LevelManager.Instance)
             {

@@ -1,4 +1,3 @@
-using PolicePatrol2.States;
 using PolicePatrol2.UI;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,7 +68,7 @@ namespace PolicePatrol2.Core.Managers
             colleagueList.Add(Colleague[colleagueCounter]);
             itemData.Use();
 
-            currentColleagueAi.GetComponent<global::PolicePatrol2.Core.Pool.PoolPackActivator>().occupiedRoadpack = SingltonPersistantMonoBehaviour<PolicePatrol2.Core.Managers.VehicleCarPlayerManager>.Instance.GetComponent<global::PolicePatrol2.Core.Pool.PoolPackActivator>().neighboursFrontOccupied;
+            currentColleagueAi.GetComponent<global::PolicePatrol2.Core.Pool.PoolPackActivator>().occupiedRoadpack = SingltonPersistantMonoBehaviour<PolicePatrol2.VehicleCarPlayerManager>.Instance.GetComponent<global::PolicePatrol2.Core.Pool.PoolPackActivator>().neighboursFrontOccupied;
             DialogManager.Instance.Show(messages[Random.Range(0, messages.Length)]);
             DatabaseManager.Instance.Colleague.Save();
 

@@ -1,5 +1,4 @@
 using PolicePatrol2.Core.Managers.SpecialWeather;
-using PolicePatrol2.Helper;
 using PolicePatrol2.UI;
 using SleekRender;
 using System.Collections.Generic;
