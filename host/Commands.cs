@@ -37,7 +37,9 @@ namespace PolicePatrol2.Host
             }
             catch (Exception ex)
             {
-                output.WriteLine("error: " + (ex is TargetInvocationException ? ex.InnerException : ex).Message);
+                var cause = ex is TargetInvocationException ? ex.InnerException : ex;
+                output.WriteLine("error: " + cause.Message);
+                if (!(cause is ArgumentException)) Debug.LogException(cause);
             }
             Engine.Step();
         }
@@ -87,16 +89,20 @@ namespace PolicePatrol2.Host
             return found == null ? null : found.gameObject;
         }
 
-        /// <summary>What the player sees: the shown objects and their visible texts, and the IMGUI window.</summary>
+        /// <summary>What the player sees: the shown pages, popups and other objects with their visible texts,
+        /// and the IMGUI window.</summary>
         public static string Screen()
         {
             var sb = new System.Text.StringBuilder();
             foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>(false).Where(t => t.parent == null))
             {
+                var page = root.GetComponent<PolicePatrol2.UI.MonoBehaviourUI>();
+                var popup = root.GetComponents<MonoBehaviour>().FirstOrDefault(c => page == null && ShowField(c) != null);
+                if ((page != null && !page.show) || (popup != null && !(bool)ShowField(popup).GetValue(popup))) continue;
                 var texts = root.GetComponentsInChildren<Text>().Where(t => t.enabled && t.text.Trim().Length > 0).ToList();
                 var fields = root.GetComponentsInChildren<InputField>();
-                if (texts.Count == 0 && fields.Length == 0) continue;
-                sb.AppendLine("[" + root.name + "]");
+                if (texts.Count == 0 && fields.Length == 0 && page == null && popup == null) continue;
+                sb.AppendLine("[" + root.name + (page != null ? " page]" : popup != null ? " popup]" : "]"));
                 foreach (var field in fields) sb.AppendLine("  " + Path(field.transform) + " (input): " + field.text);
                 foreach (var text in texts) sb.AppendLine("  " + Path(text.transform) + ": " + text.text);
             }
@@ -106,6 +112,12 @@ namespace PolicePatrol2.Host
                 foreach (var item in GUI.LastDrawn) sb.AppendLine("  " + item);
             }
             return sb.ToString();
+        }
+
+        /// <summary>The `show` flag a page or popup keeps.</summary>
+        static FieldInfo ShowField(MonoBehaviour c)
+        {
+            return c.GetType().GetField("show", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         }
 
         static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }

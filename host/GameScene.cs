@@ -18,17 +18,93 @@ namespace PolicePatrol2.Host
         /// <summary>The scene's root objects: one per manager or page component the code reaches.</summary>
         static readonly List<KeyValuePair<string, Type[]>> roots = new List<KeyValuePair<string, Type[]>>
         {
+            Root("GarageScene", typeof(Core.Managers.SceneRootManager)),
+            Root("InGameScene", typeof(Core.Managers.SceneRootManager)),
+            Root("MissionScene", typeof(Core.Managers.SceneRootManager)),
+            Root("FreeRideScene", typeof(Core.Managers.SceneRootManager)),
+            Root("TimeTrialScene", typeof(Core.Managers.SceneRootManager)),
             Root("DatabaseManager", typeof(DatabaseManager)),
-            Root("AnalyticsManager", typeof(PolicePatrol2.Core.Managers.AnalyticsManager)),
-            Root("TimeAnticheat", typeof(PolicePatrol2.Core.TimeAnticheat)),
+            Root("ServerManager", typeof(Core.Server.ServerManager)),
+            Root("AnalyticsManager", typeof(Core.Managers.AnalyticsManager)),
+            Root("TimeAnticheat", typeof(Core.TimeAnticheat)),
             Root("AudioManager", typeof(AudioManager)),
-            Root("CoroutineManager", typeof(PolicePatrol2.Core.Managers.CoroutineManager)),
-            Root("BackEventManager", typeof(PolicePatrol2.UI.BackEventManager)),
-            Root("Canvas", typeof(RectTransform), typeof(PolicePatrol2.UI.BaseController)),
-            Root("UIHelper", typeof(PolicePatrol2.UI.UIHelper)),
-            Root("PopUp", typeof(RectTransform), typeof(PolicePatrol2.UI.PopUpController)),
-            Root("PopUpInfo", typeof(RectTransform), typeof(PolicePatrol2.UI.PopUpInfoController)),
+            Root("CoroutineManager", typeof(Core.Managers.CoroutineManager)),
+            Root("AdsManager", typeof(AdsManager)),
+            Root("IAPManager", typeof(IAPManager)),
+            Root("OfferManager", typeof(Core.Managers.OfferManager)),
+            Root("GameManager", typeof(Core.Managers.GameManager)),
+            Root("GarageCamera", typeof(Camera), typeof(SleekRender.SleekRenderPostProcess), typeof(CameraGarageController)),
+            Root("PlayerCar", typeof(Animator), typeof(Health), typeof(Core.Pool.PoolPackActivator), typeof(VehicleCarPlayerManager)),
+            Root("VehicleCamera", typeof(Camera), typeof(SleekRender.SleekRenderPostProcess), typeof(VehicleCameraController)),
+            Root("MiniMapManager", typeof(UI.MiniMap.MiniMapManager)),
+            Root("Console", typeof(Console)),
+            Root("BackEventManager", typeof(UI.BackEventManager)),
+            Root("Canvas", typeof(RectTransform), typeof(UI.BaseController)),
+            Root("UIHelper", typeof(UI.UIHelper)),
+            Root("HintManager", typeof(RectTransform), typeof(UI.HintManager)),
+            Root("NewItemUnlocked", typeof(RectTransform), typeof(UI.NewItemUnlocked)),
+            Root("HUDFXManager", typeof(RectTransform), typeof(UI.FX.HUDFXManager)),
+            Root("MainMenu", typeof(RectTransform), typeof(Animator), typeof(UI.MainPageController)),
+            Root("Garage", typeof(RectTransform), typeof(Animator), typeof(UI.GarageMenuController)),
+            Root("Colleague", typeof(RectTransform), typeof(Animator), typeof(UI.ColleaguePage)),
+            Root("Exhibition", typeof(RectTransform), typeof(Animator), typeof(UI.ExhibitionPage)),
+            Root("Map", typeof(RectTransform), typeof(UI.MapPageController)),
+            Root("GunStore", typeof(RectTransform), typeof(Animator), typeof(UI.GunStorePageController)),
+            Root("Profile", typeof(RectTransform), typeof(Animator), typeof(UI.ProfilePageController)),
+            Root("Shop", typeof(RectTransform), typeof(Animator), typeof(UI.ShopPageController)),
+            Root("HUD", typeof(RectTransform), typeof(UI.VehicleControlHUDController)),
+            Root("MissionState", typeof(RectTransform), typeof(Animator), typeof(UI.MissionStatePageController)),
+            Root("RegisterLogin", typeof(RectTransform), typeof(Animator), typeof(UI.LoginRegisterPageController)),
+            Root("CheatCode", typeof(RectTransform), typeof(Animator), typeof(UI.CheatCodePageController)),
+            Root("Quiz", typeof(RectTransform), typeof(Animator), typeof(UI.QuizGameController)),
+            Root("Dialog", typeof(RectTransform), typeof(UI.DialogManager)),
+            Root("ForceUpdate", typeof(RectTransform), typeof(Animator), typeof(UI.ForceUpdatePageController)),
+            Root("Snapshot", typeof(RectTransform), typeof(UI.SnapshotPageController)),
+            Root("PopUp", typeof(RectTransform), typeof(UI.PopUpController)),
+            Root("PopUpInfo", typeof(RectTransform), typeof(UI.PopUpInfoController)),
+            Root("PopUpInsert", typeof(RectTransform), typeof(UI.PopUpInsertController)),
+            Root("PopUpList", typeof(RectTransform), typeof(UI.PopUpListController)),
+            Root("WheelOfFortune", typeof(RectTransform), typeof(UI.WheelOfFortunePopUpController)),
+            Root("NativeAdPopUp", typeof(RectTransform), typeof(UI.NativeAdPopUpController)),
+            Root("VideoRewardPopup", typeof(RectTransform), typeof(VideoRewardPopupController)),
             Root("PersianInput", typeof(InputField), typeof(InputFieldPersianFixer)),
+        };
+
+        /// <summary>Prefab fields (declaring type.field) and the components their prefab carries; any other
+        /// GameObject field named like a prefab gets an empty prefab.</summary>
+        static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>
+        {
+            { "ShopItemsDataClass.itemPrefab", new[] { typeof(Button), typeof(UI.ItemGarageController) } },
+            { "ItemDataManager.prefabItem", new[] { typeof(Button), typeof(UI.ItemMapController) } },
+            { "StatisticDataClass.itemPrefab", new[] { typeof(UI.StatisticItemController) } },
+            { "LeaderboardDataClass.itemPrefab", new[] { typeof(UI.LeaderboardItemController) } },
+            { "ExhibitionPage.itemPrefab", new[] { typeof(Button) } },
+            { "ColleaguePage.itemPrefab", new[] { typeof(Button) } },
+            { "PopUpListController.itemPrefab", new Type[0] },
+            { "Health.smokePrefab", new[] { typeof(ParticleSystem) } },
+        };
+
+        /// <summary>Scene objects (declaring type.field) that carry more components than the field's type.</summary>
+        static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>
+        {
+            { "TimeTrialPanelClass.btn", new[] { typeof(Animator) } },
+            { "MapPageController.allPanelItemAnimator", new[] { typeof(Button) } },
+        };
+
+        /// <summary>Arrays of scene objects (declaring type.field) and how many the scene holds.</summary>
+        static readonly Dictionary<string, int> arrays = new Dictionary<string, int>
+        {
+            { "VehicleController.carCameraViews", 2 },
+            { "GarageMenuController.upgradeItems", 7 },
+            { "GarageMenuController.shieldUpgradeItems", 5 },
+            { "GarageMenuController.customizeItems", 11 },
+            { "CameraGarageController.staticPoints", 2 },
+        };
+
+        /// <summary>References (declaring type.field) to another object of the scene, by its path.</summary>
+        static readonly Dictionary<string, string> links = new Dictionary<string, string>
+        {
+            { "VehicleCameraController.target", "PlayerCar" },
         };
 
         static KeyValuePair<string, Type[]> Root(string name, params Type[] components) { return new KeyValuePair<string, Type[]>(name, components); }
@@ -43,9 +119,14 @@ namespace PolicePatrol2.Host
             var created = new List<GameObject>();
             foreach (var root in roots)
             {
-                var go = new GameObject(root.Key);
+                int slash = root.Key.LastIndexOf('/');
+                var go = new GameObject(root.Key.Substring(slash + 1));
                 go.SetActive(false);
+                if (slash > 0) go.transform.SetParent(Commands.Find(root.Key.Substring(0, slash)).transform, false);
                 foreach (var type in root.Value) sceneComponents.Add(go.AddComponent(type));
+                foreach (var part in go.GetComponents<Core.Managers.SceneRootManager>()) ScenePart(part);
+                foreach (var page in go.GetComponents<UI.MonoBehaviourUI>())
+                    if (Enum.TryParse(root.Key, out UI.PagesEnum value)) page.page = value;
                 foreach (var component in go.GetComponents<MonoBehaviour>())
                 {
                     var data = Resources.Load<TextAsset>(component.GetType().Name);
@@ -69,23 +150,48 @@ namespace PolicePatrol2.Host
             if (nesting > 3) return;
             foreach (FieldInfo field in Serializer.SerializedFields(target.GetType()))
             {
-                Type type = field.FieldType;
+                string key = field.DeclaringType.Name + "." + field.Name;
                 object value = field.GetValue(target);
-                if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+                if (arrays.TryGetValue(key, out int length) && value is Array shorter && shorter.Length < length)
                 {
-                    if (value == null || !(UnityEngine.Object)value) field.SetValue(target, Placeholder(type, field.Name, owner, depth));
+                    var longer = Array.CreateInstance(field.FieldType.GetElementType(), length);
+                    shorter.CopyTo(longer, 0);
+                    field.SetValue(target, value = longer);
                 }
-                else if (value != null && !type.IsValueType && !(value is string) && !(value is System.Collections.IEnumerable) && type.IsSerializable)
-                    WireFields(value, owner, depth, nesting + 1);
+                if (value is Array array)
+                {
+                    for (int i = 0; i < array.Length; i++) array.SetValue(WireValue(array.GetValue(i), array.GetType().GetElementType(), key, owner, depth, nesting), i);
+                }
+                else field.SetValue(target, WireValue(value, field.FieldType, key, owner, depth, nesting));
             }
+        }
+
+        /// <summary>A reference the scene would hold: a placeholder where it is missing, nested data wired inside.</summary>
+        static object WireValue(object value, Type type, string key, GameObject owner, int depth, int nesting)
+        {
+            if (typeof(UnityEngine.Object).IsAssignableFrom(type))
+                return value == null || !(UnityEngine.Object)value ? Placeholder(type, key, owner, depth) : value;
+            if (value != null && type.Assembly == GameAssembly && !(value is System.Collections.IEnumerable) && (type.IsValueType || type.IsSerializable))
+                WireFields(value, owner, depth, nesting + 1);
+            return value;
         }
 
         /// <summary>The scene's instance of the type if there is one, else a child object named after the field
         /// with a component of that type, or a blank asset.</summary>
-        static UnityEngine.Object Placeholder(Type type, string name, GameObject owner, int depth)
+        static UnityEngine.Object Placeholder(Type type, string key, GameObject owner, int depth)
         {
-            var existing = sceneComponents.FirstOrDefault(type.IsInstanceOfType);
+            string name = key.Substring(key.LastIndexOf('.') + 1);
+            if (links.TryGetValue(key, out string path))
+            {
+                var linked = Commands.Find(path);
+                return type == typeof(GameObject) ? (UnityEngine.Object)linked : typeof(Transform).IsAssignableFrom(type) ? linked.transform : linked.GetComponent(type);
+            }
+            if (prefabs.TryGetValue(key, out var prefabParts) || (type == typeof(GameObject) && name.ToLower().Contains("prefab")))
+                return Prefab(type, name, prefabParts ?? new Type[0]);
+            var existing = type.Assembly == GameAssembly ? sceneComponents.FirstOrDefault(type.IsInstanceOfType) : null;
             if (existing != null) return existing;
+            var own = key == "MonoBehaviourUI.animator" ? owner.GetComponent(type) : null;
+            if (own != null) return own;
             if (type.IsAbstract || depth >= 2) return null;
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
@@ -95,12 +201,36 @@ namespace PolicePatrol2.Host
                 if (type == typeof(GameObject)) return child;
                 if (typeof(Transform).IsAssignableFrom(type)) return child.AddComponent(type);
                 var component = child.AddComponent(type);
+                if (parts.TryGetValue(key, out var extra)) foreach (var part in extra) child.AddComponent(part);
                 Wire(child, depth + 1);
                 return component;
             }
             var asset = (UnityEngine.Object)Activator.CreateInstance(type, true);
             asset.name = name;
             return asset;
+        }
+
+        /// <summary>A blank prefab asset (outside the scene) with the components the code finds on its copies.</summary>
+        static UnityEngine.Object Prefab(Type type, string name, Type[] parts)
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.SetActive(false);
+            foreach (var part in parts) go.AddComponent(part);
+            var component = type == typeof(GameObject) ? null : go.GetComponent(type) ?? go.AddComponent(type);
+            Wire(go, 1);
+            go.AsPrefab().SetActive(true);
+            return component != null ? component : (UnityEngine.Object)go;
+        }
+
+        /// <summary>A part of the scene (garage, city, a game mode): its objects under "Objects", shown for the garage only.</summary>
+        static void ScenePart(Core.Managers.SceneRootManager part)
+        {
+            var type = (Core.Managers.SceneRootManager.SceneRootEnum)Enum.Parse(typeof(Core.Managers.SceneRootManager.SceneRootEnum), part.name.Replace("Scene", ""));
+            var objects = new GameObject("Objects");
+            objects.transform.SetParent(part.transform, false);
+            objects.SetActive(type == Core.Managers.SceneRootManager.SceneRootEnum.Garage);
+            typeof(Core.Managers.SceneRootManager).GetField("type", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(part, type);
+            typeof(Core.Managers.SceneRootManager).GetField("root", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(part, objects);
         }
     }
 }

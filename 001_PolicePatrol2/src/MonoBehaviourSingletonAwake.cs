@@ -5,6 +5,14 @@ using UnityEngine;
 /// </summary>
 public abstract class MonoBehaviourSingletonAwake<T> : MonoBehaviourSinglton<T> where T : MonoBehaviour
 {
+    /// <summary>
+    /// The one that has woken; no look-up before that.
+    /// </summary>
+    public static new T Instance
+    {
+        get { return instance; }
+    }
+
     protected virtual void Awake()
     {
         instance = this as T;

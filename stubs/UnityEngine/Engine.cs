@@ -144,7 +144,7 @@ namespace UnityEngine
         internal static void Activate(GameObject go)
         {
             foreach (var t in go.transform.SelfAndDescendants())
-                if (t.gameObject.activeInHierarchy)
+                if (t.gameObject.activeInHierarchy && t.gameObject.InScene)
                     foreach (var c in t.gameObject.components.ToList()) Awaken(c);
         }
 

@@ -665,6 +665,7 @@ namespace PolicePatrol2
             return transform;
         }
 
+        [System.Serializable]
         public class CarTouchParameterData
         {
             public float accelF;
