@@ -21,6 +21,12 @@ namespace PolicePatrol2.Tests
             GameScene.Boot();
         }
 
+        /// <summary>Quits and starts the game again on the same saved data.</summary>
+        protected void Restart()
+        {
+            GameScene.Boot();
+        }
+
         /// <summary>Runs typed commands, one a line, and returns what they printed.</summary>
         protected string Play(params string[] lines)
         {
