@@ -32,6 +32,8 @@ namespace PolicePatrol2.Host
                     case "wait": Engine.Run(float.Parse(rest, System.Globalization.CultureInfo.InvariantCulture)); return;
                     case "screen": output.Write(Screen()); return;
                     case "quit": quit = true; return;
+                    case "invoke": Invoke(rest); break;
+                    case "inspect": output.WriteLine(Inspect(rest)); return;
                     default: output.WriteLine("unknown command: " + parts[0]); return;
                 }
             }
@@ -60,6 +62,27 @@ namespace PolicePatrol2.Host
             object[] values = method.GetParameters().Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i])
                 : Convert.ChangeType(args[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             method.Invoke(target, values);
+        }
+
+        /// <summary>invoke Type.Method: the scene's instance of Type calls its own method by name, as MonoBehaviour.Invoke
+        /// does (private methods too: a developer's test component).</summary>
+        void Invoke(string rest)
+        {
+            int dot = rest.LastIndexOf('.');
+            string typeName = dot > 0 ? rest.Substring(0, dot) : rest;
+            Type type = GameScene.GameAssembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName)
+                ?? throw new ArgumentException("no type " + typeName);
+            var target = (MonoBehaviour)UnityEngine.Object.FindObjectOfType(type, true) ?? throw new ArgumentException("no " + typeName + " in the scene");
+            target.Invoke(rest.Substring(dot + 1), 0f);
+        }
+
+        /// <summary>inspect Type: the scene's instance of Type as the Inspector shows it (its serialized fields).</summary>
+        static string Inspect(string typeName)
+        {
+            Type type = GameScene.GameAssembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName)
+                ?? throw new ArgumentException("no type " + typeName);
+            var target = UnityEngine.Object.FindObjectOfType(type, true) ?? throw new ArgumentException("no " + typeName + " in the scene");
+            return JsonUtility.ToJson(target, true);
         }
 
         /// <summary>click path: a button wired in code, or an IMGUI button by its label.</summary>

@@ -68,6 +68,7 @@ namespace PolicePatrol2.Host
             Root("NativeAdPopUp", typeof(RectTransform), typeof(UI.NativeAdPopUpController)),
             Root("VideoRewardPopup", typeof(RectTransform), typeof(VideoRewardPopupController)),
             Root("PersianInput", typeof(InputField), typeof(InputFieldPersianFixer)),
+            Root("TestServer", typeof(Core.Server.TestServer)),
         };
 
         /// <summary>Prefab fields (declaring type.field) and the components their prefab carries; any other

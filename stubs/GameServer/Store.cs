@@ -58,6 +58,7 @@ namespace GameServer
                 user.lastName = (string)seed["lastName"];
                 user.eMail = (string)seed["eMail"];
                 foreach (var tag in Array(seed["tags"])) user.tags.Add((string)tag);
+                foreach (JObject item in Array(seed["data"])) user.data.Add(new KeyValuePair<string, string>((string)item["key"], (string)item["value"]));
                 if (seed["points"] is JObject seeded)
                     foreach (var point in seeded.Properties()) user.points[point.Name] = (long)point.Value;
             }

@@ -7,6 +7,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -21,6 +22,8 @@ namespace UnityEngine
         static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly ConcurrentQueue<Action> mainThreadQueue = new ConcurrentQueue<Action>();
         static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
+        static readonly AutoResetEvent arrived = new AutoResetEvent(false);
+        static int requestsOut;
 
         class Invocation
         {
@@ -46,6 +49,8 @@ namespace UnityEngine
                     Call(b, "Start");
                 }
             CallAll("Update");
+            // While a web request is out, a frame takes its step in real time, so game time does not outrun the network.
+            if (Volatile.Read(ref requestsOut) > 0 && mainThreadQueue.IsEmpty) arrived.WaitOne(TimeSpan.FromSeconds(FrameStep));
             while (mainThreadQueue.TryDequeue(out var action)) action();
             RunInvokes();
             ResumeWhere(Ready);
@@ -81,7 +86,10 @@ namespace UnityEngine
         }
 
         /// <summary>Runs an action on the main thread during the next frame (finished web requests).</summary>
-        public static void RunOnMainThread(Action action) { mainThreadQueue.Enqueue(action); }
+        public static void RunOnMainThread(Action action) { mainThreadQueue.Enqueue(action); arrived.Set(); }
+
+        /// <summary>A web request went out (+1) or came back (-1).</summary>
+        internal static void RequestsOut(int change) { Interlocked.Add(ref requestsOut, change); }
 
         internal static void Register(GameObject go) { gameObjects.Add(go); }
         internal static void AddBehaviour(Behaviour b) { behaviours.Add(b); }

@@ -100,7 +100,8 @@ namespace PolicePatrol2
 
         /// <summary>
         /// Takes the saved game the server keeps in the profile's data, one entry per section under
-        /// its JsonKEY; keys it does not know are skipped. Only memory changes: the caller saves.
+        /// its JsonKEY; keys it does not know are skipped. Only memory changes (and the header shows the
+        /// restored balances): the caller saves.
         /// </summary>
         public void LoadOnline(Core.Server.ProfileDataClass profile)
         {
@@ -127,6 +128,8 @@ namespace PolicePatrol2
                         break;
                 }
             }
+            if (UI.BaseController.Instance)
+                UI.BaseController.Instance.UpdateData();
         }
 
         /// <summary>

@@ -87,10 +87,12 @@ namespace UnityEngine.Networking
             else
             {
                 var token = cancel.Token;
+                Engine.RequestsOut(1);
                 Task.Run(async () =>
                 {
                     var outcome = await WebTransport.Fetch(request, token);
                     Engine.RunOnMainThread(() => Arrive(outcome));
+                    Engine.RequestsOut(-1);
                 });
             }
             return operation;
