@@ -89,6 +89,18 @@ namespace PolicePatrol2.Host
         {
             { "TimeTrialPanelClass.btn", new[] { typeof(Animator) } },
             { "MapPageController.allPanelItemAnimator", new[] { typeof(Button) } },
+            { "GunStorePageController.lockPanel", new[] { typeof(Button) } },
+        };
+
+        /// <summary>Scene objects (declaring type.field) that sit under another object of the same owner (the last
+        /// one made of that name), so that they show and hide with it.</summary>
+        static readonly Dictionary<string, string> under = new Dictionary<string, string>
+        {
+            { "GunStorePageController.lockLevelNeeded", "lockPanel" },
+            { "GunStorePageController.priceTxt", "pricePanel" },
+            { "UpgradePanelDataClass.priceTxt", "pricePanel" },
+            { "ColleagueItem.countTxt", "counterPannel" },
+            { "ColleagueItem.levelNeededTxt", "lockPannel" },
         };
 
         /// <summary>Arrays of scene objects (declaring type.field) and how many the scene holds.</summary>
@@ -107,6 +119,14 @@ namespace PolicePatrol2.Host
             { "VehicleCameraController.target", "PlayerCar" },
         };
 
+        /// <summary>Prefabs the game's Resources folder holds (Resources path) and the components they carry.</summary>
+        static readonly Dictionary<string, Type[]> resources = new Dictionary<string, Type[]>
+        {
+            { "Guns/Colt", new Type[0] },
+            { "Guns/Uzi", new Type[0] },
+            { "Guns/Shotgun", new Type[0] },
+        };
+
         static KeyValuePair<string, Type[]> Root(string name, params Type[] components) { return new KeyValuePair<string, Type[]>(name, components); }
 
         static readonly List<Component> sceneComponents = new List<Component>();
@@ -116,6 +136,7 @@ namespace PolicePatrol2.Host
         {
             Engine.Reset();
             sceneComponents.Clear();
+            foreach (var asset in resources) Resources.Add(asset.Key, Prefab(typeof(GameObject), asset.Key.Substring(asset.Key.LastIndexOf('/') + 1), asset.Value));
             var created = new List<GameObject>();
             foreach (var root in roots)
             {
@@ -196,8 +217,9 @@ namespace PolicePatrol2.Host
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 var child = new GameObject(name);
-                child.transform.SetParent(owner.transform, false);
+                child.transform.SetParent(under.TryGetValue(key, out string parent) ? owner.transform.Cast<Transform>().Last(t => t.name == parent) : owner.transform, false);
                 if (owner.transform is RectTransform) child.AddComponent<RectTransform>();
+                if (type == typeof(GameObject) && parts.TryGetValue(key, out var objectParts)) foreach (var part in objectParts) child.AddComponent(part);
                 if (type == typeof(GameObject)) return child;
                 if (typeof(Transform).IsAssignableFrom(type)) return child.AddComponent(type);
                 var component = child.AddComponent(type);

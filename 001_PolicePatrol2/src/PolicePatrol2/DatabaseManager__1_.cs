@@ -111,7 +111,7 @@ namespace PolicePatrol2
                         // runs and NextUpgrade is never needed.
                         if (!allowUpgrade) return false;
                         
-                        if (Upgrades[indexNow].price <= DatabaseManager.Instance.CurrencyData.Coin)
+                        if (Upgrades[indexNow + 1].price <= DatabaseManager.Instance.CurrencyData.Coin)
                         {
                             indexNow++;
                             DatabaseManager.Instance.CurrencyData.AddCoin(-Upgrades[indexNow].price,
