@@ -1,0 +1,78 @@
+using Xunit;
+
+namespace PolicePatrol2.Tests
+{
+    public class GunsTests : GameTest
+    {
+        const string Store = "press MainPageController.GoToGunStore", Right = "press GunStorePageController.ChangeItem true",
+            Left = "press GunStorePageController.ChangeItem false", Buy = "press GunStorePageController.ApplyBuy", Yes = "click PopUp/yesBtn";
+
+        static DatabaseManager.CurrencyDataClass Currency { get { return DatabaseManager.Instance.CurrencyData; } }
+
+        [Fact]
+        public void BoughtGunIsSelectedUpgradedAndKeptAfterRestart()
+        {
+            Currency.AddXP(100, true);
+            string bought = Play(Store, Right, Buy, Yes, "press GunStorePageController.UpgradePower", "wait 1", "screen");
+            Assert.Contains("coinTxt: 16000", bought);
+            Assert.Contains("GunStore/txt: 10\n", bought);
+            Assert.DoesNotContain("30,000", bought);
+            Restart();
+            string again = Play(Store, "wait 1", "screen");
+            Assert.Contains("gunNameTxt: ﯼﺯﻮﯾ", again);
+            Assert.Contains("GunStore/txt: 10\n", again);
+            Assert.Contains("coinTxt: 16000", again);
+        }
+
+        [Fact]
+        public void BrowsingSelectsOnlyBoughtGunsAndStopsAtTheEnds()
+        {
+            Currency.AddXP(100, true);
+            Play(Store, Right, Buy, Yes, Left);
+            Assert.Equal(0, DatabaseManager.Instance.GunsData.indexSelected);
+            Play(Left, Right, Right, Right);
+            Assert.Equal(1, DatabaseManager.Instance.GunsData.indexSelected);
+            Assert.Contains("gunNameTxt: ﻥﺎﮕﺗﺎﺷ", Play("screen"));
+        }
+
+        [Fact]
+        public void TooFewCoinsBuyNoGunAndNoUpgrade()
+        {
+            Currency.AddXP(100, true);
+            Currency.AddCoin(-47000, Core.Managers.AnalyticsManager.ResourceItems.Test, Core.Managers.AnalyticsManager.ResourceID.Test);
+            string upgrade = Play(Store, "press GunStorePageController.UpgradePower", "wait 1", "screen");
+            Assert.Contains("GunStore/txt: 10\n", upgrade);
+            Assert.Contains("coinTxt: 3000", upgrade);
+            string buy = Play(Right, Buy, Yes, "screen");
+            Assert.Contains("You do not have enough coins.", buy);
+            Assert.Contains("pricePanel/priceTxt: 30,000", buy);
+            Assert.False(DatabaseManager.Instance.GunsData.Guns[1].bought);
+        }
+
+        [Fact]
+        public void UpgradeTapFirstSelectsThenBuysUntilTheLastTier()
+        {
+            Play(Store, "press GunStorePageController.UpgradeRange");
+            Assert.Equal(50000, Currency.Coin);
+            string bought = Play("press GunStorePageController.UpgradeRange", "press GunStorePageController.UpgradeRange",
+                "press GunStorePageController.UpgradeRange", "wait 1", "screen");
+            Assert.Contains("GunStore/txt: 50\n", bought);
+            Assert.Contains("coinTxt: 43000", bought);
+        }
+
+        [Fact]
+        public void LockedGunNamesItsLevelOrUnlocksForGems()
+        {
+            Assert.Contains("You need to reach level 2.", Play(Store, Right, "click GunStore/lockPanel", "screen"));
+            Currency.AddGem(-40, Core.Managers.AnalyticsManager.ResourceItems.Test, Core.Managers.AnalyticsManager.ResourceID.Test);
+            Assert.Contains("You do not have enough gems.", Play(Right, "click GunStore/lockPanel", Yes, "screen"));
+            Currency.AddGem(40, Core.Managers.AnalyticsManager.ResourceItems.Test, Core.Managers.AnalyticsManager.ResourceID.Test);
+            Assert.Contains("opens at level 3. Unlock it now for 15 gems?", Play("click GunStore/lockPanel", "screen"));
+            string unlocked = Play(Yes, Left, Right, "screen");
+            Assert.Contains("gemTxt: 35", unlocked);
+            Assert.DoesNotContain("lockLevelNeeded", unlocked);
+            Restart();
+            Assert.DoesNotContain("lockLevelNeeded", Play(Store, Right, Right, "screen"));
+        }
+    }
+}
