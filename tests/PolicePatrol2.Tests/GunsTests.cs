@@ -68,7 +68,7 @@ namespace PolicePatrol2.Tests
             Assert.Contains("You do not have enough gems.", Play(Right, "click GunStore/lockPanel", Yes, "screen"));
             Currency.AddGem(40, Core.Managers.AnalyticsManager.ResourceItems.Test, Core.Managers.AnalyticsManager.ResourceID.Test);
             Assert.Contains("opens at level 3. Unlock it now for 15 gems?", Play("click GunStore/lockPanel", "screen"));
-            string unlocked = Play(Yes, Left, Right, "screen");
+            string unlocked = Play(Yes, "screen");
             Assert.Contains("gemTxt: 35", unlocked);
             Assert.DoesNotContain("lockLevelNeeded", unlocked);
             Restart();

@@ -164,7 +164,8 @@ namespace PolicePatrol2.UI
 
         /// <summary>
         /// Offers to unlock a vehicle or gun below its level for gems. Yes pays the gems through
-        /// the item's UnlockLevelNeeded; without enough gems the gem popup follows.
+        /// the item's UnlockLevelNeeded and an unlocked gun is shown again without its lock; without
+        /// enough gems the gem popup follows.
         /// </summary>
         public void ShowPopUpLevelAndGem(string itemName, int level, int gem, int index, UnlockItem item)
         {
@@ -176,6 +177,10 @@ namespace PolicePatrol2.UI
                 if (unlocked)
                 {
                     BaseController.Instance.UpdateData();
+                    if (item == UnlockItem.Gun)
+                    {
+                        MonoBehaviourUI<GunStorePageController>.Instance.InitItem();
+                    }
                 }
                 else
                 {
