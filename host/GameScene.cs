@@ -68,6 +68,7 @@ namespace PolicePatrol2.Host
             Root("NativeAdPopUp", typeof(RectTransform), typeof(UI.NativeAdPopUpController)),
             Root("VideoRewardPopup", typeof(RectTransform), typeof(VideoRewardPopupController)),
             Root("PersianInput", typeof(InputField), typeof(InputFieldPersianFixer)),
+            Root("AdsManagerTEST", typeof(RectTransform), typeof(AdsManagerTEST)),
         };
 
         /// <summary>Prefab fields (declaring type.field) and the components their prefab carries; any other
@@ -105,6 +106,14 @@ namespace PolicePatrol2.Host
         static readonly Dictionary<string, string> links = new Dictionary<string, string>
         {
             { "VehicleCameraController.target", "PlayerCar" },
+            { "NativeAdPopUpController.root", "NativeAdPopUp" },
+        };
+
+        /// <summary>Arrays of data classes (declaring type.field) whose elements are each an object of the scene of
+        /// their own, named after the field and the index (e.g. Shop/Items0), holding that element's references.</summary>
+        static readonly HashSet<string> rows = new HashSet<string>
+        {
+            "ShopPageController.Items",
         };
 
         static KeyValuePair<string, Type[]> Root(string name, params Type[] components) { return new KeyValuePair<string, Type[]>(name, components); }
@@ -160,7 +169,7 @@ namespace PolicePatrol2.Host
                 }
                 if (value is Array array)
                 {
-                    for (int i = 0; i < array.Length; i++) array.SetValue(WireValue(array.GetValue(i), array.GetType().GetElementType(), key, owner, depth, nesting), i);
+                    for (int i = 0; i < array.Length; i++) array.SetValue(WireValue(array.GetValue(i), array.GetType().GetElementType(), key, rows.Contains(key) ? Row(owner, field.Name + i) : owner, depth, nesting), i);
                 }
                 else field.SetValue(target, WireValue(value, field.FieldType, key, owner, depth, nesting));
             }
@@ -174,6 +183,15 @@ namespace PolicePatrol2.Host
             if (value != null && type.Assembly == GameAssembly && !(value is System.Collections.IEnumerable) && (type.IsValueType || type.IsSerializable))
                 WireFields(value, owner, depth, nesting + 1);
             return value;
+        }
+
+        /// <summary>A child object holding one element of an array of data classes.</summary>
+        static GameObject Row(GameObject owner, string name)
+        {
+            var row = new GameObject(name);
+            row.transform.SetParent(owner.transform, false);
+            if (owner.transform is RectTransform) row.AddComponent<RectTransform>();
+            return row;
         }
 
         /// <summary>The scene's instance of the type if there is one, else a child object named after the field

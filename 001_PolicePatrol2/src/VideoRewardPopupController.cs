@@ -106,9 +106,7 @@ public class VideoRewardPopupController : MonoBehaviourSinglton<VideoRewardPopup
                 },
                 onReward: () =>
                 {
-                    // Reward reads rewardCount, so this new roll sets both the amount granted and
-                    // the amount in the message.
-                    rewardCount = Random.Range(rewardCountMinK, rewardCountMaxK) * 1000;
+                    // Reward grants the rewardCount rolled in Start, the amount the popup shows.
                     Reward();
                     return;
                 }
