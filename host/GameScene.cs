@@ -106,7 +106,6 @@ namespace PolicePatrol2.Host
         static readonly Dictionary<string, string> links = new Dictionary<string, string>
         {
             { "VehicleCameraController.target", "PlayerCar" },
-            { "NativeAdPopUpController.root", "NativeAdPopUp" },
         };
 
         /// <summary>Arrays of data classes (declaring type.field) whose elements are each an object of the scene of
@@ -114,6 +113,14 @@ namespace PolicePatrol2.Host
         static readonly HashSet<string> rows = new HashSet<string>
         {
             "ShopPageController.Items",
+        };
+
+        /// <summary>Types (component or data class) whose GameObject field `root` is the panel that holds their
+        /// other scene objects, so hiding the root hides them.</summary>
+        static readonly HashSet<string> panels = new HashSet<string>
+        {
+            "NativeAdPopUpController",
+            "NativeAdMessageClass",
         };
 
         static KeyValuePair<string, Type[]> Root(string name, params Type[] components) { return new KeyValuePair<string, Type[]>(name, components); }
@@ -157,6 +164,12 @@ namespace PolicePatrol2.Host
         static void WireFields(object target, GameObject owner, int depth, int nesting)
         {
             if (nesting > 3) return;
+            FieldInfo panel = panels.Contains(target.GetType().Name) ? target.GetType().GetField("root", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) : null;
+            if (panel != null)
+            {
+                panel.SetValue(target, WireValue(panel.GetValue(target), panel.FieldType, panel.DeclaringType.Name + ".root", owner, depth, nesting));
+                owner = (GameObject)panel.GetValue(target);
+            }
             foreach (FieldInfo field in Serializer.SerializedFields(target.GetType()))
             {
                 string key = field.DeclaringType.Name + "." + field.Name;

@@ -52,6 +52,15 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void PaidRemoveAdsStopsTheShopsNativeAd()
+        {
+            Assert.Contains("NativeAdPopUp/root/title", Play("press MainPageController.GoToShop", "wait 4", "screen"));
+            Billing.Store.PayNextPurchase();
+            Play("click NativeAdPopUp/root/closeBtn", "click Shop/Items8/btn", "wait 1", "click Canvas/backBtn");
+            Assert.DoesNotContain("NativeAdPopUp/root/title", Play("press MainPageController.GoToShop", "wait 4", "screen"));
+        }
+
+        [Fact]
         public void VideoForGemCountsDownAndGrantsAtZero()
         {
             DatabaseManager.Instance.ProfileData.SetVideoShownForGem(2);
@@ -99,7 +108,7 @@ namespace PolicePatrol2.Tests
         [Fact]
         public void MenuVideoRewardPopupGrantsTheAmountItShows()
         {
-            UnityEngine.Random.InitState(3);
+            UnityEngine.Random.InitState(2);
             Restart();
             string shown = Play("press MainPageController.GoToGarage", "wait 2", "screen");
             Assert.Contains("[VideoRewardPopup popup]", shown);
@@ -111,7 +120,7 @@ namespace PolicePatrol2.Tests
         [Fact]
         public void MenuVideoRewardPopupLeftBeforeItAppearsPlaysNoVideo()
         {
-            UnityEngine.Random.InitState(3);
+            UnityEngine.Random.InitState(2);
             Restart();
             string shown = Play("press MainPageController.GoToGarage", "key Escape", "wait 18", "screen");
             Assert.DoesNotContain("[VideoRewardPopup popup]", shown);
@@ -119,12 +128,13 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
-        public void MissionResultShowsTheDeemaNativeAdOnNext()
+        public void MissionResultShowsTheDeemaNativeAdOnNextAndTheNextStepHidesIt()
         {
             UIManager.ChangePage = PagesEnum.MissionState;
             MissionStatePageController.Instance.Set(new MissionStatePageController.StateClass { degree = 0 });
-            string shown = Play("wait 2", "press MissionStatePageController.ApplyNext", "screen");
-            Assert.Contains("Deema native ad", shown);
+            Assert.DoesNotContain("MissionState/root/adTitle", Play("wait 2", "screen"));
+            Assert.Contains("MissionState/root/adTitle: Deema native ad", Play("press MissionStatePageController.ApplyNext", "screen"));
+            Assert.DoesNotContain("MissionState/root/adTitle", Play("wait 6", "press MissionStatePageController.ApplyNext", "screen"));
         }
 
         [Fact]
