@@ -69,6 +69,7 @@ namespace PolicePatrol2.Host
             Root("VideoRewardPopup", typeof(RectTransform), typeof(VideoRewardPopupController)),
             Root("PersianInput", typeof(InputField), typeof(InputFieldPersianFixer)),
             Root("TestServer", typeof(Core.Server.TestServer)),
+            Root("AdsManagerTEST", typeof(RectTransform), typeof(AdsManagerTEST)),
         };
 
         /// <summary>Prefab fields (declaring type.field) and the components their prefab carries; any other
@@ -128,6 +129,21 @@ namespace PolicePatrol2.Host
             { "Guns/Shotgun", new Type[0] },
         };
 
+        /// <summary>Arrays of data classes (declaring type.field) whose elements are each an object of the scene of
+        /// their own, named after the field and the index (e.g. Shop/Items0), holding that element's references.</summary>
+        static readonly HashSet<string> rows = new HashSet<string>
+        {
+            "ShopPageController.Items",
+        };
+
+        /// <summary>Types (component or data class) whose GameObject field `root` is the panel that holds their
+        /// other scene objects, so hiding the root hides them.</summary>
+        static readonly HashSet<string> panels = new HashSet<string>
+        {
+            "NativeAdPopUpController",
+            "NativeAdMessageClass",
+        };
+
         static KeyValuePair<string, Type[]> Root(string name, params Type[] components) { return new KeyValuePair<string, Type[]>(name, components); }
 
         static readonly List<Component> sceneComponents = new List<Component>();
@@ -170,6 +186,12 @@ namespace PolicePatrol2.Host
         static void WireFields(object target, GameObject owner, int depth, int nesting)
         {
             if (nesting > 3) return;
+            FieldInfo panel = panels.Contains(target.GetType().Name) ? target.GetType().GetField("root", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) : null;
+            if (panel != null)
+            {
+                panel.SetValue(target, WireValue(panel.GetValue(target), panel.FieldType, panel.DeclaringType.Name + ".root", owner, depth, nesting));
+                owner = (GameObject)panel.GetValue(target);
+            }
             foreach (FieldInfo field in Serializer.SerializedFields(target.GetType()))
             {
                 string key = field.DeclaringType.Name + "." + field.Name;
@@ -182,7 +204,7 @@ namespace PolicePatrol2.Host
                 }
                 if (value is Array array)
                 {
-                    for (int i = 0; i < array.Length; i++) array.SetValue(WireValue(array.GetValue(i), array.GetType().GetElementType(), key, owner, depth, nesting), i);
+                    for (int i = 0; i < array.Length; i++) array.SetValue(WireValue(array.GetValue(i), array.GetType().GetElementType(), key, rows.Contains(key) ? Row(owner, field.Name + i) : owner, depth, nesting), i);
                 }
                 else field.SetValue(target, WireValue(value, field.FieldType, key, owner, depth, nesting));
             }
@@ -196,6 +218,15 @@ namespace PolicePatrol2.Host
             if (value != null && type.Assembly == GameAssembly && !(value is System.Collections.IEnumerable) && (type.IsValueType || type.IsSerializable))
                 WireFields(value, owner, depth, nesting + 1);
             return value;
+        }
+
+        /// <summary>A child object holding one element of an array of data classes.</summary>
+        static GameObject Row(GameObject owner, string name)
+        {
+            var row = new GameObject(name);
+            row.transform.SetParent(owner.transform, false);
+            if (owner.transform is RectTransform) row.AddComponent<RectTransform>();
+            return row;
         }
 
         /// <summary>The scene's instance of the type if there is one, else a child object named after the field
