@@ -79,13 +79,26 @@ namespace PolicePatrol2.Host
             field.Type(parts.Length > 1 ? parts[1] : "");
         }
 
-        /// <summary>An object by its path from a root object, e.g. MainMenu/Footer/ShopBtn.</summary>
+        /// <summary>An object by its path from a root object, e.g. MainMenu/Footer/ShopBtn; name#n is the n-th
+        /// (from 0) of same-named children, e.g. Garage/itemParent/itemPrefab(Clone)#1.</summary>
         public static GameObject Find(string path)
         {
             string[] names = path.Split(new[] { '/' }, 2);
             Transform root = UnityEngine.Object.FindObjectsOfType<Transform>(true).FirstOrDefault(t => t.parent == null && t.name == names[0]);
             if (root == null) return null;
             Transform found = names.Length > 1 ? root.Find(names[1]) : root;
+            if (found == null && names.Length > 1 && names[1].Contains("#"))
+            {
+                found = root;
+                foreach (string name in names[1].Split('/'))
+                {
+                    int hash = name.LastIndexOf('#'), n = 0;
+                    if (hash > 0) int.TryParse(name.Substring(hash + 1), out n);
+                    string plain = hash > 0 ? name.Substring(0, hash) : name;
+                    found = found.Cast<Transform>().Where(c => c.name == plain).Skip(n).FirstOrDefault();
+                    if (found == null) return null;
+                }
+            }
             return found == null ? null : found.gameObject;
         }
 

@@ -89,6 +89,9 @@ namespace PolicePatrol2.Host
         {
             { "TimeTrialPanelClass.btn", new[] { typeof(Animator) } },
             { "MapPageController.allPanelItemAnimator", new[] { typeof(Button) } },
+            { "GarageMenuController.lockPanel", new[] { typeof(Button) } },
+            { "InfoSliderClass.offsetValueAfterUpgradeTxt", new[] { typeof(Animator) } },
+            { "HealthPanelClass.timerTxt", new[] { typeof(Animator) } },
         };
 
         /// <summary>Arrays of scene objects (declaring type.field) and how many the scene holds.</summary>
@@ -105,6 +108,20 @@ namespace PolicePatrol2.Host
         static readonly Dictionary<string, string> links = new Dictionary<string, string>
         {
             { "VehicleCameraController.target", "PlayerCar" },
+        };
+
+        /// <summary>Scene objects (declaring type.field) that sit under another object of the same owner, by its name.</summary>
+        static readonly Dictionary<string, string> under = new Dictionary<string, string>
+        {
+            { "GarageMenuController.lockLevelNeeded", "lockPanel" },
+            { "GarageMenuController.priceTxt", "pricePanel" },
+            { "ItemGarageController.priceTxt", "pricePanel" },
+            { "HealthPanelClass.timerTxt", "root" },
+            { "HealthPanelClass.defaultPanel", "root" },
+            { "HealthPanelClass.increaseRepairPanel", "root" },
+            { "HealthPanelClass.increaseRepairTimePriceTxt", "root/increaseRepairPanel" },
+            { "HealthPanelClass.fullRepairPanel", "root" },
+            { "HealthPanelClass.repairNowPriceTxt", "root/fullRepairPanel" },
         };
 
         static KeyValuePair<string, Type[]> Root(string name, params Type[] components) { return new KeyValuePair<string, Type[]>(name, components); }
@@ -196,9 +213,14 @@ namespace PolicePatrol2.Host
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 var child = new GameObject(name);
-                child.transform.SetParent(owner.transform, false);
+                var parent = under.TryGetValue(key, out string parentName) ? owner.transform.Find(parentName) : null;
+                child.transform.SetParent(parent != null ? parent : owner.transform, false);
                 if (owner.transform is RectTransform) child.AddComponent<RectTransform>();
-                if (type == typeof(GameObject)) return child;
+                if (type == typeof(GameObject))
+                {
+                    if (parts.TryGetValue(key, out var more)) foreach (var part in more) child.AddComponent(part);
+                    return child;
+                }
                 if (typeof(Transform).IsAssignableFrom(type)) return child.AddComponent(type);
                 var component = child.AddComponent(type);
                 if (parts.TryGetValue(key, out var extra)) foreach (var part in extra) child.AddComponent(part);

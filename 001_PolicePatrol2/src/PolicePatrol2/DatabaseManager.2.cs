@@ -73,17 +73,17 @@ namespace PolicePatrol2
                     {
                         return;
                     }
+                    if (DatabaseManager.Instance.CurrencyData.Coin < PriceToIncreaseFullRepair)
+                    {
+                        UIHelper.Instance.ShowPopUpNeededCurrency();
+                        return;
+                    }
                     if (repairing)
                     {
                         ApplyDefaultRepair();
                     }
                     CanPlayAfterFullRepair = true;
                     PlayerPrefs.SetString(CanPlayAfterFullRepairKEYFull, CanPlayAfterFullRepair.ToString());
-                    if (DatabaseManager.Instance.CurrencyData.Coin < PriceToIncreaseFullRepair)
-                    {
-                        UIHelper.Instance.ShowPopUpNeededCurrency();
-                        return;
-                    }
                     DatabaseManager.Instance.CurrencyData.AddCoin(-PriceToIncreaseFullRepair, AnalyticsManager.ResourceItems.Repair, AnalyticsManager.ResourceID.Repair);
                     StartRepair(false);
                 }

@@ -72,9 +72,8 @@ namespace PolicePatrol2
                     AudioManager.Instance.SFX.PlaySpendMechanic();
                 }
 
-                // The display is refreshed with the clamped value, so it never shows a negative
-                // count.
-                BaseController.Instance.UpdateGem(mechanicSecure);
+                // The header is refreshed from the saved currencies.
+                BaseController.Instance.UpdateData();
 
                 Save();
             }
