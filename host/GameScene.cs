@@ -122,6 +122,9 @@ namespace PolicePatrol2.Host
             { "HealthPanelClass.increaseRepairTimePriceTxt", "root/increaseRepairPanel" },
             { "HealthPanelClass.fullRepairPanel", "root" },
             { "HealthPanelClass.repairNowPriceTxt", "root/fullRepairPanel" },
+            { "ExhibitionItem.priceTxt", "priceRoot" },
+            { "ExhibitionItem.lvlNeededTxt", "lockRoot" },
+            { "ExhibitionItem.repairingTimeTxt", "fixRoot" },
         };
 
         static KeyValuePair<string, Type[]> Root(string name, params Type[] components) { return new KeyValuePair<string, Type[]>(name, components); }

@@ -97,12 +97,12 @@ namespace PolicePatrol2.UI
             brandImg.sprite = item.brandLogo;
 
             // Order sets precedence: notAvailable beats bought, and an owned vehicle is never
-            // shown locked. The lock test uses LevelNow, not LevelNowVisual.
+            // shown locked.
             if (item.notAvailable)
                 state = StateEnum.NotAvailable;
             else if (item.bought)
                 state = StateEnum.Default;
-            else if (item.levelNeeded > DatabaseManager.Instance.CurrencyData.LevelNow)
+            else if (item.levelNeeded > DatabaseManager.Instance.CurrencyData.LevelNowVisual)
                 state = StateEnum.Lock;
             else state = StateEnum.Buy;
 
@@ -213,10 +213,8 @@ namespace PolicePatrol2.UI
                     else
                     {
                         AudioManager.Instance.SFX.PlayClick(AudioManager.SFXDataClass.DefaultSFXEnum.Click);
-                        if (DatabaseManager.Instance.VehiclesData.Purchase(itemIndex))
-                        {
-                            MonoBehaviourUI<ExhibitionPage>.Instance.SelectItem(this, itemIndex);
-                        }
+                        DatabaseManager.Instance.VehiclesData.Select(itemIndex);
+                        MonoBehaviourUI<ExhibitionPage>.Instance.SelectItem(this, itemIndex);
                     }
                     break;
             }

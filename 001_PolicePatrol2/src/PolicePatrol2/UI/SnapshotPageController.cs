@@ -151,7 +151,8 @@ namespace PolicePatrol2.UI
 
                     }
                 }
-                new NativeShare().AddFile(destination).SetSubject(shareTtitle).SetText(shareText).Share();
+                else
+                    new NativeShare().AddFile(destination).SetSubject(shareTtitle).SetText(shareText).Share();
 
             }
 
