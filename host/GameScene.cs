@@ -92,10 +92,13 @@ namespace PolicePatrol2.Host
             { "TimeTrialPanelClass.btn", new[] { typeof(Animator) } },
             { "MapPageController.allPanelItemAnimator", new[] { typeof(Button) } },
             { "GunStorePageController.lockPanel", new[] { typeof(Button) } },
+            { "GarageMenuController.lockPanel", new[] { typeof(Button) } },
+            { "InfoSliderClass.offsetValueAfterUpgradeTxt", new[] { typeof(Animator) } },
+            { "HealthPanelClass.timerTxt", new[] { typeof(Animator) } },
         };
 
-        /// <summary>Scene objects (declaring type.field) that sit under another object of the same owner (the last
-        /// one made of that name), so that they show and hide with it.</summary>
+        /// <summary>Scene objects (declaring type.field) that sit under another object of the same owner, by its path
+        /// from the owner (the last one made of the first name), so that they show and hide with it.</summary>
         static readonly Dictionary<string, string> under = new Dictionary<string, string>
         {
             { "GunStorePageController.lockLevelNeeded", "lockPanel" },
@@ -103,6 +106,18 @@ namespace PolicePatrol2.Host
             { "UpgradePanelDataClass.priceTxt", "pricePanel" },
             { "ColleagueItem.countTxt", "counterPannel" },
             { "ColleagueItem.levelNeededTxt", "lockPannel" },
+            { "GarageMenuController.lockLevelNeeded", "lockPanel" },
+            { "GarageMenuController.priceTxt", "pricePanel" },
+            { "ItemGarageController.priceTxt", "pricePanel" },
+            { "HealthPanelClass.timerTxt", "root" },
+            { "HealthPanelClass.defaultPanel", "root" },
+            { "HealthPanelClass.increaseRepairPanel", "root" },
+            { "HealthPanelClass.increaseRepairTimePriceTxt", "root/increaseRepairPanel" },
+            { "HealthPanelClass.fullRepairPanel", "root" },
+            { "HealthPanelClass.repairNowPriceTxt", "root/fullRepairPanel" },
+            { "ExhibitionItem.priceTxt", "priceRoot" },
+            { "ExhibitionItem.lvlNeededTxt", "lockRoot" },
+            { "ExhibitionItem.repairingTimeTxt", "fixRoot" },
         };
 
         /// <summary>Arrays of scene objects (declaring type.field) and how many the scene holds.</summary>
@@ -220,6 +235,14 @@ namespace PolicePatrol2.Host
             return value;
         }
 
+        /// <summary>The owner's child at that path, its first name being the last child made of that name.</summary>
+        static Transform Under(GameObject owner, string path)
+        {
+            string[] names = path.Split(new[] { '/' }, 2);
+            Transform first = owner.transform.Cast<Transform>().Last(t => t.name == names[0]);
+            return names.Length > 1 ? first.Find(names[1]) : first;
+        }
+
         /// <summary>A child object holding one element of an array of data classes.</summary>
         static GameObject Row(GameObject owner, string name)
         {
@@ -249,7 +272,7 @@ namespace PolicePatrol2.Host
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 var child = new GameObject(name);
-                child.transform.SetParent(under.TryGetValue(key, out string parent) ? owner.transform.Cast<Transform>().Last(t => t.name == parent) : owner.transform, false);
+                child.transform.SetParent(under.TryGetValue(key, out string parent) ? Under(owner, parent) : owner.transform, false);
                 if (owner.transform is RectTransform) child.AddComponent<RectTransform>();
                 if (type == typeof(GameObject) && parts.TryGetValue(key, out var objectParts)) foreach (var part in objectParts) child.AddComponent(part);
                 if (type == typeof(GameObject)) return child;
