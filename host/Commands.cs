@@ -26,6 +26,7 @@ namespace PolicePatrol2.Host
                 switch (parts[0])
                 {
                     case "press": Press(rest); break;
+                    case "call": Call(rest); break;
                     case "click": Click(rest); break;
                     case "type": Type(rest); break;
                     case "key": Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true)); break;
@@ -45,14 +46,25 @@ namespace PolicePatrol2.Host
         }
 
         /// <summary>press Type.Method [args]: an inspector-wired button, the scene's instance of Type.</summary>
-        void Press(string rest)
+        void Press(string rest) { Press(rest, null); }
+
+        /// <summary>call path Type.Method [args]: what the engine would call on that object's component (physics
+        /// and collisions are not simulated: a hit, a trigger entered).</summary>
+        void Call(string rest)
+        {
+            string[] parts = rest.Split(new[] { ' ' }, 2);
+            GameObject go = Find(parts[0]) ?? throw new ArgumentException("no object " + parts[0]);
+            Press(parts.Length > 1 ? parts[1] : "", go);
+        }
+
+        void Press(string rest, GameObject on)
         {
             string[] words = rest.Split(' ');
             int dot = words[0].LastIndexOf('.');
             string typeName = words[0].Substring(0, dot), methodName = words[0].Substring(dot + 1);
             Type type = GameScene.GameAssembly.GetTypes().FirstOrDefault(t => t.Name == typeName || t.FullName == typeName)
                 ?? throw new ArgumentException("no type " + typeName);
-            var target = UnityEngine.Object.FindObjectOfType(type, true) ?? throw new ArgumentException("no " + typeName + " in the scene");
+            var target = (on != null ? on.GetComponent(type) : UnityEngine.Object.FindObjectOfType(type, true)) ?? throw new ArgumentException("no " + typeName + " in the scene");
             string[] args = words.Skip(1).ToArray();
             MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length)
@@ -68,7 +80,7 @@ namespace PolicePatrol2.Host
             GameObject go = Find(path);
             if (go == null) { GUI.PressButton(path); return; }
             Button button = go.GetComponent<Button>() ?? throw new ArgumentException(path + " has no Button");
-            button.Press();
+            if (!button.Press()) output.WriteLine(path + " is not shown or not interactable");
         }
 
         void Type(string rest)
@@ -85,8 +97,26 @@ namespace PolicePatrol2.Host
             string[] names = path.Split(new[] { '/' }, 2);
             Transform root = UnityEngine.Object.FindObjectsOfType<Transform>(true).FirstOrDefault(t => t.parent == null && t.name == names[0]);
             if (root == null) return null;
-            Transform found = names.Length > 1 ? root.Find(names[1]) : root;
+            Transform found = names.Length > 1 ? FindBelow(root, names[1]) : root;
             return found == null ? null : found.gameObject;
+        }
+
+        /// <summary>A path below an object; a name ending in [n] is the n-th child of that name (from 0), e.g.
+        /// Map/parent/prefabItem(Clone)[1]/btn.</summary>
+        static Transform FindBelow(Transform from, string path)
+        {
+            foreach (string name in path.Split('/'))
+            {
+                if (from == null) return null;
+                int open = name.LastIndexOf('[');
+                if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out int n))
+                {
+                    var same = Enumerable.Range(0, from.childCount).Select(from.GetChild).Where(c => c.name == name.Substring(0, open)).ToList();
+                    from = n < same.Count ? same[n] : null;
+                }
+                else from = from.Find(name);
+            }
+            return from;
         }
 
         /// <summary>What the player sees: the shown pages, popups and other objects with their visible texts,

@@ -37,6 +37,8 @@ namespace PolicePatrol2.Host
             Root("PlayerCar", typeof(Animator), typeof(Health), typeof(Core.Pool.PoolPackActivator), typeof(VehicleCarPlayerManager)),
             Root("VehicleCamera", typeof(Camera), typeof(SleekRender.SleekRenderPostProcess), typeof(VehicleCameraController)),
             Root("MiniMapManager", typeof(UI.MiniMap.MiniMapManager)),
+            Root("InGameScene/Objects/Traffic", typeof(TSTrafficSpawnerSimple)),
+            Root("ColleagueManager", typeof(Core.Managers.ColleagueManager)),
             Root("Console", typeof(Console)),
             Root("BackEventManager", typeof(UI.BackEventManager)),
             Root("Canvas", typeof(RectTransform), typeof(UI.BaseController)),
@@ -53,7 +55,7 @@ namespace PolicePatrol2.Host
             Root("Profile", typeof(RectTransform), typeof(Animator), typeof(UI.ProfilePageController)),
             Root("Shop", typeof(RectTransform), typeof(Animator), typeof(UI.ShopPageController)),
             Root("HUD", typeof(RectTransform), typeof(UI.VehicleControlHUDController)),
-            Root("MissionState", typeof(RectTransform), typeof(Animator), typeof(UI.MissionStatePageController)),
+            Root("MissionState", typeof(RectTransform), typeof(UI.MissionStatePageController)),
             Root("RegisterLogin", typeof(RectTransform), typeof(Animator), typeof(UI.LoginRegisterPageController)),
             Root("CheatCode", typeof(RectTransform), typeof(Animator), typeof(UI.CheatCodePageController)),
             Root("Quiz", typeof(RectTransform), typeof(Animator), typeof(UI.QuizGameController)),
@@ -82,6 +84,7 @@ namespace PolicePatrol2.Host
             { "ColleaguePage.itemPrefab", new[] { typeof(Button) } },
             { "PopUpListController.itemPrefab", new Type[0] },
             { "Health.smokePrefab", new[] { typeof(ParticleSystem) } },
+            { "TargetClass.targetPrefab", new[] { typeof(Health) } },
         };
 
         /// <summary>Scene objects (declaring type.field) that carry more components than the field's type.</summary>
@@ -89,6 +92,12 @@ namespace PolicePatrol2.Host
         {
             { "TimeTrialPanelClass.btn", new[] { typeof(Animator) } },
             { "MapPageController.allPanelItemAnimator", new[] { typeof(Button) } },
+            { "GameDataClass.panelItemAnimator", new[] { typeof(Button) } },
+            { "GameDataUIbutton.itemsAnimator", new[] { typeof(Button), typeof(Image) } },
+            { "ItemDataManager.parent", new[] { typeof(VerticalLayoutGroup) } },
+            { "CarLightsClass.FrontRealLight", new[] { typeof(Light) } },
+            { "VehicleControlHUDController.aimTarget", new[] { typeof(Image) } },
+            { "FooterClass.nextBtn", new[] { typeof(Button) } },
         };
 
         /// <summary>Arrays of scene objects (declaring type.field) and how many the scene holds.</summary>
@@ -99,12 +108,58 @@ namespace PolicePatrol2.Host
             { "GarageMenuController.shieldUpgradeItems", 5 },
             { "GarageMenuController.customizeItems", 11 },
             { "CameraGarageController.staticPoints", 2 },
+            { "GameDataClass.itemitemGamesButton", 2 },
+            { "VehicleControlHUDController.alarmEffects", 1 },
+            { "SpriteListClass.sprs", 4 },
         };
 
         /// <summary>References (declaring type.field) to another object of the scene, by its path.</summary>
         static readonly Dictionary<string, string> links = new Dictionary<string, string>
         {
             { "VehicleCameraController.target", "PlayerCar" },
+        };
+
+        /// <summary>Scene objects (declaring type.field) that sit deeper than their owner's child: the path of
+        /// the objects between, made for each one.</summary>
+        static readonly Dictionary<string, string> holders = new Dictionary<string, string>
+        {
+            { "GameDataUIbutton.itemsProgressBar", "Progress/Frame" },
+            { "VehicleControlHUDController.alarmEffects", "SirenGroup" },
+            { "VehicleControlHUDController.nitroBtn", "NitroGroup" },
+            { "DialogManager.img", "ImageFrame" },
+            { "DialogManager.charPic", "Portrait" },
+            { "DialogManager.messageTxt", "Bubble" },
+        };
+
+        /// <summary>Components on the innermost object of a holder path (declaring type.field).</summary>
+        static readonly Dictionary<string, Type[]> holderParts = new Dictionary<string, Type[]>
+        {
+            { "DialogManager.img", new[] { typeof(Animator) } },
+        };
+
+        /// <summary>References (declaring type.field) the scene or a prefab leaves empty: optional parts the code
+        /// tests before use (a cutscene, an escape target, an enemy's path).</summary>
+        static readonly HashSet<string> blanks = new HashSet<string>
+        {
+            "TargetClass.AgentPath", "TargetClass.enemyAI", "TargetClass.carController", "TargetDataClass.extraTarget",
+            "EscapeDataClass.targetPrefab", "GeneralPropertyClass.forceCinematicIntro", "GeneralPropertyClass.forceCinematicMiddle",
+            "GeneralPropertyClass.forceCinematicEndSuccess", "GeneralPropertyClass.forceCinematicEndFail",
+            "GeneralPropertyClass.middleCutscenePoint", "GeneralPropertyClass.ParentClass",
+            "ColleagueManager.airCollegue", "GeneralPropertyClass.endCutscenePoint",
+        };
+
+        /// <summary>Prefabs the code loads from Resources, one per JSON file in Resources/&lt;folder&gt;: a blank
+        /// prefab named after the file, carrying these components, the file applied to them, its references wired.</summary>
+        static readonly Dictionary<string, Type[]> resourcePrefabs = new Dictionary<string, Type[]>
+        {
+            { "Levels", new[] { typeof(Core.Managers.LevelManager) } },
+            { "Guns", new Type[0] },
+        };
+
+        /// <summary>Children each prefab of a Resources folder holds (the code reaches them by index).</summary>
+        static readonly Dictionary<string, string[]> resourcePrefabChildren = new Dictionary<string, string[]>
+        {
+            { "Guns", new[] { "Mesh" } },
         };
 
         static KeyValuePair<string, Type[]> Root(string name, params Type[] components) { return new KeyValuePair<string, Type[]>(name, components); }
@@ -135,6 +190,7 @@ namespace PolicePatrol2.Host
                 created.Add(go);
             }
             foreach (var go in created) Wire(go, 0);
+            foreach (var folder in resourcePrefabs) ResourcePrefabs(folder.Key, folder.Value);
             foreach (var go in created) go.SetActive(true);
             Engine.Step();
         }
@@ -151,6 +207,7 @@ namespace PolicePatrol2.Host
             foreach (FieldInfo field in Serializer.SerializedFields(target.GetType()))
             {
                 string key = field.DeclaringType.Name + "." + field.Name;
+                if (blanks.Contains(key)) continue;
                 object value = field.GetValue(target);
                 if (arrays.TryGetValue(key, out int length) && value is Array shorter && shorter.Length < length)
                 {
@@ -196,12 +253,24 @@ namespace PolicePatrol2.Host
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 var child = new GameObject(name);
-                child.transform.SetParent(owner.transform, false);
+                var holder = owner.transform;
+                if (holders.TryGetValue(key, out string between))
+                    foreach (string part in between.Split('/'))
+                    {
+                        var next = new GameObject(part);
+                        next.transform.SetParent(holder, false);
+                        holder = next.transform;
+                    }
+                if (holderParts.TryGetValue(key, out var around)) foreach (var part in around) holder.gameObject.AddComponent(part);
+                child.transform.SetParent(holder, false);
                 if (owner.transform is RectTransform) child.AddComponent<RectTransform>();
+                if (!typeof(Component).IsAssignableFrom(type) || typeof(Transform).IsAssignableFrom(type))
+                    if (parts.TryGetValue(key, out var holderParts)) foreach (var part in holderParts) child.AddComponent(part);
                 if (type == typeof(GameObject)) return child;
                 if (typeof(Transform).IsAssignableFrom(type)) return child.AddComponent(type);
                 var component = child.AddComponent(type);
                 if (parts.TryGetValue(key, out var extra)) foreach (var part in extra) child.AddComponent(part);
+                if (component is Selectable control && control.image == null) control.image = child.GetComponent<Image>() ?? child.AddComponent<Image>();
                 Wire(child, depth + 1);
                 return component;
             }
@@ -220,6 +289,25 @@ namespace PolicePatrol2.Host
             Wire(go, 1);
             go.AsPrefab().SetActive(true);
             return component != null ? component : (UnityEngine.Object)go;
+        }
+
+        static void ResourcePrefabs(string folder, Type[] parts)
+        {
+            string dir = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", folder);
+            if (!System.IO.Directory.Exists(dir)) return;
+            foreach (string file in System.IO.Directory.GetFiles(dir, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+            {
+                string name = System.IO.Path.GetFileNameWithoutExtension(file);
+                var go = new GameObject(name);
+                go.SetActive(false);
+                string json = System.IO.File.ReadAllText(file);
+                foreach (var part in parts) JsonUtility.FromJsonOverwrite(json, go.AddComponent(part));
+                if (resourcePrefabChildren.TryGetValue(folder, out var children))
+                    foreach (string child in children) new GameObject(child).transform.SetParent(go.transform, false);
+                Wire(go, 0);
+                go.AsPrefab().SetActive(true);
+                Resources.Add(folder + "/" + name, go);
+            }
         }
 
         /// <summary>A part of the scene (garage, city, a game mode): its objects under "Objects", shown for the garage only.</summary>

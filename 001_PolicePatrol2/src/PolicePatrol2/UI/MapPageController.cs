@@ -967,8 +967,8 @@ namespace PolicePatrol2.UI
                     {
                         recordHeader.text = ":ﻥﺎﻣﺯ ﺮﺜﮐﺍﺪﺣ";
                         var totalTime = lev.GeneralProperty.TimeData.time;
-                        GoldTime.text = TimeHelper.GetTimeStyleWithoutZeroMinutes((int)((100 - lev.GeneralProperty.goldTimePercent) / 100 * totalTime), false);
-                        SilverTime.text = TimeHelper.GetTimeStyleWithoutZeroMinutes((int)((100 - lev.GeneralProperty.silverTimePercent) / 100 * totalTime), false);
+                        GoldTime.text = TimeHelper.GetTimeStyleWithoutZeroMinutes((int)((100 - lev.GeneralProperty.goldTimePercent) / 100f * totalTime), false);
+                        SilverTime.text = TimeHelper.GetTimeStyleWithoutZeroMinutes((int)((100 - lev.GeneralProperty.silverTimePercent) / 100f * totalTime), false);
                         BoronzTime.text = TimeHelper.GetTimeStyleWithoutZeroMinutes((int)(totalTime), false);
                     }
                     else if (lev.PursuitData.isPursuit)
