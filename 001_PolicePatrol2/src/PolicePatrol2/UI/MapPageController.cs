@@ -831,6 +831,8 @@ namespace PolicePatrol2.UI
                 for (int i = 0; i < itemitemGamesButton.Length; i++)
                 {
                     var index = i;
+                    // Called on every Show: the previous Show's listener is replaced, not stacked.
+                    itemitemGamesButton[i].itemsAnimator.GetComponent<Button>().onClick.RemoveAllListeners();
                     (itemitemGamesButton[i].itemsAnimator.GetComponent<Button>().onClick as UnityEvent).AddListener(() =>
                     {
                         openItemAction(index);
@@ -864,6 +866,7 @@ namespace PolicePatrol2.UI
                 this.showItems = showItems;
 
                 //init panel's button
+                panelItemAnimator.GetComponentInChildren<Button>().onClick.RemoveAllListeners();
                 (panelItemAnimator.GetComponentInChildren<Button>().onClick as UnityEvent).AddListener(() =>
                 {
                     OpenPanel();
