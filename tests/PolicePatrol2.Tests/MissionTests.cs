@@ -76,6 +76,15 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void DeathOffersAPaidContinueAndLosesWhenItsTimerRunsOut()
+        {
+            OpenLevelInfo(0);
+            StartLevel();
+            Assert.Contains("HUD/gemTxt: 1", Play("call PlayerCar Health.ApplyDamage 1000", "wait 1", "screen"));
+            Assert.Contains(Lose, Play("wait 12", "screen"));
+        }
+
+        [Fact]
         public void ALevelDialogShowsAndCanBeSkippedOnceSeen()
         {
             OpenLevelInfo(0);
