@@ -6,7 +6,7 @@ namespace PolicePatrol2.Tests
 {
     public class GarageTests : GameTest
     {
-        const string Tile2 = "click Garage/itemParent/itemPrefab(Clone)#1/btn";
+        const string Tile2 = "click Garage/itemParent/itemPrefab(Clone)[1]/btn";
 
         public GarageTests()
         {
@@ -119,7 +119,7 @@ namespace PolicePatrol2.Tests
         [Fact]
         public void AnExhibitionCardBuysAndItsChoiceIsSaved()
         {
-            const string Card206 = "click Exhibition/itemsRoot/itemPrefab(Clone)#1";
+            const string Card206 = "click Exhibition/itemsRoot/itemPrefab(Clone)[1]";
             Assert.Contains("Canvas/coinTxt: 2000", Play("press MainPageController.GoToExhibition", Card206, "press PopUpController.Yes", "screen"));
             Play(Card206);
             Restart();
@@ -131,7 +131,7 @@ namespace PolicePatrol2.Tests
         {
             Damage(450);
             Assert.Contains("Exhibition/itemsRoot/itemPrefab(Clone)/fixRoot/repairingTimeTxt: 00:5", Play("press MainPageController.GoToExhibition", "wait 1", "screen"));
-            Assert.Contains("Repair it now for 1 gems?", Play("click Exhibition/itemsRoot/itemPrefab(Clone)#0", "screen"));
+            Assert.Contains("Repair it now for 1 gems?", Play("click Exhibition/itemsRoot/itemPrefab(Clone)[0]", "screen"));
             Assert.Contains("Canvas/gemTxt: 49", Play("press PopUpController.Yes", "screen"));
             Assert.Equal(100, Vehicles.vehicleNow.curHealth);
         }
