@@ -115,6 +115,7 @@ namespace PolicePatrol2.Host
         public static void Boot()
         {
             Engine.Reset();
+            Console.show = false; // a static of the game's: a fresh start begins with the debug console hidden
             sceneComponents.Clear();
             var created = new List<GameObject>();
             foreach (var root in roots)
