@@ -97,7 +97,7 @@ namespace PolicePatrol2.Tests
             Redeem("POLICE2");
             Redeem("PATROLGEM");
             Redeem("PATROLXP");
-            Play("wait 30", "press MainPageController.GoToColleague", "click Colleague/itemsRoot/itemPrefab(Clone)", "click PopUp/yesBtn");
+            Play("wait 30", "press MainPageController.GoToColleague", "click Colleague/itemsRoot/PatrolCar", "click PopUp/yesBtn");
             Restart();
             string kept = Play("screen");
             Assert.Contains("Canvas/coinTxt: 53000", kept);
@@ -112,12 +112,12 @@ namespace PolicePatrol2.Tests
             ObscuredPrefs.SetInt("XP", 500);
             PlayerPrefs.Save();
             Restart();
-            string refused = Play("wait 30", "press MainPageController.GoToColleague", "click Colleague/itemsRoot/itemPrefab(Clone)", "screen");
+            string refused = Play("wait 30", "press MainPageController.GoToColleague", "click Colleague/itemsRoot/PatrolCar", "screen");
             Assert.Contains("[PopUp popup]", refused);
             Assert.DoesNotContain(PolicePatrol2.UI.UIHelper.Instance.popUpForBuyItem.message, refused);
             string after = Play("click PopUp/yesBtn", "screen");
             Assert.Contains("Canvas/coinTxt: 1500", after);
-            Assert.Contains("itemPrefab(Clone)/countTxt: 1", after);
+            Assert.Contains("countTxt: 1", after);
         }
 
         [Fact]

@@ -30,6 +30,7 @@ namespace PolicePatrol2.UI
                 if (i == cards.Count)
                 {
                     cards.Add(Instantiate(itemPrefab, itemsRoot));
+                    cards[i].name = items[i].name;
                 }
                 int index = i;
                 cards[i].gameObject.SetActive(true);
