@@ -68,6 +68,8 @@ namespace PolicePatrol2.Host
             Root("NativeAdPopUp", typeof(RectTransform), typeof(UI.NativeAdPopUpController)),
             Root("VideoRewardPopup", typeof(RectTransform), typeof(VideoRewardPopupController)),
             Root("PersianInput", typeof(InputField), typeof(InputFieldPersianFixer)),
+            Root("TestServer", typeof(Core.Server.TestServer)),
+            Root("AdsManagerTEST", typeof(RectTransform), typeof(AdsManagerTEST)),
         };
 
         /// <summary>Prefab fields (declaring type.field) and the components their prefab carries; any other
@@ -89,6 +91,18 @@ namespace PolicePatrol2.Host
         {
             { "TimeTrialPanelClass.btn", new[] { typeof(Animator) } },
             { "MapPageController.allPanelItemAnimator", new[] { typeof(Button) } },
+            { "GunStorePageController.lockPanel", new[] { typeof(Button) } },
+        };
+
+        /// <summary>Scene objects (declaring type.field) that sit under another object of the same owner (the last
+        /// one made of that name), so that they show and hide with it.</summary>
+        static readonly Dictionary<string, string> under = new Dictionary<string, string>
+        {
+            { "GunStorePageController.lockLevelNeeded", "lockPanel" },
+            { "GunStorePageController.priceTxt", "pricePanel" },
+            { "UpgradePanelDataClass.priceTxt", "pricePanel" },
+            { "ColleagueItem.countTxt", "counterPannel" },
+            { "ColleagueItem.levelNeededTxt", "lockPannel" },
         };
 
         /// <summary>Arrays of scene objects (declaring type.field) and how many the scene holds.</summary>
@@ -107,6 +121,29 @@ namespace PolicePatrol2.Host
             { "VehicleCameraController.target", "PlayerCar" },
         };
 
+        /// <summary>Prefabs the game's Resources folder holds (Resources path) and the components they carry.</summary>
+        static readonly Dictionary<string, Type[]> resources = new Dictionary<string, Type[]>
+        {
+            { "Guns/Colt", new Type[0] },
+            { "Guns/Uzi", new Type[0] },
+            { "Guns/Shotgun", new Type[0] },
+        };
+
+        /// <summary>Arrays of data classes (declaring type.field) whose elements are each an object of the scene of
+        /// their own, named after the field and the index (e.g. Shop/Items0), holding that element's references.</summary>
+        static readonly HashSet<string> rows = new HashSet<string>
+        {
+            "ShopPageController.Items",
+        };
+
+        /// <summary>Types (component or data class) whose GameObject field `root` is the panel that holds their
+        /// other scene objects, so hiding the root hides them.</summary>
+        static readonly HashSet<string> panels = new HashSet<string>
+        {
+            "NativeAdPopUpController",
+            "NativeAdMessageClass",
+        };
+
         static KeyValuePair<string, Type[]> Root(string name, params Type[] components) { return new KeyValuePair<string, Type[]>(name, components); }
 
         static readonly List<Component> sceneComponents = new List<Component>();
@@ -117,6 +154,7 @@ namespace PolicePatrol2.Host
             Engine.Reset();
             Console.show = false; // a static of the game's: a fresh start begins with the debug console hidden
             sceneComponents.Clear();
+            foreach (var asset in resources) Resources.Add(asset.Key, Prefab(typeof(GameObject), asset.Key.Substring(asset.Key.LastIndexOf('/') + 1), asset.Value));
             var created = new List<GameObject>();
             foreach (var root in roots)
             {
@@ -149,6 +187,12 @@ namespace PolicePatrol2.Host
         static void WireFields(object target, GameObject owner, int depth, int nesting)
         {
             if (nesting > 3) return;
+            FieldInfo panel = panels.Contains(target.GetType().Name) ? target.GetType().GetField("root", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) : null;
+            if (panel != null)
+            {
+                panel.SetValue(target, WireValue(panel.GetValue(target), panel.FieldType, panel.DeclaringType.Name + ".root", owner, depth, nesting));
+                owner = (GameObject)panel.GetValue(target);
+            }
             foreach (FieldInfo field in Serializer.SerializedFields(target.GetType()))
             {
                 string key = field.DeclaringType.Name + "." + field.Name;
@@ -161,7 +205,7 @@ namespace PolicePatrol2.Host
                 }
                 if (value is Array array)
                 {
-                    for (int i = 0; i < array.Length; i++) array.SetValue(WireValue(array.GetValue(i), array.GetType().GetElementType(), key, owner, depth, nesting), i);
+                    for (int i = 0; i < array.Length; i++) array.SetValue(WireValue(array.GetValue(i), array.GetType().GetElementType(), key, rows.Contains(key) ? Row(owner, field.Name + i) : owner, depth, nesting), i);
                 }
                 else field.SetValue(target, WireValue(value, field.FieldType, key, owner, depth, nesting));
             }
@@ -175,6 +219,15 @@ namespace PolicePatrol2.Host
             if (value != null && type.Assembly == GameAssembly && !(value is System.Collections.IEnumerable) && (type.IsValueType || type.IsSerializable))
                 WireFields(value, owner, depth, nesting + 1);
             return value;
+        }
+
+        /// <summary>A child object holding one element of an array of data classes.</summary>
+        static GameObject Row(GameObject owner, string name)
+        {
+            var row = new GameObject(name);
+            row.transform.SetParent(owner.transform, false);
+            if (owner.transform is RectTransform) row.AddComponent<RectTransform>();
+            return row;
         }
 
         /// <summary>The scene's instance of the type if there is one, else a child object named after the field
@@ -197,8 +250,9 @@ namespace PolicePatrol2.Host
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 var child = new GameObject(name);
-                child.transform.SetParent(owner.transform, false);
+                child.transform.SetParent(under.TryGetValue(key, out string parent) ? owner.transform.Cast<Transform>().Last(t => t.name == parent) : owner.transform, false);
                 if (owner.transform is RectTransform) child.AddComponent<RectTransform>();
+                if (type == typeof(GameObject) && parts.TryGetValue(key, out var objectParts)) foreach (var part in objectParts) child.AddComponent(part);
                 if (type == typeof(GameObject)) return child;
                 if (typeof(Transform).IsAssignableFrom(type)) return child.AddComponent(type);
                 var component = child.AddComponent(type);
