@@ -51,7 +51,7 @@ namespace PolicePatrol2.Tests
         public void MenuButtonsOpenEachPageAndBackReturnsToTheMenu()
         {
             Play("wait 13");
-            foreach (var page in new[] { "Garage", "Colleague", "Exhibition", "GunStore", "Shop", "Profile", "Leaderboard" })
+            foreach (var page in new[] { "Garage", "Colleague", "Exhibition", "Map", "GunStore", "Shop", "Profile", "Leaderboard" })
             {
                 string shown = Play("press MainPageController.GoTo" + page, "wait 1", "screen");
                 Assert.DoesNotContain("error", shown);
