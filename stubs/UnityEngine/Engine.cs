@@ -49,8 +49,9 @@ namespace UnityEngine
                     Call(b, "Start");
                 }
             CallAll("Update");
-            // While a web request is out, a frame takes its step in real time, so game time does not outrun the network.
-            if (Volatile.Read(ref requestsOut) > 0 && mainThreadQueue.IsEmpty) arrived.WaitOne(TimeSpan.FromSeconds(FrameStep));
+            // While a web request is out, the frame waits for its answer (up to 5 s real time), so the game sees this
+            // machine's network answer within a frame, however slow the run.
+            if (Volatile.Read(ref requestsOut) > 0 && mainThreadQueue.IsEmpty) arrived.WaitOne(TimeSpan.FromSeconds(5));
             while (mainThreadQueue.TryDequeue(out var action)) action();
             RunInvokes();
             ResumeWhere(Ready);
