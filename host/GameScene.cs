@@ -38,6 +38,7 @@ namespace PolicePatrol2.Host
             Root("VehicleCamera", typeof(Camera), typeof(SleekRender.SleekRenderPostProcess), typeof(VehicleCameraController)),
             Root("MiniMapManager", typeof(UI.MiniMap.MiniMapManager)),
             Root("InGameScene/Objects/Traffic", typeof(TSTrafficSpawnerSimple)),
+            Root("InGameScene/Objects/StreetLamp", typeof(MeshRenderer), typeof(MeshFilter), typeof(Core.Managers.QualityController)),
             Root("ColleagueManager", typeof(Core.Managers.ColleagueManager)),
             Root("Console", typeof(Console)),
             Root("BackEventManager", typeof(UI.BackEventManager)),
@@ -72,6 +73,7 @@ namespace PolicePatrol2.Host
             Root("PersianInput", typeof(InputField), typeof(InputFieldPersianFixer)),
             Root("TestServer", typeof(Core.Server.TestServer)),
             Root("AdsManagerTEST", typeof(RectTransform), typeof(AdsManagerTEST)),
+            Root("Setting", typeof(RectTransform), typeof(UI.SettingPageController)),
         };
 
         /// <summary>Prefab fields (declaring type.field) and the components their prefab carries; any other
@@ -87,6 +89,9 @@ namespace PolicePatrol2.Host
             { "PopUpListController.itemPrefab", new Type[0] },
             { "Health.smokePrefab", new[] { typeof(ParticleSystem) } },
             { "TargetClass.targetPrefab", new[] { typeof(Health) } },
+            { "GameManager.rainPrefab", new Type[0] },
+            { "GameManager.snowPrefab", new Type[0] },
+            { "GameManager.skyboxRootPrefab", new Type[0] },
         };
 
         /// <summary>Scene objects (declaring type.field) that carry more components than the field's type.</summary>
@@ -140,6 +145,7 @@ namespace PolicePatrol2.Host
             { "GameDataClass.itemitemGamesButton", 2 },
             { "VehicleControlHUDController.alarmEffects", 1 },
             { "SpriteListClass.sprs", 4 },
+            { "SpecialWeatherManager.particles", 2 },
         };
 
         /// <summary>References (declaring type.field) to another object of the scene, by its path.</summary>
@@ -198,12 +204,19 @@ namespace PolicePatrol2.Host
         {
             { "Levels", new[] { typeof(Core.Managers.LevelManager) } },
             { "Guns", new Type[0] },
+            { "FreeRide", new[] { typeof(Core.Managers.FreeRideManager) } },
         };
 
         /// <summary>Children each prefab of a Resources folder holds (the code reaches them by index).</summary>
         static readonly Dictionary<string, string[]> resourcePrefabChildren = new Dictionary<string, string[]>
         {
             { "Guns", new[] { "Mesh" } },
+        };
+
+        /// <summary>Tags of root objects.</summary>
+        static readonly Dictionary<string, string> tags = new Dictionary<string, string>
+        {
+            { "VehicleCamera", "MainCamera" },
         };
 
         static KeyValuePair<string, Type[]> Root(string name, params Type[] components) { return new KeyValuePair<string, Type[]>(name, components); }
@@ -222,6 +235,7 @@ namespace PolicePatrol2.Host
                 int slash = root.Key.LastIndexOf('/');
                 var go = new GameObject(root.Key.Substring(slash + 1));
                 go.SetActive(false);
+                if (tags.TryGetValue(root.Key, out string tag)) go.tag = tag;
                 if (slash > 0) go.transform.SetParent(Commands.Find(root.Key.Substring(0, slash)).transform, false);
                 foreach (var type in root.Value) sceneComponents.Add(go.AddComponent(type));
                 foreach (var part in go.GetComponents<Core.Managers.SceneRootManager>()) ScenePart(part);

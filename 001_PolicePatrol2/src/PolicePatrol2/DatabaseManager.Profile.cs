@@ -92,6 +92,12 @@ namespace PolicePatrol2
                 Save();
             }
 
+            public void SetQualityType(QualityTypeEnum quality)
+            {
+                QualityType = quality;
+                Save();
+            }
+
             public void SetVideoShownForGem(int remaining)
             {
                 remainingVideoForGem = remaining;
