@@ -68,10 +68,12 @@ namespace PolicePatrol2.Host
                 ?? throw new ArgumentException("no type " + typeName);
             var target = (on != null ? on.GetComponent(type) : UnityEngine.Object.FindObjectOfType(type, true)) ?? throw new ArgumentException("no " + typeName + " in the scene");
             string[] args = words.Skip(1).ToArray();
-            MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public)
+            // The engine calls its messages (OnTriggerEnter) whatever their access.
+            MethodInfo method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | (on != null ? BindingFlags.NonPublic : 0))
                 .FirstOrDefault(m => m.Name == methodName && m.GetParameters().Length == args.Length)
                 ?? throw new ArgumentException("no " + typeName + "." + methodName + " taking " + args.Length + " arguments");
             object[] values = method.GetParameters().Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i])
+                : typeof(Component).IsAssignableFrom(p.ParameterType) ? (Find(args[i]) ?? throw new ArgumentException("no object " + args[i])).GetComponent(p.ParameterType)
                 : Convert.ChangeType(args[i], p.ParameterType, System.Globalization.CultureInfo.InvariantCulture)).ToArray();
             method.Invoke(target, values);
         }

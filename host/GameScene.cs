@@ -34,7 +34,7 @@ namespace PolicePatrol2.Host
             Root("OfferManager", typeof(Core.Managers.OfferManager)),
             Root("GameManager", typeof(Core.Managers.GameManager)),
             Root("GarageCamera", typeof(Camera), typeof(SleekRender.SleekRenderPostProcess), typeof(CameraGarageController)),
-            Root("PlayerCar", typeof(Animator), typeof(Health), typeof(Core.Pool.PoolPackActivator), typeof(VehicleCarPlayerManager)),
+            Root("PlayerCar", typeof(Animator), typeof(Health), typeof(Core.Pool.PoolPackActivator), typeof(VehicleCarPlayerManager), typeof(Collider)),
             Root("VehicleCamera", typeof(Camera), typeof(SleekRender.SleekRenderPostProcess), typeof(VehicleCameraController)),
             Root("MiniMapManager", typeof(UI.MiniMap.MiniMapManager)),
             Root("InGameScene/Objects/Traffic", typeof(TSTrafficSpawnerSimple)),
@@ -46,7 +46,7 @@ namespace PolicePatrol2.Host
             Root("HintManager", typeof(RectTransform), typeof(UI.HintManager)),
             Root("NewItemUnlocked", typeof(RectTransform), typeof(UI.NewItemUnlocked)),
             Root("HUDFXManager", typeof(RectTransform), typeof(UI.FX.HUDFXManager)),
-            Root("MainMenu", typeof(RectTransform), typeof(Animator), typeof(UI.MainPageController)),
+            Root("MainMenu", typeof(RectTransform), typeof(UI.MainPageController)),
             Root("Garage", typeof(RectTransform), typeof(Animator), typeof(UI.GarageMenuController)),
             Root("Colleague", typeof(RectTransform), typeof(Animator), typeof(UI.ColleaguePage)),
             Root("Exhibition", typeof(RectTransform), typeof(Animator), typeof(UI.ExhibitionPage)),
@@ -104,6 +104,7 @@ namespace PolicePatrol2.Host
             { "CarLightsClass.FrontRealLight", new[] { typeof(Light) } },
             { "VehicleControlHUDController.aimTarget", new[] { typeof(Image) } },
             { "FooterClass.nextBtn", new[] { typeof(Button) } },
+            { "QuizGameController.answerBtns", new[] { typeof(Text) } },
         };
 
         /// <summary>Scene objects (declaring type.field) that sit under another object of the same owner, by its path
@@ -140,6 +141,7 @@ namespace PolicePatrol2.Host
             { "GameDataClass.itemitemGamesButton", 2 },
             { "VehicleControlHUDController.alarmEffects", 1 },
             { "SpriteListClass.sprs", 4 },
+            { "QuizGameController.answerBtns", 3 },
         };
 
         /// <summary>References (declaring type.field) to another object of the scene, by its path.</summary>
@@ -198,12 +200,34 @@ namespace PolicePatrol2.Host
         {
             { "Levels", new[] { typeof(Core.Managers.LevelManager) } },
             { "Guns", new Type[0] },
+            { "TimeTrial", new[] { typeof(Core.Managers.TimeTrialManager) } },
+            { "FreeRide", new[] { typeof(Core.Managers.FreeRideManager) } },
         };
 
         /// <summary>Children each prefab of a Resources folder holds (the code reaches them by index).</summary>
         static readonly Dictionary<string, string[]> resourcePrefabChildren = new Dictionary<string, string[]>
         {
             { "Guns", new[] { "Mesh" } },
+            { "TimeTrial", new[] { "Finish" } },
+        };
+
+        /// <summary>Components on those children (folder/child).</summary>
+        static readonly Dictionary<string, Type[]> resourcePrefabChildParts = new Dictionary<string, Type[]>
+        {
+            { "TimeTrial/Finish", new[] { typeof(Collider), typeof(TriggerController) } },
+        };
+
+        /// <summary>Events wired in the inspector on those children (folder/child: the component's event field, then
+        /// the method of the prefab's own component it calls).</summary>
+        static readonly Dictionary<string, string[]> resourcePrefabEvents = new Dictionary<string, string[]>
+        {
+            { "TimeTrial/Finish", new[] { "TriggerController.Events", "TimeTrialManager.Win" } },
+        };
+
+        /// <summary>Tags of root objects.</summary>
+        static readonly Dictionary<string, string> tags = new Dictionary<string, string>
+        {
+            { "PlayerCar", VehicleCarPlayerManager.Tag },
         };
 
         static KeyValuePair<string, Type[]> Root(string name, params Type[] components) { return new KeyValuePair<string, Type[]>(name, components); }
@@ -222,6 +246,7 @@ namespace PolicePatrol2.Host
                 int slash = root.Key.LastIndexOf('/');
                 var go = new GameObject(root.Key.Substring(slash + 1));
                 go.SetActive(false);
+                if (tags.TryGetValue(root.Key, out string tag)) go.tag = tag;
                 if (slash > 0) go.transform.SetParent(Commands.Find(root.Key.Substring(0, slash)).transform, false);
                 foreach (var type in root.Value) sceneComponents.Add(go.AddComponent(type));
                 foreach (var part in go.GetComponents<Core.Managers.SceneRootManager>()) ScenePart(part);
@@ -371,11 +396,28 @@ namespace PolicePatrol2.Host
                 string json = System.IO.File.ReadAllText(file);
                 foreach (var part in parts) JsonUtility.FromJsonOverwrite(json, go.AddComponent(part));
                 if (resourcePrefabChildren.TryGetValue(folder, out var children))
-                    foreach (string child in children) new GameObject(child).transform.SetParent(go.transform, false);
+                    foreach (string child in children)
+                    {
+                        var part = new GameObject(child);
+                        part.transform.SetParent(go.transform, false);
+                        if (resourcePrefabChildParts.TryGetValue(folder + "/" + child, out var childParts)) foreach (var type in childParts) part.AddComponent(type);
+                        if (resourcePrefabEvents.TryGetValue(folder + "/" + child, out var wiring)) WireEvent(part, go, wiring[0], wiring[1]);
+                    }
                 Wire(go, 0);
                 go.AsPrefab().SetActive(true);
                 Resources.Add(folder + "/" + name, go);
             }
+        }
+
+        /// <summary>An event (Type.field) of a component on the object, wired in the inspector to a public method
+        /// (Type.Method) of a component on the target object.</summary>
+        static void WireEvent(GameObject on, GameObject target, string eventField, string method)
+        {
+            string[] source = eventField.Split('.'), called = method.Split('.');
+            var component = on.GetComponents<Component>().First(c => c.GetType().Name == source[0]);
+            var unityEvent = (UnityEngine.Events.UnityEvent)component.GetType().GetField(source[1], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(component);
+            var receiver = target.GetComponents<Component>().First(c => c.GetType().Name == called[0]);
+            UnityEditor.Events.UnityEventTools.AddPersistentListener(unityEvent, (UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), receiver, called[1]));
         }
 
         /// <summary>A part of the scene (garage, city, a game mode): its objects under "Objects", shown for the garage only.</summary>

@@ -1125,7 +1125,7 @@ namespace PolicePatrol2.Core.Server
                     if (resp.data != null && resp.data.Length > 0)
                     {
                         respond.data = resp.data[0];
-                        respond.data.rank = 0;
+                        if (!respond.data.isMe) respond.data.rank = 0;
                         for (int i = 0; i < resp.data.Length; i++)
                         {
                             if (resp.data[i].isMe)
