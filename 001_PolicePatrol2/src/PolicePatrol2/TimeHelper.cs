@@ -58,9 +58,12 @@ namespace PolicePatrol2
             return value.ToString("00");
         }
 
+        /// <summary>
+        /// Truncated, with a float's own error forgiven: 2000 - 1989.04 (10.95996 as a float) gives "96".
+        /// </summary>
         private static string Hundredths(float seconds)
         {
-            return GetZeroValue((int)((seconds - Mathf.Floor(seconds)) * 100f));
+            return GetZeroValue(Mathf.Min(99, (int)((seconds - Mathf.Floor(seconds)) * 100f + 0.01f)));
         }
     }
 }
