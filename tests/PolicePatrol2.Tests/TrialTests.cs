@@ -60,5 +60,90 @@ namespace PolicePatrol2.Tests
             Assert.Contains("MainMenu/myRank: 1", menu);
             Assert.Contains("MainMenu/playCountLeftTxt: 2", menu);
         }
+        [Fact]
+        public void ASlowerRunKeepsTheRecordAndPaysALesserMedalAndTheLastPlayMakesTheCarWait()
+        {
+            UnityEngine.Random.InitState(1);
+            LogIn();
+            StartTrial();
+            FinishAfter(30, out int gold);
+            Assert.Equal(1500, gold);
+            StartTrial();
+            Assert.Contains("MissionState/endLevelTimeTxt: 1:40.93", FinishAfter(100, out int bronze));
+            Assert.Equal(500, bronze);
+            Assert.Contains("MainMenu/bestMyReocrdTxt: 0:30.96", Play("screen"));
+
+            StartTrial();
+            int coin = Coin;
+            Assert.Contains("MissionState/txt: ﺩﺭﻮﺧ ﺖﺴﮑﺷ ﺖﯾﺭﻮﻣﺎﻣ", Play("wait 125", "screen"));
+            Assert.Equal(coin, Coin);
+            Play("press MissionStatePageController.ApplyMainMenu", "wait 1");
+            Restart();
+            string menu = Play("screen");
+            Assert.Contains("MainMenu/playCountLeftTxt: 0", menu);
+            Assert.Matches(@"MainMenu/timeToPlayTxt: 01:0\d:\d\d", menu); // the hour and the game time run since
+            string refused = Play("click MainMenu/btn", "wait 1", "screen");
+            Assert.Contains("PopUp/messageTxt: No plays are left with this car. Wait for the next turn.", refused);
+            Assert.DoesNotContain("Map/titleTxt", refused);
+        }
+
+        [Fact]
+        public void TheTrialWaitsForItsLevelAndSendsAPlayerWhoIsNotLoggedInToLogIn()
+        {
+            Assert.DoesNotContain("MainMenu/carName", Play("screen"));
+            Assert.Contains("ﺖﮐﺮﺷ یﺍﺮﺑ \n3\n",
+                Play("press MainPageController.GoToMap", "press MapPageController.OpenMiniGame_TimeTrial", "screen"));
+            DatabaseManager.Instance.CurrencyData.AddXP(250, true);
+            Restart();
+            string login = Play("click MainMenu/btn", "wait 1", "click Map/nextFooterBtn", "screen");
+            Assert.Contains("[RegisterLogin page]", login);
+            Assert.DoesNotContain("[Garage page]", login);
+        }
+    }
+
+    /// <summary>Job 24 and the map's quick play: free rides and quizzes from the map.</summary>
+    public class RideAndQuizTests : GameTest
+    {
+        const string Ride = "click Map/itemsAnimator[6]", Quiz = "click Map/itemsAnimator[4]";
+
+        [Fact]
+        public void AFreeRidePointAndQuickPlayStartARideThatEndsOnItsResultPage()
+        {
+            DatabaseManager.Instance.CurrencyData.AddXP(100, true);
+            Assert.Contains("Map/titleTxt: ۱ ﯽﻧﺯ ﺖﺸﮔ", Play("press MainPageController.GoToMap", Ride, "screen"));
+            Assert.Contains("[HUD page]", Play("click Map/nextFooterBtn", "click Garage/playBtn", "wait 7", "screen"));
+            Assert.Equal("City1(Clone)", Core.Managers.FreeRideManager.Instance.name);
+            string result = Play("click HUD/pauseBtn", "click HUD/mainMenuBtn", "wait 1", "screen");
+            Assert.Contains("MissionState/recievedMissionTxt: 0", result);
+            Assert.False(Core.Managers.FreeRideManager.Instance);
+
+            Assert.Contains("[HUD page]", Play("press MissionStatePageController.ApplyMainMenu", "press MainPageController.GoToMap", "click Map/quickPlayBtn", "wait 2", "screen"));
+            Assert.True(Core.Managers.FreeRideManager.Instance);
+        }
+
+        [Fact]
+        public void QuickPlayAndAFreeRideWaitForTheirLevel()
+        {
+            Assert.Contains("Map/quickPlayBtn is not shown", Play("press MainPageController.GoToMap", "click Map/quickPlayBtn"));
+            DatabaseManager.Instance.CurrencyData.AddXP(100, true);
+            string locked = Play("press MainPageController.GoToMap", "press MapPageController.OpenFreeRideGame 1", "screen");
+            Assert.Contains("\n4\n", locked);
+            Assert.DoesNotContain("Map/titleTxt", locked);
+        }
+
+        [Fact]
+        public void APassedQuizStepOpensTheNextAndAWrongAnswerFailsIt()
+        {
+            Play("press MainPageController.GoToMap", Quiz);
+            Assert.Contains("PopUp/messageTxt: This level is locked.", Play("click Map/parent/prefabItem(Clone)[1]/btn", "screen"));
+            Assert.Contains("Quiz/answerBtns: ﻒﻗﻮﺗ", Play("click PopUp/yesBtn", "click Map/parent/prefabItem(Clone)[0]/btn", "screen"));
+            string passed = Play("click Quiz/answerBtns[0]", "wait 1.1", "click Quiz/answerBtns[1]", "wait 1.1", "click Quiz/answerBtns[2]", "wait 1.1", "screen");
+            Assert.Contains("PopUp/messageTxt: ﺪﯾﺪﻧﺍﺭﺬﮔ ﺍﺭ ﻪﻠﺣﺮﻣ ﻦﯾﺍ !ﻦﯾﺮﻓﺁ", passed);
+
+            Restart();
+            Play("press MainPageController.GoToMap", Quiz, "click Map/parent/prefabItem(Clone)[1]/btn");
+            Assert.Contains("PopUp/messageTxt: ﺩﻮﺒﻧ ﺖﺳﺭﺩ ﺦﺳﺎﭘ", Play("click Quiz/answerBtns[1]", "screen"));
+            Assert.Equal(1, DatabaseManager.Instance.QuizData.Games[0].levelNow);
+        }
     }
 }
