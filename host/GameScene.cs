@@ -60,6 +60,7 @@ namespace PolicePatrol2.Host
             Root("CheatCode", typeof(RectTransform), typeof(Animator), typeof(UI.CheatCodePageController)),
             Root("Quiz", typeof(RectTransform), typeof(Animator), typeof(UI.QuizGameController)),
             Root("Dialog", typeof(RectTransform), typeof(UI.DialogManager)),
+            Root("Setting", typeof(RectTransform), typeof(Animator), typeof(UI.SettingPageController)),
             Root("ForceUpdate", typeof(RectTransform), typeof(Animator), typeof(UI.ForceUpdatePageController)),
             Root("Snapshot", typeof(RectTransform), typeof(UI.SnapshotPageController)),
             Root("PopUp", typeof(RectTransform), typeof(UI.PopUpController)),

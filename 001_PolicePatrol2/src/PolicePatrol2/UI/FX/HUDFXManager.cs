@@ -561,7 +561,9 @@ namespace PolicePatrol2.UI.FX
             if (newXp <= 0)
                 return;
 
-            MonoBehaviourSinglton<Core.Managers.FreeRideManager>.Instance.AddXpCache(newXp);
+            // Only a free ride keeps a session XP total; a level has no free-ride manager.
+            if (MonoBehaviourSinglton<Core.Managers.FreeRideManager>.Instance)
+                MonoBehaviourSinglton<Core.Managers.FreeRideManager>.Instance.AddXpCache(newXp);
             xpCotoutine = StartCoroutine(XpCoroutine(newXp));
         }
         IEnumerator XpCoroutine(int newXp)

@@ -1,0 +1,127 @@
+using PolicePatrol2.Host;
+using UnityEngine;
+using Xunit;
+
+namespace PolicePatrol2.Tests
+{
+    /// <summary>In a started level: the HUD's controls reaching the car, pause menu, continue, colleagues.</summary>
+    public class PlayTests : GameTest
+    {
+        static VehicleCarPlayerManager Player { get { return VehicleCarPlayerManager.Instance; } }
+
+        /// <summary>Map, the first level, the garage's play button; the level's dialog skipped.</summary>
+        string StartLevel()
+        {
+            return Play("press MainPageController.GoToMap", "click Map/itemsAnimator", "click Map/parent/prefabItem(Clone)[0]/btn",
+                "click Map/nextFooterBtn", "click Garage/playBtn", "wait 7", "screen");
+        }
+
+        [Fact]
+        public void GasBrakeSteerAndHandBrakeReachTheCar()
+        {
+            StartLevel();
+            string gas = Play("press VehicleControlHUDController.GasDown 1", "wait 3", "screen");
+            Assert.Contains("HUD/_speedText: 58", gas);
+            Assert.Contains("HUD/_gearText: 2", gas);
+
+            float heading = Player.transform.eulerAngles.y;
+            Play("press VehicleControlHUDController.SteerPress 1", "wait 0.5");
+            Assert.True(Player.transform.eulerAngles.y > heading);
+            Play("press VehicleControlHUDController.SteerRelease 1", "press VehicleControlHUDController.HandBrake", "wait 0.1");
+            Assert.True(Player.carTouchParameterData.brake);
+            float before = Player.controller.speed;
+            Play("wait 1");
+            Assert.True(Player.controller.speed < before);
+
+            Play("press VehicleControlHUDController.OnHandBrakeUp", "press VehicleControlHUDController.GasDown 0",
+                "press VehicleControlHUDController.BrakeDown -1", "wait 4");
+            Assert.Equal("R", Commands.Find("HUD/_gearText").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        [Fact]
+        public void NitroFiresOnlyWhenChargedAndRefillsAfterItsCoolTime()
+        {
+            StartLevel();
+            Play("click HUD/NitroGroup/nitroBtn", "wait 0.1");
+            Assert.True(Player.controller.carSetting.nitroActiveState);
+            Play("wait 2.5", "click HUD/NitroGroup/nitroBtn", "wait 0.1");
+            Assert.False(Player.controller.carSetting.nitroActiveState);
+            Play("wait 4", "click HUD/NitroGroup/nitroBtn", "wait 0.1");
+            Assert.True(Player.controller.carSetting.nitroActiveState);
+        }
+
+        [Fact]
+        public void SirenTogglesHornSoundsAndTheCameraChangesView()
+        {
+            StartLevel();
+            Play("press VehicleControlHUDController.AlarmChangeState");
+            Assert.True(Player.SirenState);
+            Assert.True(Commands.Find("HUD/SirenGroup/alarmEffects").activeSelf);
+            Play("press VehicleControlHUDController.AlarmChangeState");
+            Assert.False(Player.SirenState);
+
+            Play("click HUD/hornBtn", "wait 0.2");
+            Assert.Equal("Show", Commands.Find("HUD/hornAnimator").GetComponent<Animator>().lastState);
+
+            Assert.Equal(0, VehicleCameraController.Instance.GetCurrentViewIndex);
+            Play("press VehicleControlHUDController.ChangeCam");
+            Assert.Equal(1, VehicleCameraController.Instance.GetCurrentViewIndex);
+            Play("press VehicleControlHUDController.ChangeCam");
+            Assert.Equal(0, VehicleCameraController.Instance.GetCurrentViewIndex);
+        }
+
+        [Fact]
+        public void PauseStopsTheClockSettingsReturnToPauseResumeRestartAndExit()
+        {
+            StartLevel();
+            string paused = Play("wait 4", "click HUD/pauseBtn", "screen");
+            Assert.Contains("HUD/timerTxt: 1:54", paused);
+            Assert.Contains("HUD/timerTxt: 1:54", Play("wait 3", "screen"));
+            string settings = Play("click HUD/settingBtn", "press VehicleControlHUDController.ChangeControllerInHUD 2", "screen");
+            Assert.Contains("[Setting page]", settings);
+            Assert.Equal(DatabaseManager.ProfileDataClass.ControlTypeEnum.Simple, DatabaseManager.Instance.ProfileData.ControlType);
+            Assert.Contains("[HUD page]", Play("key Escape", "wait 2", "screen"));
+            Assert.Equal(0f, Time.timeScale);
+            Assert.DoesNotContain("HUD/timerTxt: 1:54", Play("click HUD/resumeBtn", "wait 2", "screen"));
+            Assert.Equal(1f, Time.timeScale);
+
+            Assert.Contains("HUD/timerTxt: 1:58", Play("click HUD/pauseBtn", "click HUD/restartBtn", "wait 2", "screen"));
+            string menu = Play("click HUD/pauseBtn", "click HUD/mainMenuBtn", "wait 2", "screen");
+            Assert.Contains("[MainMenu page]", menu);
+            Assert.DoesNotContain("[HUD page]", menu);
+        }
+
+        [Fact]
+        public void AcceptingTheContinueAfterDeathPaysGemsAndTheCarDrivesOn()
+        {
+            StartLevel();
+            Play("call PlayerCar Health.ApplyDamage 1000", "wait 1", "click HUD/retryBtn", "wait 1");
+            Assert.Equal(49, DatabaseManager.Instance.CurrencyData.Gem);
+            Assert.False(Player.health.dead);
+            string driving = Play("press VehicleControlHUDController.GasDown 1", "wait 15", "screen");
+            Assert.Contains("HUD/_speedText: 150", driving);
+            Assert.DoesNotContain("MissionState", driving);
+        }
+
+        [Fact]
+        public void WithoutAnOwnedHelicopterAirSupportOpensTheColleagueShopAndBackResumes()
+        {
+            StartLevel();
+            string shop = Play("press VehicleControlHUDController.AirColleague", "screen");
+            Assert.Contains("[Colleague page]", shop);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Contains("[HUD page]", Play("key Escape", "screen"));
+            Assert.Equal(1f, Time.timeScale);
+        }
+
+        [Fact]
+        public void ATurnStuntInALevelPaysItsXpPopupWithoutAFreeRide()
+        {
+            StartLevel();
+            string xp = Play("press VehicleControlHUDController.GasDown 1", "wait 3", "press VehicleControlHUDController.SteerPress 1", "wait 1",
+                "press VehicleControlHUDController.HandBrake", "wait 1", "press VehicleControlHUDController.OnHandBrakeUp",
+                "press VehicleControlHUDController.GasDown 0", "press VehicleControlHUDController.BrakeDown -1", "wait 2", "screen");
+            Assert.Contains("HUDFXManager/xpCounter: + 20  Xp", xp);
+        }
+    }
+}
