@@ -105,6 +105,7 @@ namespace PolicePatrol2.Host
             { "CarLightsClass.FrontRealLight", new[] { typeof(Light) } },
             { "VehicleControlHUDController.aimTarget", new[] { typeof(Image) } },
             { "FooterClass.nextBtn", new[] { typeof(Button) } },
+            { "VehicleCarPlayerManager.vehicleMesh", new[] { typeof(Animator) } },
         };
 
         /// <summary>Scene objects (declaring type.field) that sit under another object of the same owner, by its path
@@ -141,12 +142,14 @@ namespace PolicePatrol2.Host
             { "GameDataClass.itemitemGamesButton", 2 },
             { "VehicleControlHUDController.alarmEffects", 1 },
             { "SpriteListClass.sprs", 4 },
+            { "HitEffectDataClass.SFXClips", 1 },
         };
 
         /// <summary>References (declaring type.field) to another object of the scene, by its path.</summary>
         static readonly Dictionary<string, string> links = new Dictionary<string, string>
         {
             { "VehicleCameraController.target", "PlayerCar" },
+            { "CameraViews.ViewLocation", "PlayerCar/carCameraViews" },
         };
 
         /// <summary>Arrays of data classes (declaring type.field) whose elements are each an object of the scene of
@@ -207,6 +210,12 @@ namespace PolicePatrol2.Host
             { "Guns", new[] { "Mesh" } },
         };
 
+        /// <summary>Tags of root objects, as the scene sets them (the camera Camera.main finds).</summary>
+        static readonly Dictionary<string, string> tags = new Dictionary<string, string>
+        {
+            { "VehicleCamera", "MainCamera" },
+        };
+
         static KeyValuePair<string, Type[]> Root(string name, params Type[] components) { return new KeyValuePair<string, Type[]>(name, components); }
 
         static readonly List<Component> sceneComponents = new List<Component>();
@@ -224,6 +233,7 @@ namespace PolicePatrol2.Host
                 var go = new GameObject(root.Key.Substring(slash + 1));
                 go.SetActive(false);
                 if (slash > 0) go.transform.SetParent(Commands.Find(root.Key.Substring(0, slash)).transform, false);
+                if (tags.TryGetValue(root.Key, out string tag)) go.tag = tag;
                 foreach (var type in root.Value) sceneComponents.Add(go.AddComponent(type));
                 foreach (var part in go.GetComponents<Core.Managers.SceneRootManager>()) ScenePart(part);
                 foreach (var page in go.GetComponents<UI.MonoBehaviourUI>())

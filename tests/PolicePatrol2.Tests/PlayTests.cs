@@ -92,6 +92,24 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void ShootingAnEnemyInRangeSpendsTheClipReloadsAndDamagesIt()
+        {
+            StartLevel();
+            Health enemy = Core.Managers.LevelManager.Instance.TargetData.GetNearTargetHealth(Player.transform.position);
+            // Backs off to 20 m of the suspect (the gun's range is 20-40 m) and stops there.
+            Play("press VehicleControlHUDController.BrakeDown -1", "wait 2.5", "press VehicleControlHUDController.BrakeDown 0",
+                "press VehicleControlHUDController.HandBrake");
+            Assert.Contains("HUD/bulletCountTxt: 8", Play("wait 2.5", "screen"));
+            Assert.Contains("HUD/bulletCountTxt: 0", Play("wait 4.5", "screen"));
+            float hurt = enemy.currentHealth;
+            Assert.True(hurt < 100);
+            Assert.Contains("HUD/bulletCountTxt: 8", Play("wait 3", "screen"));
+            Assert.Equal(hurt, enemy.currentHealth);
+            Assert.Contains("HUD/bulletCountTxt: 7", Play("wait 2", "screen"));
+            Assert.True(enemy.currentHealth < hurt);
+        }
+
+        [Fact]
         public void AcceptingTheContinueAfterDeathPaysGemsAndTheCarDrivesOn()
         {
             StartLevel();
