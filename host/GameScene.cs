@@ -143,6 +143,7 @@ namespace PolicePatrol2.Host
             { "VehicleControlHUDController.alarmEffects", 1 },
             { "SpriteListClass.sprs", 4 },
             { "HitEffectDataClass.SFXClips", 1 },
+            { "CinematicController.Cameras", 1 },
         };
 
         /// <summary>References (declaring type.field) to another object of the scene, by its path.</summary>
@@ -177,6 +178,7 @@ namespace PolicePatrol2.Host
             { "DialogManager.img", "ImageFrame" },
             { "DialogManager.charPic", "Portrait" },
             { "DialogManager.messageTxt", "Bubble" },
+            { "VehicleControlHUDController.cinematicSkipBtn", "CinematicSkip" },
         };
 
         /// <summary>Components on the innermost object of a holder path (declaring type.field).</summary>
@@ -202,6 +204,14 @@ namespace PolicePatrol2.Host
         {
             { "Levels", new[] { typeof(Core.Managers.LevelManager) } },
             { "Guns", new Type[0] },
+            { "Cinematics", new[] { typeof(Animator), typeof(CinematicController) } },
+        };
+
+        /// <summary>Optional parts (a field path on a Resources prefab's component) one prefab of a Resources
+        /// folder has and the others leave empty: the Resources prefab it holds (a level's cutscene).</summary>
+        static readonly Dictionary<string, string> resourceParts = new Dictionary<string, string>
+        {
+            { "Levels/Level3:LevelManager.GeneralProperty.forceCinematicIntro", "Cinematics/Intro" },
         };
 
         /// <summary>Children each prefab of a Resources folder holds (the code reaches them by index).</summary>
@@ -247,6 +257,7 @@ namespace PolicePatrol2.Host
             }
             foreach (var go in created) Wire(go, 0);
             foreach (var folder in resourcePrefabs) ResourcePrefabs(folder.Key, folder.Value);
+            foreach (var part in resourceParts) ResourcePart(part.Key, part.Value);
             foreach (var go in created) go.SetActive(true);
             Engine.Step();
         }
@@ -380,12 +391,32 @@ namespace PolicePatrol2.Host
                 var go = new GameObject(name);
                 go.SetActive(false);
                 string json = System.IO.File.ReadAllText(file);
-                foreach (var part in parts) JsonUtility.FromJsonOverwrite(json, go.AddComponent(part));
+                foreach (var part in parts)
+                {
+                    // An engine part's values from the file are the asset's (an Animator's clip length), set as the
+                    // imported asset holds them; Unity's JSON overwrites only the game's own types.
+                    if (part.Assembly == GameAssembly) JsonUtility.FromJsonOverwrite(json, go.AddComponent(part));
+                    else Newtonsoft.Json.JsonConvert.PopulateObject(json, go.AddComponent(part));
+                }
                 if (resourcePrefabChildren.TryGetValue(folder, out var children))
                     foreach (string child in children) new GameObject(child).transform.SetParent(go.transform, false);
                 Wire(go, 0);
                 go.AsPrefab().SetActive(true);
                 Resources.Add(folder + "/" + name, go);
+            }
+        }
+
+        /// <summary>Sets a field path (Component.field.field) on a Resources prefab to another Resources prefab.</summary>
+        static void ResourcePart(string key, string path)
+        {
+            string[] at = key.Split(':');
+            string[] names = at[1].Split('.');
+            object target = Resources.Load<GameObject>(at[0]).GetComponents<Component>().First(c => c.GetType().Name == names[0]);
+            for (int i = 1; i < names.Length; i++)
+            {
+                FieldInfo field = target.GetType().GetField(names[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (i == names.Length - 1) field.SetValue(target, Resources.Load<GameObject>(path));
+                else target = field.GetValue(target);
             }
         }
 

@@ -110,6 +110,23 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void ALevelsIntroCutscenePlaysWithTheClockStoppedAndItsSkipStartsTheLevel()
+        {
+            foreach (int done in new[] { 0, 1 })
+                DatabaseManager.Instance.ChapterData.ChaptersData[0].levels[done].Done(3, Core.Managers.AnalyticsManager.ResourceID.Test);
+            Play("press MainPageController.GoToMap", "click Map/itemsAnimator", "click Map/parent/prefabItem(Clone)[2]/btn",
+                "click Map/nextFooterBtn", "click Garage/playBtn", "wait 5.3");
+            Assert.NotNull(CinematicController.Instance);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.DoesNotContain("HUD/timerTxt", Play("wait 3", "screen"));
+            Assert.NotNull(CinematicController.Instance);
+            Play("click HUD/CinematicSkip/cinematicSkipBtn", "wait 0.1");
+            Assert.Null(CinematicController.Instance);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Contains("HUD/timerTxt: 2:2", Play("wait 2", "screen"));
+        }
+
+        [Fact]
         public void AcceptingTheContinueAfterDeathPaysGemsAndTheCarDrivesOn()
         {
             StartLevel();
