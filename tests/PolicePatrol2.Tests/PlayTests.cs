@@ -4,12 +4,12 @@ using Xunit;
 
 namespace PolicePatrol2.Tests
 {
-    /// <summary>In a started level: the HUD's controls reaching the car, pause menu, continue, colleagues.</summary>
+    /// <summary>In a started level: the HUD's controls reaching the car, pause menu, shooting, cutscene, continue, air support.</summary>
     public class PlayTests : GameTest
     {
         static VehicleCarPlayerManager Player { get { return VehicleCarPlayerManager.Instance; } }
 
-        /// <summary>Map, the first level, the garage's play button; the level's dialog skipped.</summary>
+        /// <summary>Map, the first level, the garage's play button (its 5 s drive out), the level running.</summary>
         string StartLevel()
         {
             return Play("press MainPageController.GoToMap", "click Map/itemsAnimator", "click Map/parent/prefabItem(Clone)[0]/btn",
