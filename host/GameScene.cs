@@ -38,6 +38,8 @@ namespace PolicePatrol2.Host
             Root("VehicleCamera", typeof(Camera), typeof(SleekRender.SleekRenderPostProcess), typeof(VehicleCameraController)),
             Root("MiniMapManager", typeof(UI.MiniMap.MiniMapManager)),
             Root("InGameScene/Objects/Traffic", typeof(TSTrafficSpawnerSimple)),
+            Root("InGameScene/Objects/RoadPack", typeof(Core.Pool.RoadPackController)),
+            Root("TrafficLanes", typeof(TSMainManager)),
             Root("ColleagueManager", typeof(Core.Managers.ColleagueManager)),
             Root("Console", typeof(Console)),
             Root("BackEventManager", typeof(UI.BackEventManager)),
@@ -106,6 +108,7 @@ namespace PolicePatrol2.Host
             { "VehicleControlHUDController.aimTarget", new[] { typeof(Image) } },
             { "FooterClass.nextBtn", new[] { typeof(Button) } },
             { "VehicleCarPlayerManager.vehicleMesh", new[] { typeof(Animator) } },
+            { "VehicleControlHUDController.ColleagueButton", new[] { typeof(Animator) } },
         };
 
         /// <summary>Scene objects (declaring type.field) that sit under another object of the same owner, by its path
@@ -196,15 +199,20 @@ namespace PolicePatrol2.Host
             "GeneralPropertyClass.forceCinematicEndSuccess", "GeneralPropertyClass.forceCinematicEndFail",
             "GeneralPropertyClass.middleCutscenePoint", "GeneralPropertyClass.ParentClass",
             "ColleagueManager.airCollegue", "GeneralPropertyClass.endCutscenePoint",
+            "MessageClass.voice", "MessageClass.img",
         };
 
-        /// <summary>Prefabs the code loads from Resources, one per JSON file in Resources/&lt;folder&gt;: a blank
-        /// prefab named after the file, carrying these components, the file applied to them, its references wired.</summary>
+        /// <summary>Prefabs the code loads from Resources, one per JSON file in Resources/&lt;folder&gt; (or the one file
+        /// Resources/&lt;path&gt;.json): a blank prefab named after the file, carrying these components, the file applied
+        /// to them, its references wired.</summary>
         static readonly Dictionary<string, Type[]> resourcePrefabs = new Dictionary<string, Type[]>
         {
             { "Levels", new[] { typeof(Core.Managers.LevelManager) } },
             { "Guns", new Type[0] },
             { "Cinematics", new[] { typeof(Animator), typeof(CinematicController) } },
+            { "Enemies", new[] { typeof(Rigidbody), typeof(Health), typeof(EnemyCarController), typeof(EnemyAIController) } },
+            { "Colleague/PatrolCar", new[] { typeof(Rigidbody), typeof(EnemyCarController), typeof(EnemyAIController), typeof(Core.Pool.PoolPackActivator) } },
+            { "Colleague/Helicopter", new[] { typeof(AudioSource), typeof(Core.Managers.AirColleagueController) } },
         };
 
         /// <summary>Optional parts (a field path on a Resources prefab's component) one prefab of a Resources
@@ -212,6 +220,7 @@ namespace PolicePatrol2.Host
         static readonly Dictionary<string, string> resourceParts = new Dictionary<string, string>
         {
             { "Levels/Level3:LevelManager.GeneralProperty.forceCinematicIntro", "Cinematics/Intro" },
+            { "Levels/Level3:LevelManager.TargetData.Targets[0].targetPrefab", "Enemies/Suspect" },
         };
 
         /// <summary>Children each prefab of a Resources folder holds (the code reaches them by index).</summary>
@@ -384,8 +393,9 @@ namespace PolicePatrol2.Host
         static void ResourcePrefabs(string folder, Type[] parts)
         {
             string dir = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", folder);
-            if (!System.IO.Directory.Exists(dir)) return;
-            foreach (string file in System.IO.Directory.GetFiles(dir, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+            bool one = !System.IO.Directory.Exists(dir);
+            if (one && !System.IO.File.Exists(dir + ".json")) return;
+            foreach (string file in one ? new[] { dir + ".json" } : System.IO.Directory.GetFiles(dir, "*.json").OrderBy(f => f, StringComparer.Ordinal).ToArray())
             {
                 string name = System.IO.Path.GetFileNameWithoutExtension(file);
                 var go = new GameObject(name);
@@ -402,11 +412,11 @@ namespace PolicePatrol2.Host
                     foreach (string child in children) new GameObject(child).transform.SetParent(go.transform, false);
                 Wire(go, 0);
                 go.AsPrefab().SetActive(true);
-                Resources.Add(folder + "/" + name, go);
+                Resources.Add(one ? folder : folder + "/" + name, go);
             }
         }
 
-        /// <summary>Sets a field path (Component.field.field) on a Resources prefab to another Resources prefab.</summary>
+        /// <summary>Sets a field path (Component.field.array[i].field) on a Resources prefab to another Resources prefab.</summary>
         static void ResourcePart(string key, string path)
         {
             string[] at = key.Split(':');
@@ -414,9 +424,10 @@ namespace PolicePatrol2.Host
             object target = Resources.Load<GameObject>(at[0]).GetComponents<Component>().First(c => c.GetType().Name == names[0]);
             for (int i = 1; i < names.Length; i++)
             {
-                FieldInfo field = target.GetType().GetField(names[i], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                string[] indexed = names[i].Split('[', ']');
+                FieldInfo field = target.GetType().GetField(indexed[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
                 if (i == names.Length - 1) field.SetValue(target, Resources.Load<GameObject>(path));
-                else target = field.GetValue(target);
+                else target = indexed.Length > 1 ? ((Array)field.GetValue(target)).GetValue(int.Parse(indexed[1])) : field.GetValue(target);
             }
         }
 

@@ -165,9 +165,11 @@ namespace UnityEngine
 
             public static object NewInstance(Type type)
             {
-                if (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-                    return Activator.CreateInstance(type, true);
-                return RuntimeHelpers.GetUninitializedObject(type);
+                object made = type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(type, true) : RuntimeHelpers.GetUninitializedObject(type);
+                // As Unity's serializer makes it: fields the JSON leaves out hold "", empty arrays and lists.
+                if (!type.IsValueType && IsUnityType(type)) Serializer.ApplyDefaults(made);
+                return made;
             }
 
             // Serializable by Unity's rules and not one of .NET's own types (Dictionary, HashSet, DateTime, decimal...).

@@ -109,13 +109,20 @@ namespace PolicePatrol2.Tests
             Assert.True(enemy.currentHealth < hurt);
         }
 
-        [Fact]
-        public void ALevelsIntroCutscenePlaysWithTheClockStoppedAndItsSkipStartsTheLevel()
+        /// <summary>Levels 1 and 2 done; the third level (an intro cutscene, a suspect car) from the map, 0.3 s into its
+        /// cutscene.</summary>
+        void StartThirdLevel()
         {
             foreach (int done in new[] { 0, 1 })
                 DatabaseManager.Instance.ChapterData.ChaptersData[0].levels[done].Done(3, Core.Managers.AnalyticsManager.ResourceID.Test);
             Play("press MainPageController.GoToMap", "click Map/itemsAnimator", "click Map/parent/prefabItem(Clone)[2]/btn",
                 "click Map/nextFooterBtn", "click Garage/playBtn", "wait 5.3");
+        }
+
+        [Fact]
+        public void ALevelsIntroCutscenePlaysWithTheClockStoppedAndItsSkipStartsTheLevel()
+        {
+            StartThirdLevel();
             Assert.NotNull(CinematicController.Instance);
             Assert.Equal(0f, Time.timeScale);
             Assert.DoesNotContain("HUD/timerTxt", Play("wait 3", "screen"));
@@ -124,6 +131,43 @@ namespace PolicePatrol2.Tests
             Assert.Null(CinematicController.Instance);
             Assert.Equal(1f, Time.timeScale);
             Assert.Contains("HUD/timerTxt: 2:2", Play("wait 2", "screen"));
+        }
+
+        [Fact]
+        public void CallingAColleagueSpendsTheOwnedCarAndWithNoneLeftOpensTheColleagueShop()
+        {
+            StartThirdLevel();
+            Play("click HUD/CinematicSkip/cinematicSkipBtn", "wait 3");
+            Assert.True(Commands.Find("HUD/ColleagueButton").activeSelf);
+            string called = Play("press VehicleControlHUDController.Colleague", "screen");
+            Assert.Contains("Dialog/Bubble/messageTxt: ﺖﺳﺍ ﻩﺍﺭ ﺭﺩ ﯽﮑﻤﮐ ﯼﻭﺮﯿﻧ", called);
+            Assert.Single(Core.Managers.ColleagueManager.Instance.colleagueList);
+            Assert.False(Commands.Find("HUD/ColleagueButton").activeSelf);
+            Assert.Equal(0, DatabaseManager.Instance.Colleague.items[0].count);
+
+            string shop = Play("press VehicleControlHUDController.Colleague", "screen");
+            Assert.Contains("[Colleague page]", shop);
+            Assert.Single(Core.Managers.ColleagueManager.Instance.colleagueList);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Contains("[HUD page]", Play("key Escape", "screen"));
+            Assert.Equal(1f, Time.timeScale);
+            Restart();
+            Assert.Equal(0, DatabaseManager.Instance.Colleague.items[0].count);
+        }
+
+        [Fact]
+        public void AirSupportSpendsAnOwnedHelicopterThatFliesAboveTheSuspect()
+        {
+            DatabaseManager.Instance.Colleague.items[1].count = 1;
+            StartThirdLevel();
+            Play("click HUD/CinematicSkip/cinematicSkipBtn", "wait 3");
+            string called = Play("press VehicleControlHUDController.AirColleague", "wait 2", "screen");
+            Assert.Contains("Dialog/Bubble/messageTxt: ﺖﺳﺍ ﻩﺍﺭ ﺭﺩ ﺲﯿﻠﭘ ﺩﺮﮕﻟﺎﺑ", called);
+            Assert.Equal(0, DatabaseManager.Instance.Colleague.items[1].count);
+            GameObject heli = Core.Managers.ColleagueManager.Instance.airCollegue;
+            Assert.True(heli.activeInHierarchy);
+            Assert.Equal(5f, heli.transform.position.y, 1);
+            Assert.Contains("[Colleague page]", Play("press VehicleControlHUDController.AirColleague", "screen"));
         }
 
         [Fact]
@@ -136,17 +180,6 @@ namespace PolicePatrol2.Tests
             string driving = Play("press VehicleControlHUDController.GasDown 1", "wait 15", "screen");
             Assert.Contains("HUD/_speedText: 150", driving);
             Assert.DoesNotContain("MissionState", driving);
-        }
-
-        [Fact]
-        public void WithoutAnOwnedHelicopterAirSupportOpensTheColleagueShopAndBackResumes()
-        {
-            StartLevel();
-            string shop = Play("press VehicleControlHUDController.AirColleague", "screen");
-            Assert.Contains("[Colleague page]", shop);
-            Assert.Equal(0f, Time.timeScale);
-            Assert.Contains("[HUD page]", Play("key Escape", "screen"));
-            Assert.Equal(1f, Time.timeScale);
         }
 
         [Fact]
