@@ -39,6 +39,8 @@ namespace PolicePatrol2.Host
             Root("MiniMapManager", typeof(UI.MiniMap.MiniMapManager)),
             Root("InGameScene/Objects/Traffic", typeof(TSTrafficSpawnerSimple)),
             Root("InGameScene/Objects/StreetLamp", typeof(MeshRenderer), typeof(MeshFilter), typeof(Core.Managers.QualityController)),
+            Root("InGameScene/Objects/RoadPack", typeof(Core.Pool.RoadPackController)),
+            Root("TrafficLanes", typeof(TSMainManager)),
             Root("ColleagueManager", typeof(Core.Managers.ColleagueManager)),
             Root("Console", typeof(Console)),
             Root("BackEventManager", typeof(UI.BackEventManager)),
@@ -61,6 +63,7 @@ namespace PolicePatrol2.Host
             Root("CheatCode", typeof(RectTransform), typeof(Animator), typeof(UI.CheatCodePageController)),
             Root("Quiz", typeof(RectTransform), typeof(Animator), typeof(UI.QuizGameController)),
             Root("Dialog", typeof(RectTransform), typeof(UI.DialogManager)),
+            Root("Setting", typeof(RectTransform), typeof(Animator), typeof(UI.SettingPageController)),
             Root("ForceUpdate", typeof(RectTransform), typeof(Animator), typeof(UI.ForceUpdatePageController)),
             Root("Snapshot", typeof(RectTransform), typeof(UI.SnapshotPageController)),
             Root("PopUp", typeof(RectTransform), typeof(UI.PopUpController)),
@@ -73,7 +76,6 @@ namespace PolicePatrol2.Host
             Root("PersianInput", typeof(InputField), typeof(InputFieldPersianFixer)),
             Root("TestServer", typeof(Core.Server.TestServer)),
             Root("AdsManagerTEST", typeof(RectTransform), typeof(AdsManagerTEST)),
-            Root("Setting", typeof(RectTransform), typeof(UI.SettingPageController)),
         };
 
         /// <summary>Prefab fields (declaring type.field) and the components their prefab carries; any other
@@ -110,6 +112,8 @@ namespace PolicePatrol2.Host
             { "VehicleControlHUDController.aimTarget", new[] { typeof(Image) } },
             { "FooterClass.nextBtn", new[] { typeof(Button) } },
             { "QuizGameController.answerBtns", new[] { typeof(Text) } },
+            { "VehicleCarPlayerManager.vehicleMesh", new[] { typeof(Animator) } },
+            { "VehicleControlHUDController.ColleagueButton", new[] { typeof(Animator) } },
         };
 
         /// <summary>Scene objects (declaring type.field) that sit under another object of the same owner, by its path
@@ -148,12 +152,15 @@ namespace PolicePatrol2.Host
             { "SpriteListClass.sprs", 4 },
             { "SpecialWeatherManager.particles", 2 },
             { "QuizGameController.answerBtns", 3 },
+            { "HitEffectDataClass.SFXClips", 1 },
+            { "CinematicController.Cameras", 1 },
         };
 
         /// <summary>References (declaring type.field) to another object of the scene, by its path.</summary>
         static readonly Dictionary<string, string> links = new Dictionary<string, string>
         {
             { "VehicleCameraController.target", "PlayerCar" },
+            { "CameraViews.ViewLocation", "PlayerCar/carCameraViews" },
         };
 
         /// <summary>Arrays of data classes (declaring type.field) whose elements are each an object of the scene of
@@ -181,6 +188,7 @@ namespace PolicePatrol2.Host
             { "DialogManager.img", "ImageFrame" },
             { "DialogManager.charPic", "Portrait" },
             { "DialogManager.messageTxt", "Bubble" },
+            { "VehicleControlHUDController.cinematicSkipBtn", "CinematicSkip" },
         };
 
         /// <summary>Components on the innermost object of a holder path (declaring type.field).</summary>
@@ -198,16 +206,30 @@ namespace PolicePatrol2.Host
             "GeneralPropertyClass.forceCinematicEndSuccess", "GeneralPropertyClass.forceCinematicEndFail",
             "GeneralPropertyClass.middleCutscenePoint", "GeneralPropertyClass.ParentClass",
             "ColleagueManager.airCollegue", "GeneralPropertyClass.endCutscenePoint",
+            "MessageClass.voice", "MessageClass.img",
         };
 
-        /// <summary>Prefabs the code loads from Resources, one per JSON file in Resources/&lt;folder&gt;: a blank
-        /// prefab named after the file, carrying these components, the file applied to them, its references wired.</summary>
+        /// <summary>Prefabs the code loads from Resources, one per JSON file in Resources/&lt;folder&gt; (or the one file
+        /// Resources/&lt;path&gt;.json): a blank prefab named after the file, carrying these components, the file applied
+        /// to them, its references wired.</summary>
         static readonly Dictionary<string, Type[]> resourcePrefabs = new Dictionary<string, Type[]>
         {
             { "Levels", new[] { typeof(Core.Managers.LevelManager) } },
             { "Guns", new Type[0] },
             { "TimeTrial", new[] { typeof(Core.Managers.TimeTrialManager) } },
             { "FreeRide", new[] { typeof(Core.Managers.FreeRideManager) } },
+            { "Cinematics", new[] { typeof(Animator), typeof(CinematicController) } },
+            { "Enemies", new[] { typeof(Rigidbody), typeof(Health), typeof(EnemyCarController), typeof(EnemyAIController) } },
+            { "Colleague/PatrolCar", new[] { typeof(Rigidbody), typeof(EnemyCarController), typeof(EnemyAIController), typeof(Core.Pool.PoolPackActivator) } },
+            { "Colleague/Helicopter", new[] { typeof(AudioSource), typeof(Core.Managers.AirColleagueController) } },
+        };
+
+        /// <summary>Optional parts (a field path on a Resources prefab's component) one prefab of a Resources
+        /// folder has and the others leave empty: the Resources prefab it holds (a level's cutscene).</summary>
+        static readonly Dictionary<string, string> resourceParts = new Dictionary<string, string>
+        {
+            { "Levels/Level3:LevelManager.GeneralProperty.forceCinematicIntro", "Cinematics/Intro" },
+            { "Levels/Level3:LevelManager.TargetData.Targets[0].targetPrefab", "Enemies/Suspect" },
         };
 
         /// <summary>Children each prefab of a Resources folder holds (the code reaches them by index).</summary>
@@ -268,6 +290,7 @@ namespace PolicePatrol2.Host
             }
             foreach (var go in created) Wire(go, 0);
             foreach (var folder in resourcePrefabs) ResourcePrefabs(folder.Key, folder.Value);
+            foreach (var part in resourceParts) ResourcePart(part.Key, part.Value);
             foreach (var go in created) go.SetActive(true);
             Engine.Step();
         }
@@ -394,14 +417,21 @@ namespace PolicePatrol2.Host
         static void ResourcePrefabs(string folder, Type[] parts)
         {
             string dir = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources", folder);
-            if (!System.IO.Directory.Exists(dir)) return;
-            foreach (string file in System.IO.Directory.GetFiles(dir, "*.json").OrderBy(f => f, StringComparer.Ordinal))
+            bool one = !System.IO.Directory.Exists(dir);
+            if (one && !System.IO.File.Exists(dir + ".json")) return;
+            foreach (string file in one ? new[] { dir + ".json" } : System.IO.Directory.GetFiles(dir, "*.json").OrderBy(f => f, StringComparer.Ordinal).ToArray())
             {
                 string name = System.IO.Path.GetFileNameWithoutExtension(file);
                 var go = new GameObject(name);
                 go.SetActive(false);
                 string json = System.IO.File.ReadAllText(file);
-                foreach (var part in parts) JsonUtility.FromJsonOverwrite(json, go.AddComponent(part));
+                foreach (var part in parts)
+                {
+                    // An engine part's values from the file are the asset's (an Animator's clip length), set as the
+                    // imported asset holds them; Unity's JSON overwrites only the game's own types.
+                    if (part.Assembly == GameAssembly) JsonUtility.FromJsonOverwrite(json, go.AddComponent(part));
+                    else Newtonsoft.Json.JsonConvert.PopulateObject(json, go.AddComponent(part));
+                }
                 if (resourcePrefabChildren.TryGetValue(folder, out var children))
                     foreach (string child in children)
                     {
@@ -412,7 +442,22 @@ namespace PolicePatrol2.Host
                     }
                 Wire(go, 0);
                 go.AsPrefab().SetActive(true);
-                Resources.Add(folder + "/" + name, go);
+                Resources.Add(one ? folder : folder + "/" + name, go);
+            }
+        }
+
+        /// <summary>Sets a field path (Component.field.array[i].field) on a Resources prefab to another Resources prefab.</summary>
+        static void ResourcePart(string key, string path)
+        {
+            string[] at = key.Split(':');
+            string[] names = at[1].Split('.');
+            object target = Resources.Load<GameObject>(at[0]).GetComponents<Component>().First(c => c.GetType().Name == names[0]);
+            for (int i = 1; i < names.Length; i++)
+            {
+                string[] indexed = names[i].Split('[', ']');
+                FieldInfo field = target.GetType().GetField(indexed[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (i == names.Length - 1) field.SetValue(target, Resources.Load<GameObject>(path));
+                else target = indexed.Length > 1 ? ((Array)field.GetValue(target)).GetValue(int.Parse(indexed[1])) : field.GetValue(target);
             }
         }
 

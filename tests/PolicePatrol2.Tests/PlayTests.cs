@@ -1,0 +1,195 @@
+using PolicePatrol2.Host;
+using UnityEngine;
+using Xunit;
+
+namespace PolicePatrol2.Tests
+{
+    /// <summary>In a started level: the HUD's controls reaching the car, pause menu, shooting, cutscene, continue, air support.</summary>
+    public class PlayTests : GameTest
+    {
+        static VehicleCarPlayerManager Player { get { return VehicleCarPlayerManager.Instance; } }
+
+        /// <summary>Map, the first level, the garage's play button (its 5 s drive out), the level running.</summary>
+        string StartLevel()
+        {
+            return Play("press MainPageController.GoToMap", "click Map/itemsAnimator", "click Map/parent/prefabItem(Clone)[0]/btn",
+                "click Map/nextFooterBtn", "click Garage/playBtn", "wait 7", "screen");
+        }
+
+        [Fact]
+        public void GasBrakeSteerAndHandBrakeReachTheCar()
+        {
+            StartLevel();
+            string gas = Play("press VehicleControlHUDController.GasDown 1", "wait 3", "screen");
+            Assert.Contains("HUD/_speedText: 58", gas);
+            Assert.Contains("HUD/_gearText: 2", gas);
+
+            float heading = Player.transform.eulerAngles.y;
+            Play("press VehicleControlHUDController.SteerPress 1", "wait 0.5");
+            Assert.True(Player.transform.eulerAngles.y > heading);
+            Play("press VehicleControlHUDController.SteerRelease 1", "press VehicleControlHUDController.HandBrake", "wait 0.1");
+            Assert.True(Player.carTouchParameterData.brake);
+            float before = Player.controller.speed;
+            Play("wait 1");
+            Assert.True(Player.controller.speed < before);
+
+            Play("press VehicleControlHUDController.OnHandBrakeUp", "press VehicleControlHUDController.GasDown 0",
+                "press VehicleControlHUDController.BrakeDown -1", "wait 4");
+            Assert.Equal("R", Commands.Find("HUD/_gearText").GetComponent<UnityEngine.UI.Text>().text);
+        }
+
+        [Fact]
+        public void NitroFiresOnlyWhenChargedAndRefillsAfterItsCoolTime()
+        {
+            StartLevel();
+            Play("click HUD/NitroGroup/nitroBtn", "wait 0.1");
+            Assert.True(Player.controller.carSetting.nitroActiveState);
+            Play("wait 2.5", "click HUD/NitroGroup/nitroBtn", "wait 0.1");
+            Assert.False(Player.controller.carSetting.nitroActiveState);
+            Play("wait 4", "click HUD/NitroGroup/nitroBtn", "wait 0.1");
+            Assert.True(Player.controller.carSetting.nitroActiveState);
+        }
+
+        [Fact]
+        public void SirenTogglesHornSoundsAndTheCameraChangesView()
+        {
+            StartLevel();
+            Play("press VehicleControlHUDController.AlarmChangeState");
+            Assert.True(Player.SirenState);
+            Assert.True(Commands.Find("HUD/SirenGroup/alarmEffects").activeSelf);
+            Play("press VehicleControlHUDController.AlarmChangeState");
+            Assert.False(Player.SirenState);
+
+            Play("click HUD/hornBtn", "wait 0.2");
+            Assert.Equal("Show", Commands.Find("HUD/hornAnimator").GetComponent<Animator>().lastState);
+
+            Assert.Equal(0, VehicleCameraController.Instance.GetCurrentViewIndex);
+            Play("press VehicleControlHUDController.ChangeCam");
+            Assert.Equal(1, VehicleCameraController.Instance.GetCurrentViewIndex);
+            Play("press VehicleControlHUDController.ChangeCam");
+            Assert.Equal(0, VehicleCameraController.Instance.GetCurrentViewIndex);
+        }
+
+        [Fact]
+        public void PauseStopsTheClockSettingsReturnToPauseResumeRestartAndExit()
+        {
+            StartLevel();
+            string paused = Play("wait 4", "click HUD/pauseBtn", "screen");
+            Assert.Contains("HUD/timerTxt: 1:54", paused);
+            Assert.Contains("HUD/timerTxt: 1:54", Play("wait 3", "screen"));
+            string settings = Play("click HUD/settingBtn", "press VehicleControlHUDController.ChangeControllerInHUD 2", "screen");
+            Assert.Contains("[Setting page]", settings);
+            Assert.Equal(DatabaseManager.ProfileDataClass.ControlTypeEnum.Simple, DatabaseManager.Instance.ProfileData.ControlType);
+            Assert.Contains("[HUD page]", Play("key Escape", "wait 2", "screen"));
+            Assert.Equal(0f, Time.timeScale);
+            Assert.DoesNotContain("HUD/timerTxt: 1:54", Play("click HUD/resumeBtn", "wait 2", "screen"));
+            Assert.Equal(1f, Time.timeScale);
+
+            Assert.Contains("HUD/timerTxt: 1:58", Play("click HUD/pauseBtn", "click HUD/restartBtn", "wait 2", "screen"));
+            string menu = Play("click HUD/pauseBtn", "click HUD/mainMenuBtn", "wait 2", "screen");
+            Assert.Contains("[MainMenu page]", menu);
+            Assert.DoesNotContain("[HUD page]", menu);
+        }
+
+        [Fact]
+        public void ShootingAnEnemyInRangeSpendsTheClipReloadsAndDamagesIt()
+        {
+            StartLevel();
+            Health enemy = Core.Managers.LevelManager.Instance.TargetData.GetNearTargetHealth(Player.transform.position);
+            // Backs off to 20 m of the suspect (the gun's range is 20-40 m) and stops there.
+            Play("press VehicleControlHUDController.BrakeDown -1", "wait 2.5", "press VehicleControlHUDController.BrakeDown 0",
+                "press VehicleControlHUDController.HandBrake");
+            Assert.Contains("HUD/bulletCountTxt: 8", Play("wait 2.5", "screen"));
+            Assert.Contains("HUD/bulletCountTxt: 0", Play("wait 4.5", "screen"));
+            float hurt = enemy.currentHealth;
+            Assert.True(hurt < 100);
+            Assert.Contains("HUD/bulletCountTxt: 8", Play("wait 3", "screen"));
+            Assert.Equal(hurt, enemy.currentHealth);
+            Assert.Contains("HUD/bulletCountTxt: 7", Play("wait 2", "screen"));
+            Assert.True(enemy.currentHealth < hurt);
+        }
+
+        /// <summary>Levels 1 and 2 done; the third level (an intro cutscene, a suspect car) from the map, 0.3 s into its
+        /// cutscene.</summary>
+        void StartThirdLevel()
+        {
+            foreach (int done in new[] { 0, 1 })
+                DatabaseManager.Instance.ChapterData.ChaptersData[0].levels[done].Done(3, Core.Managers.AnalyticsManager.ResourceID.Test);
+            Play("press MainPageController.GoToMap", "click Map/itemsAnimator", "click Map/parent/prefabItem(Clone)[2]/btn",
+                "click Map/nextFooterBtn", "click Garage/playBtn", "wait 5.3");
+        }
+
+        [Fact]
+        public void ALevelsIntroCutscenePlaysWithTheClockStoppedAndItsSkipStartsTheLevel()
+        {
+            StartThirdLevel();
+            Assert.NotNull(CinematicController.Instance);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.DoesNotContain("HUD/timerTxt", Play("wait 3", "screen"));
+            Assert.NotNull(CinematicController.Instance);
+            Play("click HUD/CinematicSkip/cinematicSkipBtn", "wait 0.1");
+            Assert.Null(CinematicController.Instance);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Contains("HUD/timerTxt: 2:2", Play("wait 2", "screen"));
+        }
+
+        [Fact]
+        public void CallingAColleagueSpendsTheOwnedCarAndWithNoneLeftOpensTheColleagueShop()
+        {
+            StartThirdLevel();
+            Play("click HUD/CinematicSkip/cinematicSkipBtn", "wait 3");
+            Assert.True(Commands.Find("HUD/ColleagueButton").activeSelf);
+            string called = Play("press VehicleControlHUDController.Colleague", "screen");
+            Assert.Contains("Dialog/Bubble/messageTxt: ﺖﺳﺍ ﻩﺍﺭ ﺭﺩ ﯽﮑﻤﮐ ﯼﻭﺮﯿﻧ", called);
+            Assert.Single(Core.Managers.ColleagueManager.Instance.colleagueList);
+            Assert.False(Commands.Find("HUD/ColleagueButton").activeSelf);
+            Assert.Equal(0, DatabaseManager.Instance.Colleague.items[0].count);
+
+            string shop = Play("press VehicleControlHUDController.Colleague", "screen");
+            Assert.Contains("[Colleague page]", shop);
+            Assert.Single(Core.Managers.ColleagueManager.Instance.colleagueList);
+            Assert.Equal(0f, Time.timeScale);
+            Assert.Contains("[HUD page]", Play("key Escape", "screen"));
+            Assert.Equal(1f, Time.timeScale);
+            Restart();
+            Assert.Equal(0, DatabaseManager.Instance.Colleague.items[0].count);
+        }
+
+        [Fact]
+        public void AirSupportSpendsAnOwnedHelicopterThatFliesAboveTheSuspect()
+        {
+            DatabaseManager.Instance.Colleague.items[1].count = 1;
+            StartThirdLevel();
+            Play("click HUD/CinematicSkip/cinematicSkipBtn", "wait 3");
+            string called = Play("press VehicleControlHUDController.AirColleague", "wait 2", "screen");
+            Assert.Contains("Dialog/Bubble/messageTxt: ﺖﺳﺍ ﻩﺍﺭ ﺭﺩ ﺲﯿﻠﭘ ﺩﺮﮕﻟﺎﺑ", called);
+            Assert.Equal(0, DatabaseManager.Instance.Colleague.items[1].count);
+            GameObject heli = Core.Managers.ColleagueManager.Instance.airCollegue;
+            Assert.True(heli.activeInHierarchy);
+            Assert.Equal(5f, heli.transform.position.y, 1);
+            Assert.Contains("[Colleague page]", Play("press VehicleControlHUDController.AirColleague", "screen"));
+        }
+
+        [Fact]
+        public void AcceptingTheContinueAfterDeathPaysGemsAndTheCarDrivesOn()
+        {
+            StartLevel();
+            Play("call PlayerCar Health.ApplyDamage 1000", "wait 1", "click HUD/retryBtn", "wait 1");
+            Assert.Equal(49, DatabaseManager.Instance.CurrencyData.Gem);
+            Assert.False(Player.health.dead);
+            string driving = Play("press VehicleControlHUDController.GasDown 1", "wait 15", "screen");
+            Assert.Contains("HUD/_speedText: 150", driving);
+            Assert.DoesNotContain("MissionState", driving);
+        }
+
+        [Fact]
+        public void ATurnStuntInALevelPaysItsXpPopupWithoutAFreeRide()
+        {
+            StartLevel();
+            string xp = Play("press VehicleControlHUDController.GasDown 1", "wait 3", "press VehicleControlHUDController.SteerPress 1", "wait 1",
+                "press VehicleControlHUDController.HandBrake", "wait 1", "press VehicleControlHUDController.OnHandBrakeUp",
+                "press VehicleControlHUDController.GasDown 0", "press VehicleControlHUDController.BrakeDown -1", "wait 2", "screen");
+            Assert.Contains("HUDFXManager/xpCounter: + 20  Xp", xp);
+        }
+    }
+}
