@@ -38,7 +38,9 @@ namespace PolicePatrol2.Tests
             string locked = Play("press GarageMenuController.ChangeItem true", "screen");
             Assert.Contains("Garage/lockPanel/lockLevelNeeded: 3", locked);
             Assert.Contains("opens at level 3. Unlock it now for 20 gems?", Play("click Garage/lockPanel", "screen"));
-            string unlocked = Play("press PopUpController.Yes", "press GarageMenuController.ChangeItem false", "press GarageMenuController.ChangeItem true", "screen");
+            Play("press PopUpController.Yes");
+            Assert.DoesNotContain("Unlock it now", Play("click Garage/lockPanel", "screen"));
+            string unlocked = Play("press GarageMenuController.ChangeItem false", "press GarageMenuController.ChangeItem true", "screen");
             Assert.Contains("Canvas/gemTxt: 30", unlocked);
             Assert.DoesNotContain("lockLevelNeeded", unlocked);
             string refused = Play("press GarageMenuController.ApplyBuy", "press PopUpController.Yes", "screen");

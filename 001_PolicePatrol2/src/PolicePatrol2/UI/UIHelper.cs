@@ -169,6 +169,11 @@ namespace PolicePatrol2.UI
         /// </summary>
         public void ShowPopUpLevelAndGem(string itemName, int level, int gem, int index, UnlockItem item)
         {
+            // A lock still shown for an item already bought free asks nothing, so it is never paid twice.
+            if (item == UnlockItem.Vehicle ? DatabaseManager.Instance.VehiclesData.VehiclesSorted[index].unlockedLevel : DatabaseManager.Instance.GunsData.Guns[index].unlockedLevel)
+            {
+                return;
+            }
             PopUpController.Show(string.Format(levelAndGemMessage.message, itemName, level, gem), () =>
             {
                 bool unlocked = item == UnlockItem.Vehicle
