@@ -11,10 +11,25 @@ namespace Deema
     {
         const float FillDelay = 1f;
 
+        static bool noFillNext;
+
+        /// <summary>Stand-in only, for a test's own call: the next request finds no ad.</summary>
+        public static void NoFillNext()
+        {
+            noFillNext = true;
+        }
+
         public static void RequestNativeAd(Action<NativeResponse> onResponse, Action<string> onError)
         {
+            bool noFill = noFillNext;
+            noFillNext = false;
             AdClock.After(FillDelay, () =>
             {
+                if (noFill)
+                {
+                    onError("no ad");
+                    return;
+                }
                 string id = Guid.NewGuid().ToString("N");
                 onResponse(new NativeResponse(id, new NativeAssets
                 {

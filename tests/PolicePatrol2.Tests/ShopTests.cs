@@ -128,6 +128,13 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void WithoutADeemaAdTheShopShowsTapsellPlusNativeAd()
+        {
+            Deema.DeemaAds.NoFillNext();
+            Assert.Contains("NativeAdPopUp/root/title: TapsellPlus native ad", Play("press MainPageController.GoToShop", "wait 5", "screen"));
+        }
+
+        [Fact]
         public void MissionResultShowsTheDeemaNativeAdOnNextAndTheNextStepHidesIt()
         {
             UIManager.ChangePage = PagesEnum.MissionState;
