@@ -45,11 +45,6 @@ namespace UnityEngine
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
 
-        public static Color operator *(Color c, float f)
-        {
-            return new Color(c.r * f, c.g * f, c.b * f, c.a * f);
-        }
-
         public static Color operator *(float f, Color c)
         {
             return new Color(c.r * f, c.g * f, c.b * f, c.a * f);

@@ -14,12 +14,5 @@ namespace UnityEngine
         {
             return layerMask.mask;
         }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask result;
-            result.mask = intVal;
-            return result;
-        }
     }
 }
