@@ -17,7 +17,6 @@ namespace UnityEngine
         public string tooltip { get; set; }
 
         public GUIContent() : this("", "") { }
-        public GUIContent(string text) : this(text, "") { }
         public GUIContent(string text, string tooltip) { this.text = text ?? ""; this.tooltip = tooltip ?? ""; }
     }
 
