@@ -12,12 +12,6 @@ namespace UnityEngine
 
         /// <summary>Length in seconds: samples per channel divided by the sample rate.</summary>
         public float length { get { return m_Frequency > 0 ? (float)m_Samples / m_Frequency : 0f; } }
-
-        /// <summary>A silent clip of lengthSamples samples per channel at the given rate.</summary>
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip { name = name, m_Samples = lengthSamples, m_Frequency = frequency };
-        }
     }
 
     /// <summary>Sounds run on real (unscaled) time, as Unity's audio is not slowed or paused by Time.timeScale.</summary>
@@ -26,7 +20,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         [SerializeField] float m_Volume = 1f;
 
         bool playing, paused;
@@ -68,22 +61,6 @@ namespace UnityEngine
         {
             playing = paused = false;
             oneShotEnd = float.NegativeInfinity;
-        }
-
-        public void Pause()
-        {
-            if (paused) return;
-            paused = true;
-            clipLeft = clipEnd - Now;
-            oneShotLeft = oneShotEnd - Now;
-        }
-
-        public void UnPause()
-        {
-            if (!paused) return;
-            paused = false;
-            clipEnd = Now + clipLeft;
-            oneShotEnd = Now + oneShotLeft;
         }
     }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
         public RenderTexture targetTexture;
 
@@ -24,9 +23,6 @@ namespace UnityEngine
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
         public float aspect { get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; } }
 
-        /// <summary>Nothing is drawn here.</summary>
-        public void Render() { }
-
         /// <summary>Viewport point: x and y from 0 to 1 across the view, z the distance in front of the camera.</summary>
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
@@ -40,16 +36,6 @@ namespace UnityEngine
         {
             Vector3 v = WorldToViewportPoint(position);
             return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-        }
-
-        /// <summary>The world point at screen (x, y) that lies z units in front of the camera.</summary>
-        public Vector3 ScreenToWorldPoint(Vector3 position)
-        {
-            float halfHeight = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * position.z;
-            float vx = pixelWidth == 0 ? 0f : position.x / pixelWidth * 2f - 1f;
-            float vy = pixelHeight == 0 ? 0f : position.y / pixelHeight * 2f - 1f;
-            var local = new Vector3(vx * halfHeight * aspect, vy * halfHeight, position.z);
-            return transform.position + transform.rotation * local;
         }
     }
 

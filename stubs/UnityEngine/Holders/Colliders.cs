@@ -4,7 +4,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
 
         public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
     }
@@ -12,7 +11,6 @@ namespace UnityEngine
     public class SphereCollider : Collider
     {
         public Vector3 center;
-        public float radius = 0.5f;
     }
 
     public class MeshCollider : Collider
@@ -33,28 +31,18 @@ namespace UnityEngine
 
     public struct WheelHit
     {
-        public Collider collider;
         public Vector3 point;
-        public Vector3 normal;
-        public float force;
-        public float forwardSlip;
-        public float sidewaysSlip;
     }
 
     public class WheelCollider : Collider
     {
-        public Vector3 center;
         public float radius = 0.5f;
         public float suspensionDistance = 0.3f;
         public float mass = 20f;
         public float motorTorque;
         public float brakeTorque;
         public float steerAngle;
-        public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumSlip = 0.4f, extremumValue = 1f, asymptoteSlip = 0.8f, asymptoteValue = 0.5f, stiffness = 1f };
-        public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 0.2f, extremumValue = 1f, asymptoteSlip = 0.5f, asymptoteValue = 0.75f, stiffness = 1f };
 
-        /// <summary>No wheel turns here.</summary>
-        public float rpm { get { return 0f; } }
         public bool isGrounded { get { return false; } }
 
         public bool GetGroundHit(out WheelHit hit)

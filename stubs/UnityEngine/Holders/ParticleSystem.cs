@@ -39,9 +39,6 @@ namespace UnityEngine
         }
 
         /// <summary>Moves the system's clock on by t seconds (from the start when restart is set).</summary>
-        public void Simulate(float t) { Simulate(t, true, true); }
-        public void Simulate(float t, bool withChildren) { Simulate(t, withChildren, true); }
-
         public void Simulate(float t, bool withChildren, bool restart)
         {
             if (restart) startedAt = Time.time;
@@ -57,7 +54,6 @@ namespace UnityEngine
 
             internal EmissionModule(ParticleSystem system) { this.system = system; }
 
-            public bool enabled { get { return system.m_EmissionEnabled; } set { system.m_EmissionEnabled = value; } }
             public MinMaxCurve rateOverTime { get { return system.m_RateOverTime; } set { system.m_RateOverTime = value; } }
         }
 

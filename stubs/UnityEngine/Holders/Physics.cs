@@ -1,11 +1,9 @@
-// Stand-in for UnityEngine.Physics, Ray, RaycastHit, Collision and ContactPoint (Unity is not on this machine): no physics world; every raycast hits nothing, and collisions happen only when the host makes one.
+// Stand-in for UnityEngine.Physics, Ray, RaycastHit, Collision and ContactPoint (Unity is not on this machine): no physics world; every raycast hits nothing and nothing collides.
 namespace UnityEngine
 {
     public enum QueryTriggerInteraction
     {
         UseGlobal = 0,
-        Ignore = 1,
-        Collide = 2,
     }
 
     public struct Ray
@@ -18,11 +16,6 @@ namespace UnityEngine
             originValue = origin;
             directionValue = direction.normalized;
         }
-
-        public Vector3 origin { get { return originValue; } set { originValue = value; } }
-        public Vector3 direction { get { return directionValue; } set { directionValue = value.normalized; } }
-
-        public Vector3 GetPoint(float distance) { return originValue + directionValue * distance; }
     }
 
     public struct RaycastHit
@@ -31,7 +24,6 @@ namespace UnityEngine
         public Vector3 point { get { return Vector3.zero; } }
         public Vector3 normal { get { return Vector3.zero; } }
         public float distance { get { return 0f; } }
-        public Rigidbody rigidbody { get { return null; } }
         public Transform transform { get { return null; } }
     }
 
@@ -39,9 +31,6 @@ namespace UnityEngine
     {
         public const int IgnoreRaycastLayer = 1 << 2;
         public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
-
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 
         public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
@@ -51,11 +40,6 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
             hitInfo = new RaycastHit();
-            return false;
-        }
-
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
-        {
             return false;
         }
 
@@ -71,15 +55,7 @@ namespace UnityEngine
         readonly Vector3 pointValue;
         readonly Vector3 normalValue;
 
-        /// <summary>Stand-in only: a contact the host makes for a collision it reports.</summary>
-        public ContactPoint(Vector3 point, Vector3 normal)
-        {
-            pointValue = point;
-            normalValue = normal;
-        }
-
         public Vector3 point { get { return pointValue; } }
-        public Vector3 normal { get { return normalValue; } }
     }
 
     public class Collision
@@ -87,14 +63,6 @@ namespace UnityEngine
         readonly Collider colliderValue;
         readonly Vector3 relativeVelocityValue;
         readonly ContactPoint[] contactsValue;
-
-        /// <summary>Stand-in only: a collision with the given collider, for the host to pass to OnCollision*.</summary>
-        public Collision(Collider collider, Vector3 relativeVelocity, params ContactPoint[] contacts)
-        {
-            colliderValue = collider;
-            relativeVelocityValue = relativeVelocity;
-            contactsValue = contacts ?? new ContactPoint[0];
-        }
 
         public Collider collider { get { return colliderValue; } }
         public GameObject gameObject { get { return colliderValue != null ? colliderValue.gameObject : null; } }

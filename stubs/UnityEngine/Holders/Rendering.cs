@@ -62,12 +62,6 @@ namespace UnityEngine
 
         Material() { }
 
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-            name = shader != null ? shader.name : "";
-        }
-
         public Material(Material source)
         {
             name = source.name;
@@ -76,9 +70,6 @@ namespace UnityEngine
             foreach (var p in source.floats) floats[p.Key] = p.Value;
             foreach (var p in source.textures) textures[p.Key] = p.Value;
         }
-
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         public void SetColor(string name, Color value) { colors[name] = value; }
         public Color GetColor(string name) { return colors.TryGetValue(name, out var c) ? c : Color.white; }
@@ -91,9 +82,6 @@ namespace UnityEngine
     public class Shader : Object
     {
         Shader() { }
-
-        /// <summary>No shaders are compiled here: any name gives a shader object of that name.</summary>
-        public static Shader Find(string name) { return new Shader { name = name }; }
     }
 
     public class Mesh : Object
@@ -116,12 +104,10 @@ namespace UnityEngine
 
     public static class RenderSettings
     {
-        public static bool fog { get; set; }
         public static Color fogColor { get; set; } = Color.gray;
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; } = 300f;
         public static Color ambientLight { get; set; } = Color.gray;
-        public static Material skybox { get; set; }
     }
 
     public static class QualitySettings
@@ -131,7 +117,6 @@ namespace UnityEngine
         /// <summary>Unity's default quality levels.</summary>
         public static string[] names { get { return new[] { "Very Low", "Low", "Medium", "High", "Very High", "Ultra" }; } }
 
-        public static int GetQualityLevel() { return level; }
         public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
         public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = Mathf.Clamp(index, 0, names.Length - 1); }
     }

@@ -5,16 +5,12 @@ namespace UnityEngine
     {
         Force = 0,
         Impulse = 1,
-        VelocityChange = 2,
         Acceleration = 5,
     }
 
     public class Rigidbody : Component
     {
         public float mass = 1f;
-        public float drag;
-        public float angularDrag = 0.05f;
-        public bool useGravity = true;
         public bool isKinematic;
         public Vector3 velocity;
         public Vector3 angularVelocity;
@@ -23,10 +19,6 @@ namespace UnityEngine
         /// <summary>Along the body's local axes; no colliders shape it here.</summary>
         public Vector3 inertiaTensor = Vector3.one;
 
-        bool sleeping;
-
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
         public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 
         public void MovePosition(Vector3 position) { transform.position = position; }
@@ -36,11 +28,9 @@ namespace UnityEngine
         public void AddForce(Vector3 force, ForceMode mode)
         {
             if (isKinematic) return;
-            sleeping = false;
             velocity += VelocityChange(force, mode, mass);
         }
 
-        public void AddRelativeForce(Vector3 force) { AddRelativeForce(force, ForceMode.Force); }
         public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.rotation * force, mode); }
 
         public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
@@ -48,7 +38,6 @@ namespace UnityEngine
         public void AddTorque(Vector3 torque, ForceMode mode)
         {
             if (isKinematic) return;
-            sleeping = false;
             Quaternion r = transform.rotation;
             Vector3 local = Quaternion.Inverse(r) * torque;
             bool byInertia = mode == ForceMode.Force || mode == ForceMode.Impulse;
@@ -68,16 +57,6 @@ namespace UnityEngine
             AddForce(force, mode);
             AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
         }
-
-        public void Sleep()
-        {
-            sleeping = true;
-            velocity = Vector3.zero;
-            angularVelocity = Vector3.zero;
-        }
-
-        public void WakeUp() { sleeping = false; }
-        public bool IsSleeping() { return sleeping; }
 
         // Force and Acceleration act over one physics step; Force and Impulse are divided by the mass.
         static Vector3 VelocityChange(Vector3 force, ForceMode mode, float mass)

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         RGB24 = 3,
         RGBA32 = 4,
-        ARGB32 = 5,
     }
 
     public class Texture : Object
@@ -38,13 +37,10 @@ namespace UnityEngine
             m_Format = textureFormat;
         }
 
-        public TextureFormat format { get { return m_Format; } }
-
         /// <summary>Nothing is rendered here, so there is nothing to read: the size stays as it is.</summary>
         public void ReadPixels(Rect source, int destX, int destY) { }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
 
         /// <summary>A valid PNG of the texture's size, all black (opaque where the format has alpha).</summary>
         public byte[] EncodeToPNG()
@@ -58,15 +54,6 @@ namespace UnityEngine
         [SerializeField] int m_Depth;
 
         RenderTexture() { }
-
-        public RenderTexture(int width, int height, int depth)
-        {
-            this.width = width;
-            this.height = height;
-            m_Depth = depth;
-        }
-
-        public int depth { get { return m_Depth; } set { m_Depth = value; } }
     }
 
     public class Sprite : Object
@@ -76,15 +63,6 @@ namespace UnityEngine
         [SerializeField] Vector2 m_Pivot;
 
         Sprite() { }
-
-        public Texture2D texture { get { return m_Texture; } }
-        public Rect rect { get { return m_Rect; } }
-        public Vector2 pivot { get { return m_Pivot; } }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
-        {
-            return new Sprite { m_Texture = texture, m_Rect = rect, m_Pivot = pivot, name = texture != null ? texture.name : "" };
-        }
     }
 
     /// <summary>Writes an 8-bit RGB or RGBA PNG with every pixel black (alpha 255), deflated with zlib.</summary>
