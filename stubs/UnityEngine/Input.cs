@@ -22,14 +22,6 @@ namespace UnityEngine
         /// <summary>Stand-in only: the host taps a key; it reads as down during the coming frame.</summary>
         public static void PressKey(KeyCode key) { down.Add(key); }
 
-        /// <summary>Stand-in only: the host presses or releases a mouse button for the coming frame.</summary>
-        public static void SetMouseButton(int button, bool pressed)
-        {
-            if (pressed && !mouseHeld[button]) mouseDown[button] = true;
-            if (!pressed && mouseHeld[button]) mouseUp[button] = true;
-            mouseHeld[button] = pressed;
-        }
-
         internal static void EndFrame()
         {
             down.Clear();

@@ -18,7 +18,6 @@ namespace UnityEngine
 
         public static int GetInt(string key) { return GetInt(key, 0); }
         public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-        public static float GetFloat(string key) { return GetFloat(key, 0f); }
         public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
@@ -37,15 +36,6 @@ namespace UnityEngine
             lock (gate)
             {
                 if (Current().Remove(key)) Write();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (gate)
-            {
-                Current().Clear();
-                Write();
             }
         }
 

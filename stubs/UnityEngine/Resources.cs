@@ -17,7 +17,6 @@ namespace UnityEngine
 
         static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 
         public static Object Load(string path, Type systemTypeInstance)
@@ -80,8 +79,6 @@ namespace UnityEngine
                 return bom ? Encoding.UTF8.GetString(data, 3, data.Length - 3) : Encoding.UTF8.GetString(data);
             }
         }
-
-        public byte[] bytes { get { return (byte[])data.Clone(); } }
 
         public override string ToString() { return text; }
     }

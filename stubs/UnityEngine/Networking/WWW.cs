@@ -14,8 +14,6 @@ namespace UnityEngine
             request.SendWebRequest();
         }
 
-        public bool isDone { get { return request.isDone; } }
-
         public override bool keepWaiting { get { return !request.isDone; } }
 
         public string error
