@@ -128,7 +128,6 @@ namespace PolicePatrol2.Core.Managers
         public void ResourceMechanicSource(int amount, ResourceItems item, ResourceID id) { Resource(GAResourceFlowType.Source, Mechanic, amount, item, id); }
         public void ResourceMechanicSink(int amount, ResourceItems item, ResourceID id) { Resource(GAResourceFlowType.Sink, Mechanic, amount, item, id); }
         public void ResourceXpSource(int amount, ResourceItems item, ResourceID id) { Resource(GAResourceFlowType.Source, Xp, amount, item, id); }
-        public void ResourceXpSink(int amount, ResourceItems item, ResourceID id) { Resource(GAResourceFlowType.Sink, Xp, amount, item, id); }
 
         public void ProgressLevelsStart(string chapter, string level)
         {
@@ -169,11 +168,6 @@ namespace PolicePatrol2.Core.Managers
         public void ProgressTimeTrialFail(string level)
         {
             GameAnalytics.NewProgressionEvent(GAProgressionStatus.Fail, TimeTrial, level);
-        }
-
-        public void ProgressTimeTrialQuit(string level)
-        {
-            GameAnalytics.NewDesignEvent("Quit:" + TimeTrial + ":" + level);
         }
 
         public void EventUsingAbility(string ability)
