@@ -96,7 +96,6 @@ namespace UnityEngine
         internal static void AddBehaviour(Behaviour b) { behaviours.Add(b); }
 
         internal static IEnumerable<GameObject> AllGameObjects() { return gameObjects.Where(g => g.InScene).ToList(); }
-        internal static IEnumerable<GameObject> Roots() { return AllGameObjects().Where(g => g.transform.parent == null); }
 
         internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
         {
@@ -291,8 +290,6 @@ namespace UnityEngine
         {
             invocations.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
         }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) { return invocations.Any(i => i.owner == owner && i.method == method); }
 
         static void RunInvokes()
         {

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's colliders (Collider, SphereCollider, MeshCollider, WheelCollider, WheelHit, WheelFrictionCurve) (Unity is not on this machine): value holders; nothing collides and wheels never touch ground.
+// Stand-in for UnityEngine's colliders (Collider, SphereCollider, MeshCollider, WheelCollider, WheelHit) (Unity is not on this machine): value holders; nothing collides and wheels never touch ground.
 namespace UnityEngine
 {
     public class Collider : Component
@@ -17,16 +17,6 @@ namespace UnityEngine
     {
         public bool convex;
         public Mesh sharedMesh;
-    }
-
-    [System.Serializable]
-    public struct WheelFrictionCurve
-    {
-        public float extremumSlip;
-        public float extremumValue;
-        public float asymptoteSlip;
-        public float asymptoteValue;
-        public float stiffness;
     }
 
     public struct WheelHit

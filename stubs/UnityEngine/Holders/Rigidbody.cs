@@ -31,8 +31,6 @@ namespace UnityEngine
             velocity += VelocityChange(force, mode, mass);
         }
 
-        public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.rotation * force, mode); }
-
         public void AddTorque(Vector3 torque) { AddTorque(torque, ForceMode.Force); }
 
         public void AddTorque(Vector3 torque, ForceMode mode)

@@ -41,11 +41,6 @@ namespace UnityEngine.Events
             if (call != null) calls.Add(call);
         }
 
-        protected void RemoveCall(Delegate call)
-        {
-            if (call != null) calls.RemoveAll(c => c.Equals(call));
-        }
-
         public void RemoveAllListeners() { calls.Clear(); }
 
         /// <summary>The listeners to call now: added or removed during an Invoke, they count from the next one.</summary>
