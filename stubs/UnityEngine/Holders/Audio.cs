@@ -24,7 +24,6 @@ namespace UnityEngine
 
         bool playing, paused;
         float clipEnd, oneShotEnd = float.NegativeInfinity;
-        float clipLeft, oneShotLeft;   // what was left of each when paused
 
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
 

@@ -53,7 +53,6 @@ namespace UnityEngine
     public struct ContactPoint
     {
         readonly Vector3 pointValue;
-        readonly Vector3 normalValue;
 
         public Vector3 point { get { return pointValue; } }
     }
