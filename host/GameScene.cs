@@ -291,7 +291,7 @@ namespace PolicePatrol2.Host
             foreach (var go in created) Wire(go, 0);
             foreach (var folder in resourcePrefabs) ResourcePrefabs(folder.Key, folder.Value);
             foreach (var part in resourceParts) ResourcePart(part.Key, part.Value);
-            foreach (var go in created) go.SetActive(true);
+            Engine.LoadScene(created);
             Engine.Step();
         }
 

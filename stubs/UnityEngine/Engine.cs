@@ -86,6 +86,14 @@ namespace UnityEngine
             PlayerPrefs.Reload();
         }
 
+        /// <summary>Loads the scene's root objects as Unity does: every one is active before the first Awake runs,
+        /// then each is awoken in turn.</summary>
+        public static void LoadScene(List<GameObject> roots)
+        {
+            foreach (var go in roots) go.active = true;
+            foreach (var go in roots) go.Activate();
+        }
+
         /// <summary>Runs an action on the main thread during the next frame (finished web requests).</summary>
         public static void RunOnMainThread(Action action) { mainThreadQueue.Enqueue(action); arrived.Set(); }
 

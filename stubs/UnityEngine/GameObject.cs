@@ -9,7 +9,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        bool active = true;
+        internal bool active = true;
         internal bool isAsset;
 
         public string tag = "Untagged";

@@ -38,9 +38,7 @@ namespace PolicePatrol2.Tests
             string locked = Play("press GarageMenuController.ChangeItem true", "screen");
             Assert.Contains("Garage/lockPanel/lockLevelNeeded: 3", locked);
             Assert.Contains("opens at level 3. Unlock it now for 20 gems?", Play("click Garage/lockPanel", "screen"));
-            Play("press PopUpController.Yes");
-            Assert.DoesNotContain("Unlock it now", Play("click Garage/lockPanel", "screen"));
-            string unlocked = Play("press GarageMenuController.ChangeItem false", "press GarageMenuController.ChangeItem true", "screen");
+            string unlocked = Play("press PopUpController.Yes", "screen");
             Assert.Contains("Canvas/gemTxt: 30", unlocked);
             Assert.DoesNotContain("lockLevelNeeded", unlocked);
             string refused = Play("press GarageMenuController.ApplyBuy", "press PopUpController.Yes", "screen");
@@ -86,11 +84,12 @@ namespace PolicePatrol2.Tests
         {
             Damage(450);
             // The repair clock counts whole saved seconds from the wall clock, so the last digit may vary.
-            Assert.Contains("Garage/root/timerTxt: 00:5", Play("press MainPageController.GoToGarage", "wait 1", "screen"));
-            Assert.DoesNotContain("timerTxt", Play("wait 60", "screen"));
+            Assert.Contains("Garage/root/timerTxt: 01:4", Play("press MainPageController.GoToGarage", "wait 1", "screen"));
+            Assert.DoesNotContain("timerTxt", Play("wait 110", "screen"));
             Assert.False(Vehicles.vehicleNow.repairing);
-            Assert.InRange(Vehicles.vehicleNow.curHealth, 58, 62);
-            Assert.Contains("Canvas/gemTxt: 49", Play("press GarageMenuController.RepairNow", "screen"));
+            Assert.Equal(100, Vehicles.vehicleNow.curHealth);
+            Damage(450);
+            Assert.Contains("Canvas/gemTxt: 49", Play("key Escape", "wait 1", "press MainPageController.GoToGarage", "press GarageMenuController.RepairNow", "screen"));
             Assert.Equal(100, Vehicles.vehicleNow.curHealth);
         }
 
@@ -102,9 +101,9 @@ namespace PolicePatrol2.Tests
             Play("key Escape", "wait 1", "press MainPageController.GoToGarage");
             string refused = Play("press GarageMenuController.RepairIncreaseTime", "wait 1", "screen");
             Assert.Contains("You do not have enough coins.", refused);
-            Assert.Contains("Garage/root/timerTxt: 02:5", refused);
+            Assert.Contains("Garage/root/timerTxt: 03:3", refused);
             DatabaseManager.Instance.CurrencyData.AddCoin(10000, Core.Managers.AnalyticsManager.ResourceItems.Test, Core.Managers.AnalyticsManager.ResourceID.Test);
-            Assert.Contains("Garage/root/timerTxt: 00:1", Play("press PopUpController.Yes", "press GarageMenuController.RepairIncreaseTime", "wait 1", "screen"));
+            Assert.Contains("Garage/root/timerTxt: 00:2", Play("press PopUpController.Yes", "press GarageMenuController.RepairIncreaseTime", "wait 1", "screen"));
         }
 
         [Fact]
@@ -115,24 +114,31 @@ namespace PolicePatrol2.Tests
             Assert.Equal(9, DatabaseManager.Instance.CurrencyData.Mechanic);
             Assert.Equal(100, Vehicles.vehicleNow.curHealth);
             Assert.Contains("Canvas/gemTxt: 50", shown);
+            Assert.Contains("Garage/mechanicCountTxt: 9", shown);
         }
-    
+
 
         [Fact]
         public void AnExhibitionCardBuysAndItsChoiceIsSaved()
         {
             const string Card206 = "click Exhibition/itemsRoot/itemPrefab(Clone)[1]";
+            const string CardPersia = "click Exhibition/itemsRoot/itemPrefab(Clone)[2]";
             Assert.Contains("Canvas/coinTxt: 2000", Play("press MainPageController.GoToExhibition", Card206, "press PopUpController.Yes", "screen"));
-            Play(Card206);
+            Assert.Contains("Unlock it now for 20 gems?", Play(CardPersia, "screen"));
+            string unlocked = Play("press PopUpController.Yes", "screen");
+            Assert.Contains("Canvas/gemTxt: 30", unlocked);
+            Assert.DoesNotContain("lvlNeededTxt", unlocked);
+            Assert.Contains("priceRoot/priceTxt: 128000", unlocked);
             Restart();
             Assert.Equal(1, Vehicles.indexSelected);
+            Assert.Contains("You do not have enough coins.", Play("press MainPageController.GoToExhibition", CardPersia, "press PopUpController.Yes", "screen"));
         }
 
         [Fact]
         public void ABrokenExhibitionCardRepairsForGems()
         {
             Damage(450);
-            Assert.Contains("Exhibition/itemsRoot/itemPrefab(Clone)/fixRoot/repairingTimeTxt: 00:5", Play("press MainPageController.GoToExhibition", "wait 1", "screen"));
+            Assert.Contains("Exhibition/itemsRoot/itemPrefab(Clone)/fixRoot/repairingTimeTxt: 01:4", Play("press MainPageController.GoToExhibition", "wait 1", "screen"));
             Assert.Contains("Repair it now for 1 gems?", Play("click Exhibition/itemsRoot/itemPrefab(Clone)[0]", "screen"));
             Assert.Contains("Canvas/gemTxt: 49", Play("press PopUpController.Yes", "screen"));
             Assert.Equal(100, Vehicles.vehicleNow.curHealth);

@@ -29,6 +29,18 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void ARestartDuringARepairKeepsABoughtCarAndAUsedCode()
+        {
+            Redeem("POLICE2");
+            Play("press MainPageController.GoToGarage", "press GarageMenuController.ChangeItem true", "press GarageMenuController.ApplyBuy", "press PopUpController.Yes",
+                "press Health.ApplyDamage 450", "press VehicleCarPlayerManager.SaveHealth", "key Escape", "wait 1", "press MainPageController.GoToGarage", "wait 1");
+            Restart();
+            Assert.Equal(1, DatabaseManager.Instance.VehiclesData.indexSelected);
+            Assert.True(DatabaseManager.Instance.VehiclesData.vehicleNow.repairing);
+            Assert.Contains("Canvas/coinTxt: 7000", Redeem("POLICE2"));
+        }
+
+        [Fact]
         public void EscapeOnTheMenuAsksToExitNoStaysYesQuits()
         {
             bool quit = false;

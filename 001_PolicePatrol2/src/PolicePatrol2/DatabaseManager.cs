@@ -680,8 +680,9 @@ namespace PolicePatrol2
                     DatabaseManager.Instance.CurrencyData.AddCoin(-vehiclesSorted[index].Price, AnalyticsManager.ResourceItems.Car, GetAnalyticsCarID(vehiclesSorted[index].name));
                     vehiclesSorted[index].bought = true;
                     indexSelected = index;
-                    // A full Save, which includes the selected index, runs only when the balance
-                    // after payment equals coinBase. Otherwise only the bought vehicle is saved.
+                    SaveIndexSelected();
+                    // A full Save runs only when the balance after payment equals coinBase.
+                    // Otherwise only the bought vehicle is saved.
                     if (DatabaseManager.Instance.CurrencyData.Coin == DatabaseManager.Instance.CurrencyData.coinBase)
                         Save();
                     else

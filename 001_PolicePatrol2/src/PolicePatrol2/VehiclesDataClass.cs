@@ -573,12 +573,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        // The cast truncates the remaining minutes before they become seconds: 10
-                        // minutes at health 0.45 is 5.5, kept as 5, so 300 s. Integer division by
+                        // The remaining minutes become seconds before the cast: 10 minutes at
+                        // health 0.45 is 5.5, so 330 s. Integer division by
                         // CanPlayAfterFullRepairValue throws if that value is 0. This uses
                         // HealthState, not progress, so it is the total counted from the start of
                         // repair.
-                        return (int)(PriceToMinutesForFullRepair - HealthState * PriceToMinutesForFullRepair) * 60 / CanPlayAfterFullRepairValue;
+                        return (int)((PriceToMinutesForFullRepair - HealthState * PriceToMinutesForFullRepair) * 60) / CanPlayAfterFullRepairValue;
                     }
                 }
 

@@ -102,7 +102,7 @@ namespace PolicePatrol2.UI
                 state = StateEnum.NotAvailable;
             else if (item.bought)
                 state = StateEnum.Default;
-            else if (item.levelNeeded > DatabaseManager.Instance.CurrencyData.LevelNowVisual)
+            else if (item.levelNeeded > DatabaseManager.Instance.CurrencyData.LevelNowVisual && !item.unlockedLevel)
                 state = StateEnum.Lock;
             else state = StateEnum.Buy;
 

@@ -302,7 +302,7 @@ namespace PolicePatrol2.UI
                 customizeItemsPanel.SetBool("HideForce", false);
             });
         }
-        private void InitItem(bool initPanels = true, bool previewShow = false)
+        public void InitItem(bool initPanels = true, bool previewShow = false)
         {
             // The integer Random.Range excludes its upper bound, so any index into carSelect is
             // valid. The array must not be empty.
@@ -1853,6 +1853,7 @@ namespace PolicePatrol2.UI
                 if (!DatabaseManager.Instance.VehiclesData.isAlwaysRepair)
                 {
                     DatabaseManager.Instance.CurrencyData.AddMechanic(-1, AnalyticsManager.ResourceItems.Test, AnalyticsManager.ResourceID.Test);
+                    mechanicCountTxt.text = DatabaseManager.Instance.CurrencyData.Mechanic.ToString();
                 }
                 vehicleNow.ApplyRepairNow(true);
                 AudioManager.Instance.SFX.PlayClick(AudioManager.SFXDataClass.DefaultSFXEnum.Click);

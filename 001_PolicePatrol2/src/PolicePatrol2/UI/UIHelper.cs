@@ -186,6 +186,14 @@ namespace PolicePatrol2.UI
                     {
                         MonoBehaviourUI<GunStorePageController>.Instance.InitItem();
                     }
+                    else if (MonoBehaviourUI<ExhibitionPage>.Instance.show)
+                    {
+                        MonoBehaviourUI<ExhibitionPage>.Instance.Show();
+                    }
+                    else
+                    {
+                        MonoBehaviourUI<GarageMenuController>.Instance.InitItem();
+                    }
                 }
                 else
                 {
