@@ -252,6 +252,13 @@ namespace PolicePatrol2.Host
             { "TimeTrial/Finish", new[] { "TriggerController.Events", "TimeTrialManager.Win" } },
         };
 
+        /// <summary>Buttons of root objects (root/button) wired in the inspector to a public method (Type.Method) of
+        /// a component on that root.</summary>
+        static readonly Dictionary<string, string> buttons = new Dictionary<string, string>
+        {
+            { "WheelOfFortune/closeBtn", "WheelOfFortunePopUpController.Hide" },
+        };
+
         /// <summary>Tags of root objects.</summary>
         static readonly Dictionary<string, string> tags = new Dictionary<string, string>
         {
@@ -289,6 +296,14 @@ namespace PolicePatrol2.Host
                 created.Add(go);
             }
             foreach (var go in created) Wire(go, 0);
+            foreach (var button in buttons)
+            {
+                string[] path = button.Key.Split('/');
+                var root = created.First(go => go.name == path[0]);
+                var child = new GameObject(path[1], typeof(RectTransform), typeof(Image), typeof(Button));
+                child.transform.SetParent(root.transform, false);
+                WireEvent(child, root, "Button.m_OnClick", button.Value);
+            }
             foreach (var folder in resourcePrefabs) ResourcePrefabs(folder.Key, folder.Value);
             foreach (var part in resourceParts) ResourcePart(part.Key, part.Value);
             foreach (var go in created) go.SetActive(true);
