@@ -154,7 +154,9 @@ namespace PolicePatrol2.Host
                 var page = root.GetComponent<PolicePatrol2.UI.MonoBehaviourUI>();
                 var popup = root.GetComponents<MonoBehaviour>().FirstOrDefault(c => page == null && ShowField(c) != null);
                 if ((page != null && !page.show) || (popup != null && !(bool)ShowField(popup).GetValue(popup))) continue;
-                var texts = root.GetComponentsInChildren<Text>().Where(t => t.enabled && t.text.Trim().Length > 0).ToList();
+                // A panel whose Animator last played its "Hide" state shows none of its texts.
+                var texts = root.GetComponentsInChildren<Text>().Where(t => t.enabled && t.text.Trim().Length > 0
+                    && (t.GetComponentInParent<Animator>() == null || t.GetComponentInParent<Animator>().lastState != "Hide")).ToList();
                 var fields = root.GetComponentsInChildren<InputField>();
                 if (texts.Count == 0 && fields.Length == 0 && page == null && popup == null) continue;
                 sb.AppendLine("[" + root.name + (page != null ? " page]" : popup != null ? " popup]" : "]"));

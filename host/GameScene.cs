@@ -137,6 +137,16 @@ namespace PolicePatrol2.Host
             { "ExhibitionItem.priceTxt", "priceRoot" },
             { "ExhibitionItem.lvlNeededTxt", "lockRoot" },
             { "ExhibitionItem.repairingTimeTxt", "fixRoot" },
+            { "RewardPanelClass.earnedCoinTxt", "earnedCoinPanel" },
+            { "RewardPanelClass.earndXPTxt", "earndXPPanel" },
+            { "LevelInfoClass.rewardTxt", "rewardPanel" },
+            { "LevelInfoClass.recordHeader", "Records" },
+            { "LevelInfoClass.GoldTime", "Records" },
+            { "LevelInfoClass.SilverTime", "Records" },
+            { "LevelInfoClass.BoronzTime", "Records" },
+            { "TimeTrialPanelClass.timeToPlayTxt", "timeToPlayPanel" },
+            { "OutOfArenaDataClass.timerTxt", "animator" },
+            { "OutOfArenaDataClass.cautionTxt", "animator" },
         };
 
         /// <summary>Arrays of scene objects (declaring type.field) and how many the scene holds.</summary>
@@ -176,6 +186,8 @@ namespace PolicePatrol2.Host
         {
             "NativeAdPopUpController",
             "NativeAdMessageClass",
+            "RewardPanelClass",
+            "SnapshotPageController",
         };
 
         /// <summary>Scene objects (declaring type.field) that sit deeper than their owner's child: the path of
@@ -189,6 +201,7 @@ namespace PolicePatrol2.Host
             { "DialogManager.charPic", "Portrait" },
             { "DialogManager.messageTxt", "Bubble" },
             { "VehicleControlHUDController.cinematicSkipBtn", "CinematicSkip" },
+            { "ShopPageController.rewardWatchVideoTxt", "VideoTimer" },
         };
 
         /// <summary>Components on the innermost object of a holder path (declaring type.field).</summary>

@@ -143,7 +143,7 @@ namespace PolicePatrol2.Tests
         {
             int shared = NativeShare.Shared.Count;
             bool hadStorage = Directory.Exists("/storage");
-            Play("press MainPageController.GoToGarage", "press GarageMenuController.ApplyOrbitMode", "click Snapshot/btn", "wait 2");
+            Play("press MainPageController.GoToGarage", "press GarageMenuController.ApplyOrbitMode", "click Snapshot/root/btn", "wait 2");
             string file = NativeGallery.SavedFiles.Last();
             try
             {

@@ -28,16 +28,16 @@ namespace PolicePatrol2.Tests
         {
             string info = OpenLevelInfo(0);
             Assert.Contains("Map/titleTxt: ۱ ﻪﻠﺣﺮﻣ", info);
-            Assert.Contains("Map/rewardTxt: 500", info);
-            Assert.Contains("Map/GoldTime: 1:12", info);
-            Assert.Contains("Map/SilverTime: 1:36", info);
-            Assert.Contains("Map/BoronzTime: 2:00", info);
+            Assert.Contains("Map/rewardPanel/rewardTxt: 500", info);
+            Assert.Contains("Map/Records/GoldTime: 1:12", info);
+            Assert.Contains("Map/Records/SilverTime: 1:36", info);
+            Assert.Contains("Map/Records/BoronzTime: 2:00", info);
             Assert.Contains("HUD/timerTxt: 1:58", StartLevel());
 
             string result = WinLevel();
             Assert.Contains(Win, result);
-            Assert.Contains("MissionState/earnedCoinTxt: +500", result);
-            Assert.Contains("MissionState/earndXPTxt: +100", result);
+            Assert.Contains("MissionState/root/earnedCoinPanel/earnedCoinTxt: +500", result);
+            Assert.Contains("MissionState/root/earndXPPanel/earndXPTxt: +100", result);
             Assert.Contains("MissionState/levelTxt: 2", result);
             Restart();
             Assert.Contains("Canvas/coinTxt: 50500", Play("screen"));

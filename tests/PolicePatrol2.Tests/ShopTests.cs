@@ -78,7 +78,7 @@ namespace PolicePatrol2.Tests
         {
             string shown = Play("press MainPageController.GoToShop", "click Shop/Items5/btn", "wait 17", "screen");
             Assert.Contains("Canvas/coinTxt: 53500\n", shown);
-            Assert.Contains("Shop/rewardWatchVideoTxt: 01:5", shown);
+            Assert.Contains("Shop/VideoTimer/rewardWatchVideoTxt: 01:5", shown);
 
             Assert.Contains("Canvas/coinTxt: 53500\n", Play("click Shop/Items5/btn", "wait 17", "screen"));
         }

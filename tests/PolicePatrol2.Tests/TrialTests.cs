@@ -48,10 +48,10 @@ namespace PolicePatrol2.Tests
             UnityEngine.Random.InitState(1);
             LogIn();
             Assert.Contains("MainMenu/playCountLeftTxt: 3", Play("screen"));
-            Assert.Contains("HUD/timerTxt: 03", StartTrial());
+            Assert.Contains("HUD/animator/timerTxt: 03", StartTrial());
             string result = FinishAfter(10, out int paid);
             Assert.Contains("MissionState/endLevelTimeTxt: 10.96", result);
-            Assert.Contains("MissionState/earnedCoinTxt: +1,500", result);
+            Assert.Contains("MissionState/root/earnedCoinPanel/earnedCoinTxt: +1,500", result);
             Assert.Equal(1500, paid);
 
             string menu = Play("screen");
@@ -81,7 +81,7 @@ namespace PolicePatrol2.Tests
             Restart();
             string menu = Play("screen");
             Assert.Contains("MainMenu/playCountLeftTxt: 0", menu);
-            Assert.Matches(@"MainMenu/timeToPlayTxt: 01:0\d:\d\d", menu); // the hour and the game time run since
+            Assert.Matches(@"MainMenu/timeToPlayPanel/timeToPlayTxt: 01:0\d:\d\d", menu); // the hour and the game time run since
             string refused = Play("click MainMenu/btn", "wait 1", "screen");
             Assert.Contains("PopUp/messageTxt: No plays are left with this car. Wait for the next turn.", refused);
             Assert.DoesNotContain("Map/titleTxt", refused);
