@@ -29,11 +29,11 @@ namespace PolicePatrol2.Tests
         {
             Currency.AddXP(250, true);
             string locked = Play(Page, Helicopter, "screen");
-            Assert.Contains("You need to reach level 5.", locked);
+            Assert.Contains("ﯽﺳﺮﺑ 5 ﺢﻄﺳ ﻪﺑ ﺪﯾﺎﺑ", locked);
             Assert.Contains("Helicopter/lockPannel/levelNeededTxt: 5", locked);
             Currency.AddCoin(-49000, Core.Managers.AnalyticsManager.ResourceItems.Test, Core.Managers.AnalyticsManager.ResourceID.Test);
             string poor = Play(Car, "screen");
-            Assert.Contains("You do not have enough coins.", poor);
+            Assert.Contains("ﯼﺭﺍﺪﻧ ﯽﻓﺎﮐ ﻪﮑﺳ", poor);
             Assert.Contains("PatrolCar/counterPannel/countTxt: 1", poor);
             Assert.Equal(1000, Currency.Coin);
         }

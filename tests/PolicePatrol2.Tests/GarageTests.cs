@@ -37,14 +37,14 @@ namespace PolicePatrol2.Tests
             Play("press MainPageController.GoToGarage", "press GarageMenuController.ChangeItem true", "press GarageMenuController.ApplyBuy", "press PopUpController.Yes");
             string locked = Play("press GarageMenuController.ChangeItem true", "screen");
             Assert.Contains("Garage/lockPanel/lockLevelNeeded: 3", locked);
-            Assert.Contains("opens at level 3. Unlock it now for 20 gems?", Play("click Garage/lockPanel", "screen"));
+            Assert.Contains("؟ﯽﻨﮐ‌ﯽﻣ ﺵﺯﺎﺑ ﺱﺎﻤﻟﺍ 20 ﺎﺑ ﻥﻻﺍ ،ﺩﻮﺷ‌ﯽﻣ ﺯﺎﺑ 3 ﺢﻄﺳ ﺭﺩ", Play("click Garage/lockPanel", "screen"));
             Play("press PopUpController.Yes");
             Assert.DoesNotContain("Unlock it now", Play("click Garage/lockPanel", "screen"));
             string unlocked = Play("press GarageMenuController.ChangeItem false", "press GarageMenuController.ChangeItem true", "screen");
             Assert.Contains("Canvas/gemTxt: 30", unlocked);
             Assert.DoesNotContain("lockLevelNeeded", unlocked);
             string refused = Play("press GarageMenuController.ApplyBuy", "press PopUpController.Yes", "screen");
-            Assert.Contains("You do not have enough coins.", refused);
+            Assert.Contains("ﯼﺭﺍﺪﻧ ﯽﻓﺎﮐ ﻪﮑﺳ", refused);
             Assert.Contains("Canvas/coinTxt: 2000", refused);
         }
 
@@ -64,7 +64,7 @@ namespace PolicePatrol2.Tests
         public void AShieldWaitsForItsLevel()
         {
             Play("press MainPageController.GoToGarage", "press GarageMenuController.ShowShieldUpgradeItems", Tile2);
-            Assert.Contains("You need to reach level 2.", Play(Tile2, "screen"));
+            Assert.Contains("ﯽﺳﺮﺑ 2 ﺢﻄﺳ ﻪﺑ ﺪﯾﺎﺑ", Play(Tile2, "screen"));
             DatabaseManager.Instance.CurrencyData.AddXP(100, true);
             Assert.Contains("Canvas/coinTxt: 42000", Play("press PopUpController.Yes", Tile2, "press PopUpController.Yes", "screen"));
         }
@@ -101,7 +101,7 @@ namespace PolicePatrol2.Tests
             Damage(450);
             Play("key Escape", "wait 1", "press MainPageController.GoToGarage");
             string refused = Play("press GarageMenuController.RepairIncreaseTime", "wait 1", "screen");
-            Assert.Contains("You do not have enough coins.", refused);
+            Assert.Contains("ﯼﺭﺍﺪﻧ ﯽﻓﺎﮐ ﻪﮑﺳ", refused);
             Assert.Contains("Garage/root/timerTxt: 02:5", refused);
             DatabaseManager.Instance.CurrencyData.AddCoin(10000, Core.Managers.AnalyticsManager.ResourceItems.Test, Core.Managers.AnalyticsManager.ResourceID.Test);
             Assert.Contains("Garage/root/timerTxt: 00:1", Play("press PopUpController.Yes", "press GarageMenuController.RepairIncreaseTime", "wait 1", "screen"));
@@ -133,7 +133,7 @@ namespace PolicePatrol2.Tests
         {
             Damage(450);
             Assert.Contains("Exhibition/itemsRoot/itemPrefab(Clone)/fixRoot/repairingTimeTxt: 00:5", Play("press MainPageController.GoToExhibition", "wait 1", "screen"));
-            Assert.Contains("Repair it now for 1 gems?", Play("click Exhibition/itemsRoot/itemPrefab(Clone)[0]", "screen"));
+            Assert.Contains("؟ﯽﻨﮐ‌ﯽﻣ ﺵﺮﯿﻤﻌﺗ ﺱﺎﻤﻟﺍ 1 ﺎﺑ ﻥﻻﺍ", Play("click Exhibition/itemsRoot/itemPrefab(Clone)[0]", "screen"));
             Assert.Contains("Canvas/gemTxt: 49", Play("press PopUpController.Yes", "screen"));
             Assert.Equal(100, Vehicles.vehicleNow.curHealth);
         }

@@ -44,7 +44,7 @@ namespace PolicePatrol2.Tests
             Assert.Contains("GunStore/txt: 10\n", upgrade);
             Assert.Contains("coinTxt: 3000", upgrade);
             string buy = Play(Right, Buy, Yes, "screen");
-            Assert.Contains("You do not have enough coins.", buy);
+            Assert.Contains("ﯼﺭﺍﺪﻧ ﯽﻓﺎﮐ ﻪﮑﺳ", buy);
             Assert.Contains("pricePanel/priceTxt: 30,000", buy);
             Assert.False(DatabaseManager.Instance.GunsData.Guns[1].bought);
         }
@@ -63,11 +63,11 @@ namespace PolicePatrol2.Tests
         [Fact]
         public void LockedGunNamesItsLevelOrUnlocksForGems()
         {
-            Assert.Contains("You need to reach level 2.", Play(Store, Right, "click GunStore/lockPanel", "screen"));
+            Assert.Contains("ﯽﺳﺮﺑ 2 ﺢﻄﺳ ﻪﺑ ﺪﯾﺎﺑ", Play(Store, Right, "click GunStore/lockPanel", "screen"));
             Currency.AddGem(-40, Core.Managers.AnalyticsManager.ResourceItems.Test, Core.Managers.AnalyticsManager.ResourceID.Test);
-            Assert.Contains("You do not have enough gems.", Play(Right, "click GunStore/lockPanel", Yes, "screen"));
+            Assert.Contains("ﯼﺭﺍﺪﻧ ﯽﻓﺎﮐ ﺱﺎﻤﻟﺍ", Play(Right, "click GunStore/lockPanel", Yes, "screen"));
             Currency.AddGem(40, Core.Managers.AnalyticsManager.ResourceItems.Test, Core.Managers.AnalyticsManager.ResourceID.Test);
-            Assert.Contains("opens at level 3. Unlock it now for 15 gems?", Play("click GunStore/lockPanel", "screen"));
+            Assert.Contains("؟ﯽﻨﮐ‌ﯽﻣ ﺵﺯﺎﺑ ﺱﺎﻤﻟﺍ 15 ﺎﺑ ﻥﻻﺍ ،ﺩﻮﺷ‌ﯽﻣ ﺯﺎﺑ 3 ﺢﻄﺳ ﺭﺩ", Play("click GunStore/lockPanel", "screen"));
             string unlocked = Play(Yes, "screen");
             Assert.Contains("gemTxt: 35", unlocked);
             Assert.DoesNotContain("lockLevelNeeded", unlocked);

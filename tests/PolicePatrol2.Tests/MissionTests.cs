@@ -51,7 +51,7 @@ namespace PolicePatrol2.Tests
             Assert.DoesNotContain("Map/parent/prefabItem(Clone)/titleTxt: ۴", chapter);
 
             string level = Play("press MapPageController.OpenChapterData 0", "click Map/parent/prefabItem(Clone)[2]/btn", "screen");
-            Assert.Contains("PopUp/messageTxt: This level is locked.", level);
+            Assert.Contains("PopUp/messageTxt: ﺖﺳﺍ ﻞﻔﻗ ﻪﻠﺣﺮﻣ ﻦﯾﺍ", level);
             Assert.DoesNotContain("Map/titleTxt", level);
         }
 

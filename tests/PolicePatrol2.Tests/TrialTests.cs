@@ -83,7 +83,7 @@ namespace PolicePatrol2.Tests
             Assert.Contains("MainMenu/playCountLeftTxt: 0", menu);
             Assert.Matches(@"MainMenu/timeToPlayPanel/timeToPlayTxt: 01:0\d:\d\d", menu); // the hour and the game time run since
             string refused = Play("click MainMenu/btn", "wait 1", "screen");
-            Assert.Contains("PopUp/messageTxt: No plays are left with this car. Wait for the next turn.", refused);
+            Assert.Contains("PopUp/messageTxt: ﻦﮐ ﺮﺒﺻ ﺪﻌﺑ ﺖﺑﻮﻧ ﺎﺗ ،ﻩﺪﻧﺎﻤﻧ ﯼﺮﮕﯾﺩ ﯼﺯﺎﺑ ﻦﯿﺷﺎﻣ ﻦﯾﺍ ﺎﺑ", refused);
             Assert.DoesNotContain("Map/titleTxt", refused);
         }
 
@@ -135,7 +135,7 @@ namespace PolicePatrol2.Tests
         public void APassedQuizStepOpensTheNextAndAWrongAnswerFailsIt()
         {
             Play("press MainPageController.GoToMap", Quiz);
-            Assert.Contains("PopUp/messageTxt: This level is locked.", Play("click Map/parent/prefabItem(Clone)[1]/btn", "screen"));
+            Assert.Contains("PopUp/messageTxt: ﺖﺳﺍ ﻞﻔﻗ ﻪﻠﺣﺮﻣ ﻦﯾﺍ", Play("click Map/parent/prefabItem(Clone)[1]/btn", "screen"));
             Assert.Contains("Quiz/answerBtns: ﻒﻗﻮﺗ", Play("click PopUp/yesBtn", "click Map/parent/prefabItem(Clone)[0]/btn", "screen"));
             string passed = Play("click Quiz/answerBtns[0]", "wait 1.1", "click Quiz/answerBtns[1]", "wait 1.1", "click Quiz/answerBtns[2]", "wait 1.1", "screen");
             Assert.Contains("PopUp/messageTxt: ﺪﯾﺪﻧﺍﺭﺬﮔ ﺍﺭ ﻪﻠﺣﺮﻣ ﻦﯾﺍ !ﻦﯾﺮﻓﺁ", passed);

@@ -69,55 +69,55 @@ namespace PolicePatrol2.UI
         public PopUpListController.DesignClass GenderPopUpDesign;
         public PopUpListController.DesignClass AgePopUpDesign;
 
-        public MessageClass popUpForBuyItem = "Do you want to buy this item?";
+        public MessageClass popUpForBuyItem;
         [SerializeField]
-        MessageClass neededCurrencyMessage = "You do not have enough coins.";
+        MessageClass neededCurrencyMessage;
         [SerializeField]
-        MessageClass neededGemCurrencyMessage = "You do not have enough gems.";
+        MessageClass neededGemCurrencyMessage;
         [SerializeField]
-        MessageClass existInNextUpdateMessage = "Coming in the next update.";
+        MessageClass existInNextUpdateMessage;
         /// <summary>
         /// {0} the item's name, {1} the level needed, {2} the gems that unlock it now.
         /// </summary>
         [SerializeField]
-        MessageClass levelAndGemMessage = "{0} opens at level {1}. Unlock it now for {2} gems?";
+        MessageClass levelAndGemMessage;
         /// <summary>
         /// {0} the level needed.
         /// </summary>
         [SerializeField]
-        MessageClass neededLevelMessage = "You need to reach level {0}.";
+        MessageClass neededLevelMessage;
         [SerializeField]
-        MessageClass lockLevelMessage = "This level is locked.";
+        MessageClass lockLevelMessage;
         [SerializeField]
-        MessageClass lockItemMessage = "This item is locked.";
+        MessageClass lockItemMessage;
         [SerializeField]
-        MessageClass preDependencyLockItemMessage = "Buy the previous item first.";
+        MessageClass preDependencyLockItemMessage;
         [SerializeField]
-        MessageClass forceNetworkConnectionMessage = "An internet connection is needed to play.";
+        MessageClass forceNetworkConnectionMessage;
         [SerializeField]
-        MessageClass networkConnectionProblemMessage = "Connection problem. Check your internet connection.";
+        MessageClass networkConnectionProblemMessage;
         [SerializeField]
-        MessageClass waitForNextTurnMessage = "No plays are left with this car. Wait for the next turn.";
+        MessageClass waitForNextTurnMessage;
         [SerializeField]
-        MessageClass carFixedMessage = "This car does not need a repair.";
+        MessageClass carFixedMessage;
         [SerializeField]
-        MessageClass firstBuyCarMessage = "Buy this car first.";
+        MessageClass firstBuyCarMessage;
         [SerializeField]
-        MessageClass exitGameMessage = "Do you want to exit the game?";
+        MessageClass exitGameMessage;
         [SerializeField]
-        MessageClass askForRateUsMessage = "Do you enjoy the game? Please rate it.";
+        MessageClass askForRateUsMessage;
         [SerializeField]
-        MessageClass removingAdsMessage = "Forced ads are removed. Thank you!";
+        MessageClass removingAdsMessage;
         /// <summary>
         /// {0} the coins earned.
         /// </summary>
         [SerializeField]
-        MessageClass rewardCoinAdMessage = "You earned {0} coins.";
+        MessageClass rewardCoinAdMessage;
         /// <summary>
         /// {0} the gems the repair costs.
         /// </summary>
         [SerializeField]
-        MessageClass repairItemMessage = "Repair it now for {0} gems?";
+        MessageClass repairItemMessage;
 
         /// <summary>
         /// Whether any popup (message, info, list or input) is open.
