@@ -128,8 +128,13 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
-        public void WithoutADeemaAdTheShopShowsTapsellPlusNativeAd()
+        public void WithoutADeemaAdTheMissionResultAndTheShopShowTapsellPlusNativeAd()
         {
+            Deema.DeemaAds.NoFillNext();
+            UIManager.ChangePage = PagesEnum.MissionState;
+            MissionStatePageController.Instance.Set(new MissionStatePageController.StateClass { degree = 0 });
+            Assert.Contains("MissionState/root/adTitle: TapsellPlus native ad", Play("wait 3", "press MissionStatePageController.ApplyNext", "screen"));
+
             Deema.DeemaAds.NoFillNext();
             Assert.Contains("NativeAdPopUp/root/title: TapsellPlus native ad", Play("press MainPageController.GoToShop", "wait 5", "screen"));
         }
