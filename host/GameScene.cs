@@ -96,6 +96,12 @@ namespace PolicePatrol2.Host
             { "GameManager.skyboxRootPrefab", new Type[0] },
         };
 
+        /// <summary>Inspector values (JSON) of those prefabs' own components: a level's target is an enemy.</summary>
+        static readonly Dictionary<string, string> prefabData = new Dictionary<string, string>
+        {
+            { "TargetClass.targetPrefab", "{\"vehicleType\": 1}" },
+        };
+
         /// <summary>Scene objects (declaring type.field) that carry more components than the field's type.</summary>
         static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>
         {
@@ -163,6 +169,7 @@ namespace PolicePatrol2.Host
             { "SpecialWeatherManager.particles", 2 },
             { "QuizGameController.answerBtns", 3 },
             { "HitEffectDataClass.SFXClips", 1 },
+            { "CharacterDataClass.sfxReload", 1 },
             { "CinematicController.Cameras", 1 },
         };
 
@@ -232,7 +239,7 @@ namespace PolicePatrol2.Host
             { "TimeTrial", new[] { typeof(Core.Managers.TimeTrialManager) } },
             { "FreeRide", new[] { typeof(Core.Managers.FreeRideManager) } },
             { "Cinematics", new[] { typeof(Animator), typeof(CinematicController) } },
-            { "Enemies", new[] { typeof(Rigidbody), typeof(Health), typeof(EnemyCarController), typeof(EnemyAIController) } },
+            { "Enemies", new[] { typeof(Rigidbody), typeof(Health), typeof(EnemyCarController), typeof(EnemyAIController), typeof(UI.MiniMap.MiniMapItemController) } },
             { "Colleague/PatrolCar", new[] { typeof(Rigidbody), typeof(EnemyCarController), typeof(EnemyAIController), typeof(Core.Pool.PoolPackActivator) } },
             { "Colleague/Helicopter", new[] { typeof(AudioSource), typeof(Core.Managers.AirColleagueController) } },
         };
@@ -395,7 +402,7 @@ namespace PolicePatrol2.Host
                 return type == typeof(GameObject) ? (UnityEngine.Object)linked : typeof(Transform).IsAssignableFrom(type) ? linked.transform : linked.GetComponent(type);
             }
             if (prefabs.TryGetValue(key, out var prefabParts) || (type == typeof(GameObject) && name.ToLower().Contains("prefab")))
-                return Prefab(type, name, prefabParts ?? new Type[0]);
+                return Prefab(type, key, prefabParts ?? new Type[0]);
             var existing = type.Assembly == GameAssembly ? sceneComponents.FirstOrDefault(type.IsInstanceOfType) : null;
             if (existing != null) return existing;
             var own = key == "MonoBehaviourUI.animator" ? owner.GetComponent(type) : null;
@@ -431,11 +438,12 @@ namespace PolicePatrol2.Host
         }
 
         /// <summary>A blank prefab asset (outside the scene) with the components the code finds on its copies.</summary>
-        static UnityEngine.Object Prefab(Type type, string name, Type[] parts)
+        static UnityEngine.Object Prefab(Type type, string key, Type[] parts)
         {
-            var go = new GameObject(name, typeof(RectTransform));
+            var go = new GameObject(key.Substring(key.LastIndexOf('.') + 1), typeof(RectTransform));
             go.SetActive(false);
             foreach (var part in parts) go.AddComponent(part);
+            if (prefabData.TryGetValue(key, out string data)) foreach (var part in go.GetComponents<MonoBehaviour>()) JsonUtility.FromJsonOverwrite(data, part);
             var component = type == typeof(GameObject) ? null : go.GetComponent(type) ?? go.AddComponent(type);
             Wire(go, 1);
             go.AsPrefab().SetActive(true);
