@@ -103,6 +103,7 @@ namespace PolicePatrol2.Host
         void Click(string path)
         {
             GameObject go = Find(path);
+            if (go == null && !GUI.LastDrawn.Any(l => l.Trim() == "Button: " + path || l.EndsWith("]: " + path))) throw new ArgumentException("no object or IMGUI button " + path);
             if (go == null) { GUI.PressButton(path); return; }
             Button button = go.GetComponent<Button>() ?? throw new ArgumentException(path + " has no Button");
             if (!button.Press()) output.WriteLine(path + " is not shown or not interactable");
@@ -116,11 +117,12 @@ namespace PolicePatrol2.Host
             field.Type(parts.Length > 1 ? parts[1] : "");
         }
 
-        /// <summary>An object by its path from a root object, e.g. MainMenu/Footer/ShopBtn.</summary>
+        /// <summary>An object by its path from a root object, e.g. MainMenu/Footer/ShopBtn; a root name ending in [n] is
+        /// the n-th root of that name (from 0), e.g. targetPrefab[1].</summary>
         public static GameObject Find(string path)
         {
             string[] names = path.Split(new[] { '/' }, 2);
-            Transform root = UnityEngine.Object.FindObjectsOfType<Transform>(true).FirstOrDefault(t => t.parent == null && t.name == names[0]);
+            Transform root = Named(UnityEngine.Object.FindObjectsOfType<Transform>(true).Where(t => t.parent == null), names[0]);
             if (root == null) return null;
             Transform found = names.Length > 1 ? FindBelow(root, names[1]) : root;
             return found == null ? null : found.gameObject;
@@ -133,15 +135,18 @@ namespace PolicePatrol2.Host
             foreach (string name in path.Split('/'))
             {
                 if (from == null) return null;
-                int open = name.LastIndexOf('[');
-                if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out int n))
-                {
-                    var same = Enumerable.Range(0, from.childCount).Select(from.GetChild).Where(c => c.name == name.Substring(0, open)).ToList();
-                    from = n < same.Count ? same[n] : null;
-                }
-                else from = from.Find(name);
+                from = Named(Enumerable.Range(0, from.childCount).Select(from.GetChild), name);
             }
             return from;
+        }
+
+        /// <summary>The first of the objects with that name, or with name[n] the n-th (from 0).</summary>
+        static Transform Named(System.Collections.Generic.IEnumerable<Transform> objects, string name)
+        {
+            int open = name.LastIndexOf('[');
+            int n = 0;
+            if (open > 0 && name.EndsWith("]") && int.TryParse(name.Substring(open + 1, name.Length - open - 2), out n)) name = name.Substring(0, open);
+            return objects.Where(t => t.name == name).Skip(n).FirstOrDefault();
         }
 
         /// <summary>What the player sees: the shown pages, popups and other objects with their visible texts,

@@ -299,6 +299,7 @@ namespace UnityEngine
                 if (inv.repeat > 0) inv.at += inv.repeat; else invocations.Remove(inv);
                 if (inv.owner.destroyed) continue;
                 var m = inv.owner.GetType().GetMethod(inv.method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (m == null) { Debug.LogError("Trying to Invoke method: " + inv.owner.GetType().Name + "." + inv.method + " couldn't be called."); continue; }
                 try { m.Invoke(inv.owner, null); }
                 catch (TargetInvocationException ex) { Debug.LogException(ex.InnerException); }
             }

@@ -92,8 +92,11 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
-        public void ShootingAnEnemyInRangeSpendsTheClipReloadsAndDamagesIt()
+        public void ShootingSpendsTheClipReloadsStopsTheSuspectAndTheNextLevelsTwoTargetsAreReachedByName()
         {
+            var exceptions = new System.Collections.Generic.List<string>();
+            Application.LogCallback record = (text, trace, type) => { if (type == LogType.Exception) exceptions.Add(text); };
+            Application.logMessageReceived += record;
             StartLevel();
             Health enemy = Core.Managers.LevelManager.Instance.TargetData.GetNearTargetHealth(Player.transform.position);
             // Backs off to 20 m of the suspect (the gun's range is 20-40 m) and stops there.
@@ -107,6 +110,17 @@ namespace PolicePatrol2.Tests
             Assert.Equal(hurt, enemy.currentHealth);
             Assert.Contains("HUD/bulletCountTxt: 7", Play("wait 2", "screen"));
             Assert.True(enemy.currentHealth < hurt);
+
+            // A target is an enemy: the fire stops it (reload after reload), and its hits are not the player's.
+            string won = Play("wait 60", "screen");
+            Assert.Contains("MissionState/txt: ﺪﺷ ﻡﺎﺠﻧﺍ ﺖﯾﺭﻮﻣﺎﻣ", won);
+            Application.logMessageReceived -= record;
+            Assert.Empty(exceptions);
+
+            // The next level's two targets, copies of one prefab at the root, are each reached by name[n].
+            Play("press MissionStatePageController.ApplyNextMission", "wait 2", "click Map/nextFooterBtn", "click Garage/playBtn", "wait 7");
+            Assert.DoesNotContain("HUD/healthCounter", Play("call targetPrefab Health.ApplyDamage 100", "wait 1", "screen"));
+            Assert.Contains("MissionState/txt: ﺪﺷ ﻡﺎﺠﻧﺍ ﺖﯾﺭﻮﻣﺎﻣ", Play("call targetPrefab[1] Health.ApplyDamage 100", "wait 10", "screen"));
         }
 
         /// <summary>Levels 1 and 2 done; the third level (an intro cutscene, a suspect car) from the map, 0.3 s into its
