@@ -73,7 +73,6 @@ namespace PolicePatrol2.Host
             Root("WheelOfFortune", typeof(RectTransform), typeof(UI.WheelOfFortunePopUpController)),
             Root("NativeAdPopUp", typeof(RectTransform), typeof(UI.NativeAdPopUpController)),
             Root("VideoRewardPopup", typeof(RectTransform), typeof(VideoRewardPopupController)),
-            Root("PersianInput", typeof(InputField), typeof(InputFieldPersianFixer)),
             Root("TestServer", typeof(Core.Server.TestServer)),
             Root("AdsManagerTEST", typeof(RectTransform), typeof(AdsManagerTEST)),
         };
@@ -120,6 +119,10 @@ namespace PolicePatrol2.Host
             { "QuizGameController.answerBtns", new[] { typeof(Text) } },
             { "VehicleCarPlayerManager.vehicleMesh", new[] { typeof(Animator) } },
             { "VehicleControlHUDController.ColleagueButton", new[] { typeof(Animator) } },
+            { "LoginRegisterPageController.usernameInput", new[] { typeof(InputFieldPersianFixer) } },
+            { "LoginRegisterPageController.inviteCodeInput", new[] { typeof(InputFieldPersianFixer) } },
+            { "CheatCodePageController.codeInput", new[] { typeof(InputFieldPersianFixer) } },
+            { "PopUpInsertController.input", new[] { typeof(InputFieldPersianFixer) } },
         };
 
         /// <summary>Scene objects (declaring type.field) that sit under another object of the same owner, by its path

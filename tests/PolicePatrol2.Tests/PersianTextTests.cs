@@ -7,8 +7,9 @@ namespace PolicePatrol2.Tests
         [Fact]
         public void TypedPersianShowsShapedAndAnEmptyFieldStaysEmpty()
         {
-            Assert.Contains("PersianInput/PersianTxt: " + "\uFEE1\uFEFC\uFEB3" + " ", Play("type PersianInput سلام", "screen"));
-            Assert.DoesNotContain("PersianInput/PersianTxt", Play("type PersianInput ", "screen"));
+            Assert.Contains("RegisterLogin/usernameInput/PersianTxt: " + "\uFEE1\uFEFC\uFEB3" + " ",
+                Play("press MainPageController.GoToProfile", "type RegisterLogin/usernameInput سلام", "screen"));
+            Assert.DoesNotContain("RegisterLogin/usernameInput/PersianTxt", Play("type RegisterLogin/usernameInput ", "screen"));
         }
     }
 }
