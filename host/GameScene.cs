@@ -73,7 +73,6 @@ namespace PolicePatrol2.Host
             Root("WheelOfFortune", typeof(RectTransform), typeof(UI.WheelOfFortunePopUpController)),
             Root("NativeAdPopUp", typeof(RectTransform), typeof(UI.NativeAdPopUpController)),
             Root("VideoRewardPopup", typeof(RectTransform), typeof(VideoRewardPopupController)),
-            Root("PersianInput", typeof(InputField), typeof(InputFieldPersianFixer)),
             Root("TestServer", typeof(Core.Server.TestServer)),
             Root("AdsManagerTEST", typeof(RectTransform), typeof(AdsManagerTEST)),
         };
@@ -96,6 +95,12 @@ namespace PolicePatrol2.Host
             { "GameManager.skyboxRootPrefab", new Type[0] },
         };
 
+        /// <summary>Inspector values (JSON) of those prefabs' own components: a level's target is an enemy.</summary>
+        static readonly Dictionary<string, string> prefabData = new Dictionary<string, string>
+        {
+            { "TargetClass.targetPrefab", "{\"vehicleType\": 1}" },
+        };
+
         /// <summary>Scene objects (declaring type.field) that carry more components than the field's type.</summary>
         static readonly Dictionary<string, Type[]> parts = new Dictionary<string, Type[]>
         {
@@ -114,6 +119,10 @@ namespace PolicePatrol2.Host
             { "QuizGameController.answerBtns", new[] { typeof(Text) } },
             { "VehicleCarPlayerManager.vehicleMesh", new[] { typeof(Animator) } },
             { "VehicleControlHUDController.ColleagueButton", new[] { typeof(Animator) } },
+            { "LoginRegisterPageController.usernameInput", new[] { typeof(InputFieldPersianFixer) } },
+            { "LoginRegisterPageController.inviteCodeInput", new[] { typeof(InputFieldPersianFixer) } },
+            { "CheatCodePageController.codeInput", new[] { typeof(InputFieldPersianFixer) } },
+            { "PopUpInsertController.input", new[] { typeof(InputFieldPersianFixer) } },
         };
 
         /// <summary>Scene objects (declaring type.field) that sit under another object of the same owner, by its path
@@ -137,6 +146,16 @@ namespace PolicePatrol2.Host
             { "ExhibitionItem.priceTxt", "priceRoot" },
             { "ExhibitionItem.lvlNeededTxt", "lockRoot" },
             { "ExhibitionItem.repairingTimeTxt", "fixRoot" },
+            { "RewardPanelClass.earnedCoinTxt", "earnedCoinPanel" },
+            { "RewardPanelClass.earndXPTxt", "earndXPPanel" },
+            { "LevelInfoClass.rewardTxt", "rewardPanel" },
+            { "LevelInfoClass.recordHeader", "Records" },
+            { "LevelInfoClass.GoldTime", "Records" },
+            { "LevelInfoClass.SilverTime", "Records" },
+            { "LevelInfoClass.BoronzTime", "Records" },
+            { "TimeTrialPanelClass.timeToPlayTxt", "timeToPlayPanel" },
+            { "OutOfArenaDataClass.timerTxt", "animator" },
+            { "OutOfArenaDataClass.cautionTxt", "animator" },
         };
 
         /// <summary>Arrays of scene objects (declaring type.field) and how many the scene holds.</summary>
@@ -153,6 +172,7 @@ namespace PolicePatrol2.Host
             { "SpecialWeatherManager.particles", 2 },
             { "QuizGameController.answerBtns", 3 },
             { "HitEffectDataClass.SFXClips", 1 },
+            { "CharacterDataClass.sfxReload", 1 },
             { "CinematicController.Cameras", 1 },
         };
 
@@ -176,6 +196,8 @@ namespace PolicePatrol2.Host
         {
             "NativeAdPopUpController",
             "NativeAdMessageClass",
+            "RewardPanelClass",
+            "SnapshotPageController",
         };
 
         /// <summary>Scene objects (declaring type.field) that sit deeper than their owner's child: the path of
@@ -189,6 +211,7 @@ namespace PolicePatrol2.Host
             { "DialogManager.charPic", "Portrait" },
             { "DialogManager.messageTxt", "Bubble" },
             { "VehicleControlHUDController.cinematicSkipBtn", "CinematicSkip" },
+            { "ShopPageController.rewardWatchVideoTxt", "VideoTimer" },
         };
 
         /// <summary>Components on the innermost object of a holder path (declaring type.field).</summary>
@@ -219,7 +242,7 @@ namespace PolicePatrol2.Host
             { "TimeTrial", new[] { typeof(Core.Managers.TimeTrialManager) } },
             { "FreeRide", new[] { typeof(Core.Managers.FreeRideManager) } },
             { "Cinematics", new[] { typeof(Animator), typeof(CinematicController) } },
-            { "Enemies", new[] { typeof(Rigidbody), typeof(Health), typeof(EnemyCarController), typeof(EnemyAIController) } },
+            { "Enemies", new[] { typeof(Rigidbody), typeof(Health), typeof(EnemyCarController), typeof(EnemyAIController), typeof(UI.MiniMap.MiniMapItemController) } },
             { "Colleague/PatrolCar", new[] { typeof(Rigidbody), typeof(EnemyCarController), typeof(EnemyAIController), typeof(Core.Pool.PoolPackActivator) } },
             { "Colleague/Helicopter", new[] { typeof(AudioSource), typeof(Core.Managers.AirColleagueController) } },
         };
@@ -250,6 +273,13 @@ namespace PolicePatrol2.Host
         static readonly Dictionary<string, string[]> resourcePrefabEvents = new Dictionary<string, string[]>
         {
             { "TimeTrial/Finish", new[] { "TriggerController.Events", "TimeTrialManager.Win" } },
+        };
+
+        /// <summary>Buttons of root objects (root/button) wired in the inspector to a public method (Type.Method) of
+        /// a component on that root.</summary>
+        static readonly Dictionary<string, string> buttons = new Dictionary<string, string>
+        {
+            { "WheelOfFortune/closeBtn", "WheelOfFortunePopUpController.Hide" },
         };
 
         /// <summary>Tags of root objects.</summary>
@@ -289,6 +319,14 @@ namespace PolicePatrol2.Host
                 created.Add(go);
             }
             foreach (var go in created) Wire(go, 0);
+            foreach (var button in buttons)
+            {
+                string[] path = button.Key.Split('/');
+                var root = created.First(go => go.name == path[0]);
+                var child = new GameObject(path[1], typeof(RectTransform), typeof(Image), typeof(Button));
+                child.transform.SetParent(root.transform, false);
+                WireEvent(child, root, "Button.m_OnClick", button.Value);
+            }
             foreach (var folder in resourcePrefabs) ResourcePrefabs(folder.Key, folder.Value);
             foreach (var part in resourceParts) ResourcePart(part.Key, part.Value);
             Engine.LoadScene(created);
@@ -367,7 +405,7 @@ namespace PolicePatrol2.Host
                 return type == typeof(GameObject) ? (UnityEngine.Object)linked : typeof(Transform).IsAssignableFrom(type) ? linked.transform : linked.GetComponent(type);
             }
             if (prefabs.TryGetValue(key, out var prefabParts) || (type == typeof(GameObject) && name.ToLower().Contains("prefab")))
-                return Prefab(type, name, prefabParts ?? new Type[0]);
+                return Prefab(type, key, prefabParts ?? new Type[0]);
             var existing = type.Assembly == GameAssembly ? sceneComponents.FirstOrDefault(type.IsInstanceOfType) : null;
             if (existing != null) return existing;
             var own = key == "MonoBehaviourUI.animator" ? owner.GetComponent(type) : null;
@@ -403,11 +441,12 @@ namespace PolicePatrol2.Host
         }
 
         /// <summary>A blank prefab asset (outside the scene) with the components the code finds on its copies.</summary>
-        static UnityEngine.Object Prefab(Type type, string name, Type[] parts)
+        static UnityEngine.Object Prefab(Type type, string key, Type[] parts)
         {
-            var go = new GameObject(name, typeof(RectTransform));
+            var go = new GameObject(key.Substring(key.LastIndexOf('.') + 1), typeof(RectTransform));
             go.SetActive(false);
             foreach (var part in parts) go.AddComponent(part);
+            if (prefabData.TryGetValue(key, out string data)) foreach (var part in go.GetComponents<MonoBehaviour>()) JsonUtility.FromJsonOverwrite(data, part);
             var component = type == typeof(GameObject) ? null : go.GetComponent(type) ?? go.AddComponent(type);
             Wire(go, 1);
             go.AsPrefab().SetActive(true);

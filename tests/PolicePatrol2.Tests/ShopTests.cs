@@ -78,7 +78,7 @@ namespace PolicePatrol2.Tests
         {
             string shown = Play("press MainPageController.GoToShop", "click Shop/Items5/btn", "wait 17", "screen");
             Assert.Contains("Canvas/coinTxt: 53500\n", shown);
-            Assert.Contains("Shop/rewardWatchVideoTxt: 01:5", shown);
+            Assert.Contains("Shop/VideoTimer/rewardWatchVideoTxt: 01:5", shown);
 
             Assert.Contains("Canvas/coinTxt: 53500\n", Play("click Shop/Items5/btn", "wait 17", "screen"));
         }
@@ -128,8 +128,13 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
-        public void WithoutADeemaAdTheShopShowsTapsellPlusNativeAd()
+        public void WithoutADeemaAdTheMissionResultAndTheShopShowTapsellPlusNativeAd()
         {
+            Deema.DeemaAds.NoFillNext();
+            UIManager.ChangePage = PagesEnum.MissionState;
+            MissionStatePageController.Instance.Set(new MissionStatePageController.StateClass { degree = 0 });
+            Assert.Contains("MissionState/root/adTitle: TapsellPlus native ad", Play("wait 3", "press MissionStatePageController.ApplyNext", "screen"));
+
             Deema.DeemaAds.NoFillNext();
             Assert.Contains("NativeAdPopUp/root/title: TapsellPlus native ad", Play("press MainPageController.GoToShop", "wait 5", "screen"));
         }
