@@ -114,6 +114,7 @@ namespace PolicePatrol2.Host
             { "QuizGameController.answerBtns", new[] { typeof(Text) } },
             { "VehicleCarPlayerManager.vehicleMesh", new[] { typeof(Animator) } },
             { "VehicleControlHUDController.ColleagueButton", new[] { typeof(Animator) } },
+            { "VehicleControlHUDController.airColleagueButton", new[] { typeof(Animator) } },
         };
 
         /// <summary>Scene objects (declaring type.field) that sit under another object of the same owner, by its path

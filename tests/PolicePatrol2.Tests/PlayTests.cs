@@ -161,7 +161,10 @@ namespace PolicePatrol2.Tests
             DatabaseManager.Instance.Colleague.items[1].count = 1;
             StartThirdLevel();
             Play("click HUD/CinematicSkip/cinematicSkipBtn", "wait 3");
+            Assert.True(Commands.Find("HUD/airColleagueButton").activeSelf);
+            Assert.Equal("Show", Commands.Find("HUD/airColleagueButton").GetComponent<Animator>().lastState);
             string called = Play("press VehicleControlHUDController.AirColleague", "wait 2", "screen");
+            Assert.False(Commands.Find("HUD/airColleagueButton").activeSelf);
             Assert.Contains("Dialog/Bubble/messageTxt: ﺖﺳﺍ ﻩﺍﺭ ﺭﺩ ﺲﯿﻠﭘ ﺩﺮﮕﻟﺎﺑ", called);
             Assert.Equal(0, DatabaseManager.Instance.Colleague.items[1].count);
             GameObject heli = Core.Managers.ColleagueManager.Instance.airCollegue;

@@ -445,6 +445,12 @@ namespace PolicePatrol2.UI
         }
         public void AirColleagueButtonShow(bool value)
         {
+            airColleagueButton.SetActive(value);
+            if (value)
+            {
+                AudioManager.Instance.SFX.ArrowUI.PlayOneShot();
+                airColleagueButton.GetComponent<Animator>().Play("Show");
+            }
         }
         IEnumerator ColleagueBtnShowAgain()
         {
