@@ -119,6 +119,11 @@ namespace PolicePatrol2.Tests
 
             Assert.Contains("[HUD page]", Play("press MissionStatePageController.ApplyMainMenu", "press MainPageController.GoToMap", "click Map/quickPlayBtn", "wait 2", "screen"));
             Assert.True(Core.Managers.FreeRideManager.Instance);
+
+            // A wrecked car's retry goes by the garage's repair and starts the ride again.
+            Assert.Contains("[Garage page]", Play("call PlayerCar Health.ApplyDamage 1000", "wait 2", "press MissionStatePageController.ApplyRestart", "screen"));
+            Play("click PopUp/yesBtn", "press GarageMenuController.RepairNow", "click Garage/playBtn", "wait 7");
+            Assert.True(Core.Managers.FreeRideManager.Instance);
         }
 
         [Fact]

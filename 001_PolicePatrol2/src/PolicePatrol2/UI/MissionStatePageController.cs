@@ -1032,10 +1032,18 @@ namespace PolicePatrol2.UI
                     UIManager.ChangePage = PagesEnum.MainMenu;
                 });
 
-                GarageMenuController.Instance.Show(LevelManager.LevelNow.vehiclesAllowUsing, LevelManager.LevelNow.vehiclesNotAllowed, () =>
+                // A free ride passes no vehicle lists, as from the map, and reopens the ride.
+                if (state.gamePlayType == GamePlayTypeEnum.FreeRide)
                 {
-                    LevelManager.OpenLevelNow();
-                });
+                    GarageMenuController.Instance.Show(null, null, () => FreeRideManager.OpenLevelNow());
+                }
+                else
+                {
+                    GarageMenuController.Instance.Show(LevelManager.LevelNow.vehiclesAllowUsing, LevelManager.LevelNow.vehiclesNotAllowed, () =>
+                    {
+                        LevelManager.OpenLevelNow();
+                    });
+                }
 
                 GarageMenuController.Instance.ShowRepairPopUp();
 
