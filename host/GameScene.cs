@@ -208,6 +208,7 @@ namespace PolicePatrol2.Host
             "GeneralPropertyClass.middleCutscenePoint", "GeneralPropertyClass.ParentClass",
             "ColleagueManager.airCollegue", "GeneralPropertyClass.endCutscenePoint",
             "MessageClass.voice", "MessageClass.img",
+            "TriggerController.ChangeMusicClip", "TriggerController.changePlayerLocation", "TriggerController.changeEnemyLocation", "CinematicPlayer.prefab",
         };
 
         /// <summary>Prefabs the code loads from Resources, one per JSON file in Resources/&lt;folder&gt; (or the one file
@@ -231,19 +232,44 @@ namespace PolicePatrol2.Host
         {
             { "Levels/Level3:LevelManager.GeneralProperty.forceCinematicIntro", "Cinematics/Intro" },
             { "Levels/Level3:LevelManager.TargetData.Targets[0].targetPrefab", "Enemies/Suspect" },
+            { "Levels/Level5:LevelManager.PursuitData.suspectEnemy.targetPrefab", "Enemies/Suspect" },
+            { "Levels/Level6:LevelManager.EscapeData.targetPrefab", "Enemies/Suspect" },
+            { "FreeRide/City2:FreeRideManager.mission.suspectPrefabs[0]", "Enemies/Suspect" },
         };
 
-        /// <summary>Children each prefab of a Resources folder holds (the code reaches them by index).</summary>
+        /// <summary>Where the placeholders (a field path as above) of one Resources prefab sit in it: a pursuit's
+        /// suspect, its stop and the player's destination, an escape's chaser and destination, a ride's suspect.</summary>
+        static readonly Dictionary<string, Vector3> resourcePoints = new Dictionary<string, Vector3>
+        {
+            { "Levels/Level5:LevelManager.PursuitData.suspectEnemy.spawnPoint", new Vector3(0, 0, 15) },
+            { "Levels/Level5:LevelManager.PursuitData.enemyTargets[0]", new Vector3(0, 0, 100) },
+            { "Levels/Level5:LevelManager.PursuitData.playerDestination", new Vector3(0, 0, 20) },
+            { "Levels/Level6:LevelManager.EscapeData.spawnPoint", new Vector3(0, 0, -20) },
+            { "Levels/Level6:LevelManager.EscapeData.destination", new Vector3(0, 0, 300) },
+            { "FreeRide/City2:FreeRideManager.mission.spawnPoints[0]", new Vector3(0, 0, 220) },
+        };
+
+        /// <summary>Children each prefab of a Resources folder (or one prefab, folder/file) holds (the code reaches them
+        /// by index); a child's values are under its name in the prefab's file.</summary>
         static readonly Dictionary<string, string[]> resourcePrefabChildren = new Dictionary<string, string[]>
         {
             { "Guns", new[] { "Mesh" } },
             { "TimeTrial", new[] { "Finish" } },
+            { "Levels/Level1", new[] { "Coins", "Spoiler", "HealthKit", "Radio", "Director", "Slowmotion", "Brake", "Fail" } },
         };
 
         /// <summary>Components on those children (folder/child).</summary>
         static readonly Dictionary<string, Type[]> resourcePrefabChildParts = new Dictionary<string, Type[]>
         {
             { "TimeTrial/Finish", new[] { typeof(Collider), typeof(TriggerController) } },
+            { "Levels/Coins", new[] { typeof(Collider), typeof(TriggerController) } },
+            { "Levels/Spoiler", new[] { typeof(Collider), typeof(TriggerController) } },
+            { "Levels/HealthKit", new[] { typeof(Collider), typeof(TriggerController) } },
+            { "Levels/Radio", new[] { typeof(Collider), typeof(TriggerController) } },
+            { "Levels/Director", new[] { typeof(Collider), typeof(TriggerController) } },
+            { "Levels/Slowmotion", new[] { typeof(Collider), typeof(TriggerController) } },
+            { "Levels/Brake", new[] { typeof(Collider), typeof(TriggerController) } },
+            { "Levels/Fail", new[] { typeof(Collider), typeof(TriggerController) } },
         };
 
         /// <summary>Events wired in the inspector on those children (folder/child: the component's event field, then
@@ -291,7 +317,14 @@ namespace PolicePatrol2.Host
             }
             foreach (var go in created) Wire(go, 0);
             foreach (var folder in resourcePrefabs) ResourcePrefabs(folder.Key, folder.Value);
-            foreach (var part in resourceParts) ResourcePart(part.Key, part.Value);
+            foreach (var part in resourceParts) ResourcePart(part.Key, (prefab, held) => Resources.Load<GameObject>(part.Value));
+            foreach (var point in resourcePoints) ResourcePart(point.Key, (prefab, held) =>
+            {
+                var at = held as Transform ?? new GameObject(point.Key.Substring(point.Key.LastIndexOf('.') + 1).Split('[')[0]).transform;
+                at.SetParent(prefab.transform, false);
+                at.localPosition = point.Value;
+                return at;
+            });
             foreach (var go in created) go.SetActive(true);
             Engine.Step();
         }
@@ -433,12 +466,14 @@ namespace PolicePatrol2.Host
                     if (part.Assembly == GameAssembly) JsonUtility.FromJsonOverwrite(json, go.AddComponent(part));
                     else Newtonsoft.Json.JsonConvert.PopulateObject(json, go.AddComponent(part));
                 }
-                if (resourcePrefabChildren.TryGetValue(folder, out var children))
+                if (resourcePrefabChildren.TryGetValue(folder, out var children) || resourcePrefabChildren.TryGetValue(folder + "/" + name, out children))
                     foreach (string child in children)
                     {
                         var part = new GameObject(child);
                         part.transform.SetParent(go.transform, false);
                         if (resourcePrefabChildParts.TryGetValue(folder + "/" + child, out var childParts)) foreach (var type in childParts) part.AddComponent(type);
+                        var values = Newtonsoft.Json.Linq.JObject.Parse(json)[child];
+                        if (values != null) foreach (var own in part.GetComponents<MonoBehaviour>()) JsonUtility.FromJsonOverwrite(values.ToString(), own);
                         if (resourcePrefabEvents.TryGetValue(folder + "/" + child, out var wiring)) WireEvent(part, go, wiring[0], wiring[1]);
                     }
                 Wire(go, 0);
@@ -447,18 +482,33 @@ namespace PolicePatrol2.Host
             }
         }
 
-        /// <summary>Sets a field path (Component.field.array[i].field) on a Resources prefab to another Resources prefab.</summary>
-        static void ResourcePart(string key, string path)
+        /// <summary>Sets a field path (Component.field.array[i].field, or an element, the array made longer if it
+        /// ends before) on a Resources prefab to what value makes of the one it holds.</summary>
+        static void ResourcePart(string key, Func<GameObject, object, object> value)
         {
             string[] at = key.Split(':');
             string[] names = at[1].Split('.');
-            object target = Resources.Load<GameObject>(at[0]).GetComponents<Component>().First(c => c.GetType().Name == names[0]);
+            var prefab = Resources.Load<GameObject>(at[0]);
+            object target = prefab.GetComponents<Component>().First(c => c.GetType().Name == names[0]);
             for (int i = 1; i < names.Length; i++)
             {
                 string[] indexed = names[i].Split('[', ']');
                 FieldInfo field = target.GetType().GetField(indexed[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (i == names.Length - 1) field.SetValue(target, Resources.Load<GameObject>(path));
-                else target = indexed.Length > 1 ? ((Array)field.GetValue(target)).GetValue(int.Parse(indexed[1])) : field.GetValue(target);
+                object held = field.GetValue(target);
+                if (indexed.Length > 1 && i == names.Length - 1)
+                {
+                    int n = int.Parse(indexed[1]);
+                    var array = (Array)held;
+                    if (n >= array.Length)
+                    {
+                        var longer = Array.CreateInstance(array.GetType().GetElementType(), n + 1);
+                        array.CopyTo(longer, 0);
+                        field.SetValue(target, array = longer);
+                    }
+                    array.SetValue(value(prefab, array.GetValue(n)), n);
+                }
+                else if (i == names.Length - 1) field.SetValue(target, value(prefab, held));
+                else target = indexed.Length > 1 ? ((Array)held).GetValue(int.Parse(indexed[1])) : held;
             }
         }
 

@@ -191,6 +191,8 @@ namespace PolicePatrol2.Core.Managers
             player.SetPoint(startPlayerPoint ? startPlayerPoint : PoolPackActivator.Instance.occupied.startPoint);
             //Update
             UpdatedSetting();
+            // An escape's target is placed once, before its goal check first runs.
+            if (EscapeData.Exist) { EscapeData.Init(); }
             // Set starts dialogue, music, guns and weather. It also records healthStartValue,
             // which HealthPercent is measured against.
             GeneralProperty.Set();
@@ -366,6 +368,7 @@ namespace PolicePatrol2.Core.Managers
 
             TargetData.KillAll();
             PursuitData.KillAll();
+            if (EscapeData.Target) { Destroy(EscapeData.Target.gameObject); }
             // Destroy is deferred to the end of the frame, so the cleanup below still runs.
             Destroy(gameObject);
 
@@ -382,7 +385,9 @@ namespace PolicePatrol2.Core.Managers
             UIManager.ChangePage = PagesEnum.MissionState;
             UIHelper.Instance.ClearBack();
 
-            // Goal checks are dropped before the level is torn down.
+            // Goal checks are dropped before the level is torn down; a loss from outside them (a fail
+            // zone) stops Update too, as a win does.
+            levelStart = false;
             UpdateActions = null;
             ClearLevel();
         }

@@ -1,0 +1,100 @@
+using PolicePatrol2.Host;
+using UnityEngine;
+using Xunit;
+
+namespace PolicePatrol2.Tests
+{
+    /// <summary>The mission kinds levels and rides carry: a pursuit, an escape, a level's triggers, a free-ride mission.</summary>
+    public class KindsTests : GameTest
+    {
+        const string Win = "MissionState/txt: ﺪﺷ ﻡﺎﺠﻧﺍ ﺖﯾﺭﻮﻣﺎﻣ", Lose = "MissionState/txt: ﺩﺭﻮﺧ ﺖﺴﮑﺷ ﺖﯾﺭﻮﻣﺎﻣ";
+        const string Enter = " TriggerController.OnTriggerEnter PlayerCar";
+
+        static VehicleCarPlayerManager Player { get { return VehicleCarPlayerManager.Instance; } }
+
+        /// <summary>A level of the second chapter (its row on the map), through the garage, the level running.</summary>
+        string StartSecondChapterLevel(int row)
+        {
+            DatabaseManager.Instance.CurrencyData.AddXP(500, true);
+            return Play("press MainPageController.GoToMap", "press MapPageController.OpenChapterData 1", "click Map/parent/prefabItem(Clone)[" + row + "]/btn",
+                "click Map/nextFooterBtn", "click Garage/playBtn", "wait 6.5", "screen");
+        }
+
+        [Fact]
+        public void APursuitWarnsTooCloseIsWonAtTheSpotItLeadsToAndLostWhenTheSuspectGetsAway()
+        {
+            string close = StartSecondChapterLevel(1);
+            Assert.Contains("HUD/cautionTxt: ﻢﯾﺪﺷ ﻚﯾﺩﺰﻧ ﺶﻬﺑ ﯽﻠﯿﺧ", close);
+            Assert.Contains("HUD/timerTxt: 03", close);
+            Assert.Contains("HUD/cautionTxt: ﻮﺗﺩﻮﺧ ﻥﻮﺳﺮﺑ ﺖﯿﻌﻗﻮﻣ ﻪﺑ ﻊﯾﺮﺳ", Play("wait 36", "screen"));
+            string won = Play("press VehicleControlHUDController.GasDown 1", "wait 3", "press VehicleControlHUDController.GasDown 0", "wait 3", "screen");
+            Assert.Contains(Win, won);
+            Assert.Contains("MissionState/pursuitSeenCountTxt: 1", won);
+
+            Assert.Contains("HUD/cautionTxt: ( ﺭﺍﺮﻓ ﻝﺎﺣ ﺭﺩ) ﻩﺩﻭﺪﺤﻣ ﺯﺍ ﺝﺭﺎﺧ", Play("press MissionStatePageController.ApplyRestart", "wait 2",
+                "press VehicleControlHUDController.BrakeDown -1", "wait 8", "screen"));
+            string lost = Play("wait 10", "screen");
+            Assert.Contains(Lose, lost);
+            Assert.Contains("MissionState/pursuitSeenCountTxt: ﺩﺮﮐ ﺭﺍﺮﻓ ﻥﻮﻨﻈﻣ", lost);
+        }
+
+        [Fact]
+        public void AnEscapeIsWonByDrivingAwayFromItsChaserWhichLeavesWithTheLevel()
+        {
+            StartSecondChapterLevel(2);
+            Assert.NotNull(Object.FindObjectOfType<EnemyAIController>());
+            Assert.Contains("[HUD page]", Play("wait 1", "screen"));
+            Assert.Contains(Win, Play("press VehicleControlHUDController.GasDown 1", "wait 8", "screen"));
+            Assert.Null(Object.FindObjectOfType<EnemyAIController>());
+        }
+
+        [Fact]
+        public void ALevelsTriggersPayUnlockRepairTalkFilmSlowStopAndFail()
+        {
+            Play("press MainPageController.GoToMap", "click Map/itemsAnimator", "click Map/parent/prefabItem(Clone)[0]/btn",
+                "click Map/nextFooterBtn", "click Garage/playBtn", "wait 7");
+            string coins = Play("call Level1(Clone)/Coins" + Enter, "screen");
+            Assert.Contains("HUD/textShow: ﻪﮑﺳ + 200", coins);
+            Assert.Contains("Canvas/coinTxt: 50200", coins);
+            Assert.Contains("PopUpInfo/messageTxt: ﺪﺷ ﺯﺎﺑ ﺪﻨﻤﺳ ﯼﺍﺮﺑ 2 ﺢﻄﺳ ﺖﺸﭘ ﻪﻟﺎﺑ  ﯼﺎﻘﺗﺭﺍ", Play("call Level1(Clone)/Spoiler" + Enter, "screen"));
+
+            Play("call PlayerCar Health.ApplyDamage 30", "wait 1");
+            float hurt = Player.health.currentHealth;
+            Assert.Contains("HUD/textShow: ﺮﯿﻤﻌﺗ + 25 % ", Play("call Level1(Clone)/HealthKit" + Enter, "screen"));
+            Assert.True(Player.health.currentHealth > hurt);
+            // The level's own dialog (at 1 s, for 4 s) is over before the radio's.
+
+            Assert.Contains("Dialog/Bubble/messageTxt: ﺖﺳﺍ ﺰﻣﺮﻗ ﻍﺍﺮﭼ ﺮﺗﻮﻠﺟ ،ﻦﮐ ﻢﮐ ﺍﺭ ﺖﺘﻋﺮﺳ :ﺰﮐﺮﻣ", Play("wait 3", "call Level1(Clone)/Radio" + Enter, "screen"));
+            Assert.True(Player.SirenState);
+            Play("call Level1(Clone)/Director" + Enter, "wait 0.5");
+            Assert.True(Vector3.Distance(new Vector3(0, 2, -5), VehicleCameraController.Instance.transform.position) < 1);
+            Play("call Level1(Clone)/Slowmotion" + Enter);
+            Assert.Equal(0.25f, Time.timeScale);
+            Play("wait 2.5");
+            Assert.Equal(1f, Time.timeScale);
+
+            Play("press VehicleControlHUDController.GasDown 1", "wait 3", "call Level1(Clone)/Brake" + Enter);
+            Assert.True(Player.controller.speed < 1);
+            Assert.Contains(Lose, Play("call Level1(Clone)/Fail" + Enter, "wait 3", "screen"));
+            Restart();
+            Assert.False(DatabaseManager.Instance.VehiclesData.VehiclesSorted[0].SpoilerCustomize.Items[1]._lock);
+        }
+
+        [Fact]
+        public void ARideInMissionModeOffersASuspectTheDriveTakesItAndStoppingItPaysTheRun()
+        {
+            DatabaseManager.Instance.CurrencyData.AddXP(500, true);
+            Play("press MainPageController.GoToMap", "click Map/itemsAnimator[6]", "press MapPageController.OpenFreeRideGame 1",
+                "click Map/nextFooterBtn", "click Garage/playBtn", "wait 7");
+            Assert.Contains("PopUpInfo/messageTxt: ﻦﮐ ﺶﻟﺎﺒﻧﺩ ،ﻩﺪﺷ ﻩﺪﯾﺩ ﺮﻬﺷ ﺭﺩ ﻥﻮﻨﻈﻣ ﯼﻭﺭﺩﻮﺧ ﮏﯾ", Play("wait 5", "screen"));
+            Assert.Contains("Dialog/Bubble/messageTxt: ﻡﺩﺮﮐ ﻝﻮﺒﻗ ﺍﺭ ﺖﯾﺭﻮﻣﺎﻣ", Play("press VehicleControlHUDController.GasDown 1", "wait 3", "screen"));
+            Assert.True(Commands.Find("HUD/ColleagueButton").activeSelf);
+            Assert.Contains("HUD/txt: ﺪﺷ ﻒﻗﻮﺘﻣ ﻥﻮﻨﻈﻣ", Play("call City2(Clone)/Suspect(Clone) Health.ApplyDamage 500", "wait 1", "screen"));
+
+            string result = Play("click HUD/pauseBtn", "click HUD/mainMenuBtn", "wait 1", "screen");
+            Assert.Contains("MissionState/recievedMissionTxt: 1", result);
+            Assert.Contains("MissionState/compeletMissionTxt: 1", result);
+            Assert.Contains("MissionState/earnedCoinTxt: +100", result);
+        }
+    }
+}
