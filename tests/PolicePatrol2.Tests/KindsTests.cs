@@ -39,13 +39,13 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
-        public void AnEscapeIsWonByDrivingAwayFromItsChaserWhichLeavesWithTheLevel()
+        public void AnEscapeIsWonAtItsDestinationItsChaserLeavesWithTheLevelAndWaitingLoses()
         {
             StartSecondChapterLevel(2);
             Assert.NotNull(Object.FindObjectOfType<EnemyAIController>());
-            Assert.Contains("[HUD page]", Play("wait 1", "screen"));
-            Assert.Contains(Win, Play("press VehicleControlHUDController.GasDown 1", "wait 8", "screen"));
+            Assert.Contains(Win, Play("press VehicleControlHUDController.GasDown 1", "wait 20", "screen"));
             Assert.Null(Object.FindObjectOfType<EnemyAIController>());
+            Assert.Contains(Lose, Play("press VehicleControlHUDController.GasDown 0", "press MissionStatePageController.ApplyRestart", "wait 245", "screen"));
         }
 
         [Fact]
