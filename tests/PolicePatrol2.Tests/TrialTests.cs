@@ -122,7 +122,7 @@ namespace PolicePatrol2.Tests
 
             // A wrecked car's retry goes by the garage's repair and starts the ride again.
             Assert.Contains("[Garage page]", Play("call PlayerCar Health.ApplyDamage 1000", "wait 2", "press MissionStatePageController.ApplyRestart", "screen"));
-            Play("click PopUp/yesBtn", "press GarageMenuController.RepairNow", "click Garage/playBtn", "wait 7");
+            Assert.Contains("[HUD page]", Play("click PopUp/yesBtn", "press GarageMenuController.RepairNow", "click Garage/playBtn", "wait 7", "screen"));
             Assert.True(Core.Managers.FreeRideManager.Instance);
         }
 
