@@ -48,7 +48,6 @@ namespace PolicePatrol2.Host
             Root("UIHelper", typeof(UI.UIHelper)),
             Root("HintManager", typeof(RectTransform), typeof(UI.HintManager)),
             Root("NewItemUnlocked", typeof(RectTransform), typeof(UI.NewItemUnlocked)),
-            Root("HUDFXManager", typeof(RectTransform), typeof(UI.FX.HUDFXManager)),
             Root("MainMenu", typeof(RectTransform), typeof(UI.MainPageController)),
             Root("Garage", typeof(RectTransform), typeof(Animator), typeof(UI.GarageMenuController)),
             Root("Colleague", typeof(RectTransform), typeof(Animator), typeof(UI.ColleaguePage)),
@@ -58,6 +57,7 @@ namespace PolicePatrol2.Host
             Root("Profile", typeof(RectTransform), typeof(Animator), typeof(UI.ProfilePageController)),
             Root("Shop", typeof(RectTransform), typeof(Animator), typeof(UI.ShopPageController)),
             Root("HUD", typeof(RectTransform), typeof(UI.VehicleControlHUDController)),
+            Root("HUD/HUDFXManager", typeof(RectTransform), typeof(UI.FX.HUDFXManager)),
             Root("MissionState", typeof(RectTransform), typeof(UI.MissionStatePageController)),
             Root("RegisterLogin", typeof(RectTransform), typeof(Animator), typeof(UI.LoginRegisterPageController)),
             Root("CheatCode", typeof(RectTransform), typeof(Animator), typeof(UI.CheatCodePageController)),
@@ -157,6 +157,20 @@ namespace PolicePatrol2.Host
             { "TimeTrialPanelClass.timeToPlayTxt", "timeToPlayPanel" },
             { "OutOfArenaDataClass.timerTxt", "animator" },
             { "OutOfArenaDataClass.cautionTxt", "animator" },
+            { "VehicleControlHUDController.healthCounter", "healthAnimator" },
+            { "ContinueClass.timerTxt", "animator" },
+            { "ContinueClass.gemTxt", "animator" },
+            { "ShowMessageInfoClass.txt", "animator" },
+            { "ArrowManagerClass.targetCounterTxt", "Arrow" },
+            { "HUDFXManager.driftCounter", "driftAnimator" },
+            { "HUDFXManager.driftTitle", "driftAnimator" },
+            { "HUDFXManager.jumplengthCounter", "jumpAnimator" },
+            { "HUDFXManager.jumplengthTitle", "jumpAnimator" },
+            { "HUDFXManager.speedCounter", "speedAnimator" },
+            { "HUDFXManager.speedTitle", "speedAnimator" },
+            { "HUDFXManager.overTakeCounterTxt", "overTakeAnimator" },
+            { "HUDFXManager.overTakeTitle", "overTakeAnimator" },
+            { "HUDFXManager.xpCounter", "xpAnimator" },
         };
 
         /// <summary>Arrays of scene objects (declaring type.field) and how many the scene holds.</summary>
@@ -191,14 +205,17 @@ namespace PolicePatrol2.Host
             "ShopPageController.Items",
         };
 
-        /// <summary>Types (component or data class) whose GameObject field `root` is the panel that holds their
-        /// other scene objects, so hiding the root hides them.</summary>
-        static readonly HashSet<string> panels = new HashSet<string>
+        /// <summary>Types (component or data class) whose field (a GameObject `root` or an Animator) is the panel
+        /// that holds their other scene objects, so hiding the panel hides them.</summary>
+        static readonly Dictionary<string, string> panels = new Dictionary<string, string>
         {
-            "NativeAdPopUpController",
-            "NativeAdMessageClass",
-            "RewardPanelClass",
-            "SnapshotPageController",
+            { "NativeAdPopUpController", "root" },
+            { "NativeAdMessageClass", "root" },
+            { "RewardPanelClass", "root" },
+            { "SnapshotPageController", "root" },
+            { "XPPanelClass", "root" },
+            { "BisimManagerClass", "animator" },
+            { "InfoManagerClass", "animator" },
         };
 
         /// <summary>Scene objects (declaring type.field) that sit deeper than their owner's child: the path of
@@ -213,12 +230,14 @@ namespace PolicePatrol2.Host
             { "DialogManager.messageTxt", "Bubble" },
             { "VehicleControlHUDController.cinematicSkipBtn", "CinematicSkip" },
             { "ShopPageController.rewardWatchVideoTxt", "VideoTimer" },
+            { "ArrowManagerClass.spr", "Arrow" },
         };
 
         /// <summary>Components on the innermost object of a holder path (declaring type.field).</summary>
         static readonly Dictionary<string, Type[]> holderParts = new Dictionary<string, Type[]>
         {
             { "DialogManager.img", new[] { typeof(Animator) } },
+            { "ArrowManagerClass.spr", new[] { typeof(Animator) } },
         };
 
         /// <summary>References (declaring type.field) the scene or a prefab leaves empty: optional parts the code
@@ -376,11 +395,11 @@ namespace PolicePatrol2.Host
         static void WireFields(object target, GameObject owner, int depth, int nesting)
         {
             if (nesting > 3) return;
-            FieldInfo panel = panels.Contains(target.GetType().Name) ? target.GetType().GetField("root", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) : null;
+            FieldInfo panel = panels.TryGetValue(target.GetType().Name, out string panelField) ? target.GetType().GetField(panelField, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public) : null;
             if (panel != null)
             {
-                panel.SetValue(target, WireValue(panel.GetValue(target), panel.FieldType, panel.DeclaringType.Name + ".root", owner, depth, nesting));
-                owner = (GameObject)panel.GetValue(target);
+                panel.SetValue(target, WireValue(panel.GetValue(target), panel.FieldType, panel.DeclaringType.Name + "." + panelField, owner, depth, nesting));
+                owner = panel.GetValue(target) as GameObject ?? ((Component)panel.GetValue(target)).gameObject;
             }
             foreach (FieldInfo field in Serializer.SerializedFields(target.GetType()))
             {

@@ -36,6 +36,7 @@ namespace PolicePatrol2.Tests
             string lost = Play("wait 10", "screen");
             Assert.Contains(Lose, lost);
             Assert.Contains("MissionState/pursuitSeenCountTxt: ﺩﺮﮐ ﺭﺍﺮﻓ ﻥﻮﻨﻈﻣ", lost);
+            Assert.DoesNotContain("xpTxt", lost);
         }
 
         [Fact]
@@ -43,7 +44,9 @@ namespace PolicePatrol2.Tests
         {
             StartSecondChapterLevel(2);
             Assert.NotNull(Object.FindObjectOfType<EnemyAIController>());
-            Assert.Contains(Win, Play("press VehicleControlHUDController.GasDown 1", "wait 20", "screen"));
+            string won = Play("press VehicleControlHUDController.GasDown 1", "wait 20", "screen");
+            Assert.Contains(Win, won);
+            Assert.DoesNotContain("speedCounter", won);
             Assert.Null(Object.FindObjectOfType<EnemyAIController>());
             Assert.Contains(Lose, Play("press VehicleControlHUDController.GasDown 0", "press MissionStatePageController.ApplyRestart", "wait 245", "screen"));
         }
@@ -54,17 +57,19 @@ namespace PolicePatrol2.Tests
             Play("press MainPageController.GoToMap", "click Map/itemsAnimator", "click Map/parent/prefabItem(Clone)[0]/btn",
                 "click Map/nextFooterBtn", "click Garage/playBtn", "wait 7");
             string coins = Play("call Level1(Clone)/Coins" + Enter, "screen");
-            Assert.Contains("HUD/textShow: ﻪﮑﺳ + 200", coins);
+            Assert.Contains("HUD/animator/textShow: ﻪﮑﺳ + 200", coins);
             Assert.Contains("Canvas/coinTxt: 50200", coins);
             Assert.Contains("PopUpInfo/messageTxt: ﺪﺷ ﺯﺎﺑ ﺪﻨﻤﺳ ﯼﺍﺮﺑ 2 ﺢﻄﺳ ﺖﺸﭘ ﻪﻟﺎﺑ  ﯼﺎﻘﺗﺭﺍ", Play("call Level1(Clone)/Spoiler" + Enter, "screen"));
 
             Play("call PlayerCar Health.ApplyDamage 30", "wait 1");
             float hurt = Player.health.currentHealth;
-            Assert.Contains("HUD/textShow: ﺮﯿﻤﻌﺗ + 25 % ", Play("call Level1(Clone)/HealthKit" + Enter, "screen"));
+            Assert.Contains("HUD/animator/textShow: ﺮﯿﻤﻌﺗ + 25 % ", Play("call Level1(Clone)/HealthKit" + Enter, "screen"));
             Assert.True(Player.health.currentHealth > hurt);
             // The level's own dialog (at 1 s, for 4 s) is over before the radio's.
 
-            Assert.Contains("Dialog/Bubble/messageTxt: ﺖﺳﺍ ﺰﻣﺮﻗ ﻍﺍﺮﭼ ﺮﺗﻮﻠﺟ ،ﻦﮐ ﻢﮐ ﺍﺭ ﺖﺘﻋﺮﺳ :ﺰﮐﺮﻣ", Play("wait 3", "call Level1(Clone)/Radio" + Enter, "screen"));
+            string radio = Play("wait 3.5", "call Level1(Clone)/Radio" + Enter, "screen");
+            Assert.Contains("Dialog/Bubble/messageTxt: ﺖﺳﺍ ﺰﻣﺮﻗ ﻍﺍﺮﭼ ﺮﺗﻮﻠﺟ ،ﻦﮐ ﻢﮐ ﺍﺭ ﺖﺘﻋﺮﺳ :ﺰﮐﺮﻣ", radio);
+            Assert.DoesNotContain("textShow", radio);
             Assert.True(Player.SirenState);
             Play("call Level1(Clone)/Director" + Enter, "wait 0.5");
             Assert.True(Vector3.Distance(new Vector3(0, 2, -5), VehicleCameraController.Instance.transform.position) < 1);
@@ -89,7 +94,7 @@ namespace PolicePatrol2.Tests
             Assert.Contains("PopUpInfo/messageTxt: ﻦﮐ ﺶﻟﺎﺒﻧﺩ ،ﻩﺪﺷ ﻩﺪﯾﺩ ﺮﻬﺷ ﺭﺩ ﻥﻮﻨﻈﻣ ﯼﻭﺭﺩﻮﺧ ﮏﯾ", Play("wait 5", "screen"));
             Assert.Contains("Dialog/Bubble/messageTxt: ﻡﺩﺮﮐ ﻝﻮﺒﻗ ﺍﺭ ﺖﯾﺭﻮﻣﺎﻣ", Play("press VehicleControlHUDController.GasDown 1", "wait 3", "screen"));
             Assert.True(Commands.Find("HUD/ColleagueButton").activeSelf);
-            Assert.Contains("HUD/txt: ﺪﺷ ﻒﻗﻮﺘﻣ ﻥﻮﻨﻈﻣ", Play("call City2(Clone)/Suspect(Clone) Health.ApplyDamage 500", "wait 1", "screen"));
+            Assert.Contains("HUD/animator/txt: ﺪﺷ ﻒﻗﻮﺘﻣ ﻥﻮﻨﻈﻣ", Play("call City2(Clone)/Suspect(Clone) Health.ApplyDamage 500", "wait 1", "screen"));
 
             string result = Play("click HUD/pauseBtn", "click HUD/mainMenuBtn", "wait 1", "screen");
             Assert.Contains("MissionState/recievedMissionTxt: 1", result);

@@ -38,7 +38,7 @@ namespace PolicePatrol2.Tests
             Assert.Contains(Win, result);
             Assert.Contains("MissionState/root/earnedCoinPanel/earnedCoinTxt: +500", result);
             Assert.Contains("MissionState/root/earndXPPanel/earndXPTxt: +100", result);
-            Assert.Contains("MissionState/levelTxt: 2", result);
+            Assert.Contains("MissionState/root/levelTxt: 2", result);
             Restart();
             Assert.Contains("Canvas/coinTxt: 50500", Play("screen"));
         }
@@ -80,7 +80,7 @@ namespace PolicePatrol2.Tests
         {
             OpenLevelInfo(0);
             StartLevel();
-            Assert.Contains("HUD/gemTxt: 1", Play("call PlayerCar Health.ApplyDamage 1000", "wait 1", "screen"));
+            Assert.Contains("HUD/animator/gemTxt: 1", Play("call PlayerCar Health.ApplyDamage 1000", "wait 1", "screen"));
             Assert.Contains(Lose, Play("wait 12", "screen"));
         }
 

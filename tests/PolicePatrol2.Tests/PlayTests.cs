@@ -197,6 +197,8 @@ namespace PolicePatrol2.Tests
             string driving = Play("press VehicleControlHUDController.GasDown 1", "wait 15", "screen");
             Assert.Contains("HUD/_speedText: 150", driving);
             Assert.DoesNotContain("MissionState", driving);
+            Assert.DoesNotContain("healthCounter", driving);
+            Assert.DoesNotContain("gemTxt: 1\n", driving);
         }
 
         [Fact]
@@ -206,7 +208,7 @@ namespace PolicePatrol2.Tests
             string xp = Play("press VehicleControlHUDController.GasDown 1", "wait 3", "press VehicleControlHUDController.SteerPress 1", "wait 1",
                 "press VehicleControlHUDController.HandBrake", "wait 1", "press VehicleControlHUDController.OnHandBrakeUp",
                 "press VehicleControlHUDController.GasDown 0", "press VehicleControlHUDController.BrakeDown -1", "wait 2", "screen");
-            Assert.Contains("HUDFXManager/xpCounter: + 20  Xp", xp);
+            Assert.Contains("HUD/HUDFXManager/xpAnimator/xpCounter: + 20  Xp", xp);
         }
     }
 }

@@ -121,7 +121,9 @@ namespace PolicePatrol2.Tests
             Assert.True(Core.Managers.FreeRideManager.Instance);
 
             // A wrecked car's retry goes by the garage's repair and starts the ride again.
-            Assert.Contains("[Garage page]", Play("call PlayerCar Health.ApplyDamage 1000", "wait 2", "press MissionStatePageController.ApplyRestart", "screen"));
+            string repair = Play("call PlayerCar Health.ApplyDamage 1000", "wait 2", "press MissionStatePageController.ApplyRestart", "screen");
+            Assert.Contains("[Garage page]", repair);
+            Assert.Contains("PopUp/messageTxt: ﺩﻮﺷ ﺮﯿﻤﻌﺗ ﺪﯾﺎﺑ ﻭﺭﺩﻮﺧ", repair);
             Assert.Contains("[HUD page]", Play("click PopUp/yesBtn", "press GarageMenuController.RepairNow", "click Garage/playBtn", "wait 7", "screen"));
             Assert.True(Core.Managers.FreeRideManager.Instance);
         }

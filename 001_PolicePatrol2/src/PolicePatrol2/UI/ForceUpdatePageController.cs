@@ -19,9 +19,9 @@ namespace PolicePatrol2.UI
         [SerializeField]
         Button closeBtn;
         [SerializeField]
-        string forceUpdateMessage = "This version is no longer supported. Please update the game.";
+        string forceUpdateMessage;
         [SerializeField]
-        string normalUpdateMessage = "A new version of the game is available. Please update.";
+        string normalUpdateMessage;
 
         protected override void Awake()
         {
