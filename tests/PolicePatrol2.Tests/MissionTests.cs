@@ -111,6 +111,20 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void AnIncompleteListAfterACompletedChapterShowsItsPointerAndItsOwnBarColour()
+        {
+            foreach (int done in new[] { 0, 1, 2 })
+                DatabaseManager.Instance.ChapterData.ChaptersData[0].levels[done].Done(3, Core.Managers.AnalyticsManager.ResourceID.Test);
+            foreach (string open in new[] { "OpenChapterData 1", "OpenQuizGame 0" })
+            {
+                Play("press MainPageController.GoToMap", "press MapPageController.OpenChapterData 0", "key Escape", "press MapPageController." + open);
+                Assert.True(Host.Commands.Find("Map/chapterProgressPointer").activeSelf, open);
+                Assert.NotEqual(UnityEngine.Color.blue, Host.Commands.Find("Map/chapterProgressBar").GetComponent<UnityEngine.UI.Image>().color);
+                Play("key Escape", "key Escape");
+            }
+        }
+
+        [Fact]
         public void NextMissionOpensTheNextOpenLevelsInfoOnTheMap()
         {
             OpenLevelInfo(0);

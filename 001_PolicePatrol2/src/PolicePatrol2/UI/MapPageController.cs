@@ -307,7 +307,11 @@ namespace PolicePatrol2.UI
                 chapterProgressPointer.gameObject.SetActive(false);
             }
             else
+            {
+                chapterProgressBar.color = ChapterData.itemColor;
+                chapterProgressPointer.gameObject.SetActive(true);
                 chapterProgressPointer.localPosition = new Vector3(chapterPointerthreshould * 2 * DatabaseManager.Instance.ChapterData.ChaptersData[ChapterIndex].nextProgressStepPercent - chapterPointerthreshould, 0, 0);
+            }
 
             //base on progress percent set gem reward
             DatabaseManager.Instance.ChapterData.ChaptersData[ChapterIndex].checkChapterProgressReward();
@@ -507,7 +511,11 @@ namespace PolicePatrol2.UI
                 chapterProgressPointer.gameObject.SetActive(false);
             }
             else
+            {
+                chapterProgressBar.color = QuizGameData.itemColor;
+                chapterProgressPointer.gameObject.SetActive(true);
                 chapterProgressPointer.localPosition = new Vector3(chapterPointerthreshould * 2 * DatabaseManager.Instance.QuizData.Games[gameIndex].nextProgressStepPercent - chapterPointerthreshould, 0, 0);
+            }
 
             ////base on progress percent set gem reward
             DatabaseManager.Instance.QuizData.Games[gameIndex].checkChapterProgressReward();
