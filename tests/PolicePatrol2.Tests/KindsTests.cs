@@ -101,5 +101,16 @@ namespace PolicePatrol2.Tests
             Assert.Contains("MissionState/compeletMissionTxt: 1", result);
             Assert.Contains("MissionState/root/earnedCoinPanel/earnedCoinTxt: +100", result);
         }
+
+        [Fact]
+        public void QuickPlayOpensOnlyARideThePlayersLevelHasReached()
+        {
+            DatabaseManager.Instance.CurrencyData.AddXP(100, true);
+            for (int i = 0; i < 10; i++)
+            {
+                Play("press MainPageController.GoToMap", "click Map/quickPlayBtn");
+                Assert.Equal("City1(Clone)", Core.Managers.FreeRideManager.Instance.name);
+            }
+        }
     }
 }

@@ -1035,8 +1035,10 @@ namespace PolicePatrol2.UI
                 return;
             }
 
-            // Random.Range with ints excludes the upper bound, so the index is 0..Length-1.
-            FreeRideManager.OpenLevelNow(UnityEngine.Random.Range(0, DatabaseManager.Instance.FreerideData.Games.Length));
+            // A random point among those the player's visual level has reached. Random.Range with
+            // ints excludes the upper bound, so the pick is 0..Length-1.
+            var open = Array.FindAll(DatabaseManager.Instance.FreerideData.Games, game => game.levelStateNeeded <= DatabaseManager.Instance.CurrencyData.LevelNowVisual);
+            FreeRideManager.OpenLevelNow(Array.IndexOf(DatabaseManager.Instance.FreerideData.Games, open[UnityEngine.Random.Range(0, open.Length)]));
             AudioManager.Instance.SFX.playGame.Play();
         }
     }
