@@ -44,6 +44,18 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void ALateWinPaysItsBronzeXpExactly()
+        {
+            OpenLevelInfo(0);
+            StartLevel();
+            string result = Play("wait 100", "call targetPrefab Health.ApplyDamage 500", "wait 10", "screen");
+            Assert.Contains("MissionState/root/earndXPPanel/earndXPTxt: +33", result);
+            Assert.Contains("MissionState/root/xpTxt: 33", result);
+            Restart();
+            Assert.Equal(33, DatabaseManager.Instance.CurrencyData.XP);
+        }
+
+        [Fact]
         public void ALockedChapterAndALockedLevelRefuseToOpen()
         {
             string chapter = Play("press MainPageController.GoToMap", "press MapPageController.OpenChapterData 1", "screen");

@@ -741,13 +741,15 @@ namespace PolicePatrol2.UI
                 MissionStatistic.XPPanel.root.SetActive(true);
 
 
-            // Adds MultiplyCounterSpeed XP per frame until the reward is used up. With the default
-            // step of 5 and 40 XP earned, the bar moves over 8 frames.
+            // Adds MultiplyCounterSpeed XP per frame until the reward is used up, the last step
+            // only what is left. With the default step of 5 and 40 XP earned, the bar moves over
+            // 8 frames.
             while (state.xpEarned > 0)
             {
 
-                DatabaseManager.Instance.CurrencyData.AddXP(MultiplyCounterSpeed, false);
-                state.xpEarned -= MultiplyCounterSpeed;
+                int step = Mathf.Min(MultiplyCounterSpeed, state.xpEarned);
+                DatabaseManager.Instance.CurrencyData.AddXP(step, false);
+                state.xpEarned -= step;
 
                 // Any key or touch adds whatever XP is still left in one go and ends the loop
                 // after this frame's refresh.
