@@ -1040,7 +1040,7 @@ namespace PolicePatrol2.UI
                 vehicle.CheckRepairing();
                 // The assignment inside the argument sets the button's interactable flag and the
                 // panel's visibility to the same value.
-                increaseRepairPanel.SetActive(increaseRepairTimePriceBtn.interactable = !vehicle.CanPlayAfterFullRepair && !vehicle.ForceToFix && !vehicle.CanPlayAfterFullRepair);
+                increaseRepairPanel.SetActive(increaseRepairTimePriceBtn.interactable = !vehicle.CanPlayAfterFullRepair && !vehicle.ForceToFix && vehicle.NeedToFix);
                 fullRepairPanel.SetActive(fullRepairTimePriceBtn.interactable = vehicle.repairing || vehicle.ForceToFix);
 
                 // While a timed repair is running or a fix is needed, the prices are shown and the
