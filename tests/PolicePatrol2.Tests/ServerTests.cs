@@ -78,6 +78,21 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void TheSavedGameRestoresTheVehiclesExhaust()
+        {
+            const string Tile = "click Garage/itemParent/itemPrefab(Clone)";
+            var exhaust = DatabaseManager.Instance.VehiclesData.VehiclesSorted[0].ExhaustCustomize;
+            Play("press MainPageController.GoToGarage", "press GarageMenuController.ShowCustomizeItems", "press GarageMenuController.SelectCustomizeItem 5",
+                Tile + "[1]/btn", Tile + "[1]/btn", "press PopUpController.Yes", "invoke TestServer.Login", "wait 1");
+            Assert.Equal(1, exhaust.indexSelected);
+            UnityEngine.Object.FindObjectOfType<TestServer>().data = new ProfileDataClass { data = new[] { DatabaseManager.Instance.VehiclesData.GetData } };
+            Play("invoke TestServer.UpdateProfile", "wait 1", Tile + "[0]/btn", Tile + "[0]/btn", "key Escape", "wait 1");
+            Assert.Equal(0, exhaust.indexSelected);
+            LogIn("testplayer3", "<PASSWORD>");
+            Assert.Equal(1, exhaust.indexSelected);
+        }
+
+        [Fact]
         public void WithoutTheServerLoginFailsAsOfflineAndStaysLoggedOut()
         {
             string rewrite = Environment.GetEnvironmentVariable("UNITY_URL_REWRITE");

@@ -57,6 +57,7 @@ namespace PolicePatrol2
 						t.Vehicles[i].SirenColorCustomize		= Vehicles[i].SirenColorCustomize.Data;
 						t.Vehicles[i].SpoilerCustomize			= Vehicles[i].SpoilerCustomize.Data;
 						t.Vehicles[i].CarHeightCustomize		= Vehicles[i].CarHeightCustomize.Data;
+						t.Vehicles[i].ExhaustCustomize		= Vehicles[i].ExhaustCustomize.Data;
 						t.Vehicles[i].MirrorWindowCustomize		= Vehicles[i].MirrorWindowCustomize.Data;
 						t.Vehicles[i].SirenCustomize			= Vehicles[i].SirenCustomize.Data;
 						t.Vehicles[i].HornCustomize				= Vehicles[i].HornCustomize.Data;
@@ -110,6 +111,7 @@ namespace PolicePatrol2
 						Vehicles[i].SirenColorCustomize.Data	= t.Vehicles[i].SirenColorCustomize;
 						Vehicles[i].SpoilerCustomize.Data		= t.Vehicles[i].SpoilerCustomize;
 						Vehicles[i].CarHeightCustomize.Data		= t.Vehicles[i].CarHeightCustomize;
+						Vehicles[i].ExhaustCustomize.Data		= t.Vehicles[i].ExhaustCustomize;
 						Vehicles[i].MirrorWindowCustomize.Data	= t.Vehicles[i].MirrorWindowCustomize;
 						Vehicles[i].SirenCustomize.Data			= t.Vehicles[i].SirenCustomize;
 						Vehicles[i].HornCustomize.Data			= t.Vehicles[i].HornCustomize;
