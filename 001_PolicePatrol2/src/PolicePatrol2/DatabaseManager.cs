@@ -63,7 +63,7 @@ namespace PolicePatrol2
                 if (mechanicSecure < 0)
                     mechanicSecure = 0;
 
-                if (value < 0)
+                if (value > 0)
                 {
                     AudioManager.Instance.SFX.PlayEarnMechanic();
                 }
