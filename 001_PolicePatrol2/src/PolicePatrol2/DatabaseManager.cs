@@ -827,10 +827,9 @@ namespace PolicePatrol2
                         last = result[i - 1].order;
                     for (int j = 0; j < vehicles.Length; j++)
                     {
-                        if (last + 1 >= vehicles[i].Vehicle.order)
+                        if (vehicles[j].Vehicle.order > last && (result[i] == null || vehicles[j].Vehicle.order < result[i].order))
                         {
                             result[i] = vehicles[j].Vehicle;
-                            break;
                         }
                     }
                 }
