@@ -275,6 +275,11 @@ namespace PolicePatrol2
 
                 public GunDataClass(int powerIndex, int rateIndex, int reloadTimeIndex, int rangeIndex, int clipSizeIndex) 
                 {
+                    Power = new PowerClassData();
+                    Rate = new RateClassData();
+                    ReloadTime = new ReloadTimeClassData();
+                    Range = new RangeClassData();
+                    Clipsize = new ClipsizeClassData();
                     Power.InitIndexNow(powerIndex);
                     Rate.InitIndexNow(rateIndex);
                     ReloadTime.InitIndexNow(reloadTimeIndex);
