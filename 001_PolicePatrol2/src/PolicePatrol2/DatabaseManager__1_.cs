@@ -339,6 +339,7 @@ namespace PolicePatrol2
                 public void DelateKEYS()
                 {
                     PlayerPrefs.DeleteKey(KEY);
+                    PlayerPrefs.DeleteKey(GunUnlockLevelKEY + KEY);
                     PlayerPrefs.DeleteKey(KEY + VisibleKEY);
                     
                     Power.DeleteKEY(KEY);
