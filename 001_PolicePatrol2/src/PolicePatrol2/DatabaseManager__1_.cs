@@ -622,6 +622,9 @@ namespace PolicePatrol2
             {
                 DecodeOnlineCodes();
                 onlineCodeUsed = Utility.ArrayHelper.GetChangeSizeArray(onlineCodeUsed, onlineCodeUsed.Length - 1);
+                // Save writes no empty list, so the last code's removal clears the stored one here.
+                if (onlineCodeUsed.Length == 0)
+                    PlayerPrefs.DeleteKey(OnlineCheatCodeUsedKEY);
                 Save();
             }
             
