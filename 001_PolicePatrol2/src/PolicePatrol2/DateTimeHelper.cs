@@ -4,7 +4,8 @@ using UnityEngine;
 namespace PolicePatrol2
 {
     /// <summary>
-    /// Text conversion and field-by-field arithmetic on DateTime values.
+    /// Text conversion, and arithmetic on durations held as DateTime values counted from
+    /// DateTime.MinValue (a span of 90 minutes is 0001-01-01 01:30:00).
     /// </summary>
     public static class DateTimeHelper
     {
@@ -68,39 +69,34 @@ namespace PolicePatrol2
 
         public static DateTime Span(DateTime a, DateTime b)
         {
-            // Each field is combined on its own with no carry, so results such as year 0 or month
-            // 0 make the DateTime constructor throw; the same holds for the methods below.
-            var time = new DateTime(Math.Abs(a.Year - b.Year), Math.Abs(a.Month - b.Month), Math.Abs(a.Day - b.Day), Math.Abs(a.Hour - b.Hour),
-               Math.Abs(a.Minute - b.Minute), Math.Abs(a.Second - b.Second));
+            // Works on ticks, so the fields carry; a negative result (Mines with a later b) or one
+            // past year 9999 makes the DateTime constructor throw, here and in the methods below.
+            var time = new DateTime(Math.Abs(a.Ticks - b.Ticks));
             return time;
         }
         
         public static DateTime Mines(DateTime a, DateTime b)
         {
-            var time = new DateTime(a.Year - b.Year, a.Month - b.Month, a.Day - b.Day, a.Hour - b.Hour,
-                a.Minute - b.Minute, a.Second - b.Second);
+            var time = new DateTime(a.Ticks - b.Ticks);
             return time;
         }
         
         public static DateTime Plus(DateTime a, DateTime b)
         {
-            var time = new DateTime(a.Year + b.Year, a.Month + b.Month, a.Day + b.Day, a.Hour + b.Hour,
-                a.Minute + b.Minute, a.Second + b.Second);
+            var time = new DateTime(a.Ticks + b.Ticks);
             return time;
         }
         
         public static DateTime Multiply(DateTime a, int multiply)
         {
-            var time = new DateTime(a.Year*multiply, a.Month*multiply, a.Day*multiply, a.Hour*multiply,
-                a.Minute*multiply, a.Second*multiply);
+            var time = new DateTime(a.Ticks*multiply);
             return time;
         }
 
         public static DateTime Devide(DateTime a, int Devide)
         {
             // A Devide of zero throws a division error before any DateTime is built.
-            var time = new DateTime(a.Year/Devide, a.Month/Devide, a.Day/Devide, a.Hour/Devide,
-                a.Minute/Devide, a.Second/Devide);
+            var time = new DateTime(a.Ticks/Devide);
             return time;
         }
 
