@@ -275,6 +275,11 @@ namespace PolicePatrol2
 
                 public GunDataClass(int powerIndex, int rateIndex, int reloadTimeIndex, int rangeIndex, int clipSizeIndex) 
                 {
+                    Power = new PowerClassData();
+                    Rate = new RateClassData();
+                    ReloadTime = new ReloadTimeClassData();
+                    Range = new RangeClassData();
+                    Clipsize = new ClipsizeClassData();
                     Power.InitIndexNow(powerIndex);
                     Rate.InitIndexNow(rateIndex);
                     ReloadTime.InitIndexNow(reloadTimeIndex);
@@ -334,6 +339,7 @@ namespace PolicePatrol2
                 public void DelateKEYS()
                 {
                     PlayerPrefs.DeleteKey(KEY);
+                    PlayerPrefs.DeleteKey(GunUnlockLevelKEY + KEY);
                     PlayerPrefs.DeleteKey(KEY + VisibleKEY);
                     
                     Power.DeleteKEY(KEY);
@@ -616,6 +622,9 @@ namespace PolicePatrol2
             {
                 DecodeOnlineCodes();
                 onlineCodeUsed = Utility.ArrayHelper.GetChangeSizeArray(onlineCodeUsed, onlineCodeUsed.Length - 1);
+                // Save writes no empty list, so the last code's removal clears the stored one here.
+                if (onlineCodeUsed.Length == 0)
+                    PlayerPrefs.DeleteKey(OnlineCheatCodeUsedKEY);
                 Save();
             }
             
