@@ -68,12 +68,21 @@ namespace PolicePatrol2.Tests
             Assert.Equal(1, VehicleCameraController.Instance.GetCurrentViewIndex);
             Play("press VehicleControlHUDController.ChangeCam");
             Assert.Equal(0, VehicleCameraController.Instance.GetCurrentViewIndex);
+
+            // The aim frame grows with the selected gun's place in the list: the middle of three gives half again.
+            DatabaseManager.Instance.GunsData.Guns[1].bought = true;
+            DatabaseManager.Instance.GunsData.Purchase(1);
+            Play("press VehicleControlHUDController.ChangeCam");
+            Assert.Equal(1.5f, Commands.Find("HUD/aimImg").transform.localScale.x, 3);
         }
 
         [Fact]
         public void PauseStopsTheClockSettingsReturnToPauseResumeRestartAndExit()
         {
             StartLevel();
+            // A radio line played through to its end leaves the pause free to open.
+            UI.VehicleControlHUDController.Instance.BisimManager.Play(new UI.VehicleControlHUDController.BisimManagerClass.BisimReceiveClass
+                { datas = new[] { new UI.VehicleControlHUDController.BisimManagerClass.BisimReceiveClass.DataClass { duration = 2 } } });
             string paused = Play("wait 4", "click HUD/pauseBtn", "screen");
             Assert.Contains("HUD/timerTxt: 1:54", paused);
             Assert.Contains("HUD/timerTxt: 1:54", Play("wait 3", "screen"));
@@ -199,6 +208,11 @@ namespace PolicePatrol2.Tests
             Assert.DoesNotContain("MissionState", driving);
             Assert.DoesNotContain("healthCounter", driving);
             Assert.DoesNotContain("gemTxt: 1\n", driving);
+
+            // A retry tapped while the panel is still coming up stops its countdown too.
+            string again = Play("call PlayerCar Health.ApplyDamage 1000", "wait 0.1", "click HUD/retryBtn", "wait 12", "screen");
+            Assert.False(Player.health.dead);
+            Assert.DoesNotContain("MissionState", again);
         }
 
         [Fact]

@@ -172,7 +172,7 @@ namespace PolicePatrol2.UI
         /// </summary>
         private float tempFarhadXPFirstPlayer => Mathf.Clamp(2 * (8 - DatabaseManager.Instance.CurrencyData.LevelNowVisual), 1, 10) ;
 
-        private float GunFrameSize => DatabaseManager.Instance.GunsData.indexSelected / (DatabaseManager.Instance.GunsData.Guns.Length - 1);
+        private float GunFrameSize => (float)DatabaseManager.Instance.GunsData.indexSelected / Mathf.Max(1, DatabaseManager.Instance.GunsData.Guns.Length - 1);
         [Separator("ScreenCapture")]
         [SerializeField] SnapshotPageController ScreenCapture = null;
 
@@ -1826,6 +1826,10 @@ namespace PolicePatrol2.UI
                 return;
             }
             ApplyReceiveClear();
+            if (data.datas.Length == 0)
+            {
+                return;
+            }
             coroutine = MonoBehaviourUI<VehicleControlHUDController>.Instance.StartCoroutine(ApplyPlay(data));
         }
 
@@ -1864,6 +1868,7 @@ namespace PolicePatrol2.UI
             }
             AudioManager.Instance.ChangeVolumeMusic(true, 1);
             animator.Play("Hide");
+            BisimIsPlaying = false;
             coroutine = null;
         }
 
@@ -1887,6 +1892,7 @@ namespace PolicePatrol2.UI
                 return;
             }
             MonoBehaviourUI<VehicleControlHUDController>.Instance.StopCoroutine(coroutine);
+            coroutine = null;
             if (audioSource)
             {
                 audioSource.Stop();
@@ -2183,7 +2189,7 @@ namespace PolicePatrol2.UI
             gemTxt.text = gemCount.ToString();
             // The countdown starts only after the show animation has had animationDuration
             // seconds.
-            MonoBehaviourUI<VehicleControlHUDController>.Instance.StartCoroutine(ShowProccess());
+            timerCoroutine = MonoBehaviourUI<VehicleControlHUDController>.Instance.StartCoroutine(ShowProccess());
         }
 
         IEnumerator ShowProccess()
