@@ -219,10 +219,21 @@ namespace PolicePatrol2.Tests
         public void ATurnStuntInALevelPaysItsXpPopupWithoutAFreeRide()
         {
             StartLevel();
-            string xp = Play("press VehicleControlHUDController.GasDown 1", "wait 3", "press VehicleControlHUDController.SteerPress 1", "wait 1",
+            Assert.Contains("HUD/HUDFXManager/xpAnimator/xpCounter: + 20  Xp", Turn("wait 2"));
+
+            // With the HUD effects set off, the turn pays at once, without its popup.
+            PlayerPrefs.SetInt("HudFX", -1);
+            Restart();
+            StartLevel();
+            Assert.Contains("HUD/HUDFXManager/xpAnimator/xpCounter: + 20  Xp", Turn("wait 0.5"));
+        }
+
+        /// <summary>Speeds up, steers round on the hand brake, backs off, waits and shows the screen.</summary>
+        string Turn(string wait)
+        {
+            return Play("press VehicleControlHUDController.GasDown 1", "wait 3", "press VehicleControlHUDController.SteerPress 1", "wait 1",
                 "press VehicleControlHUDController.HandBrake", "wait 1", "press VehicleControlHUDController.OnHandBrakeUp",
-                "press VehicleControlHUDController.GasDown 0", "press VehicleControlHUDController.BrakeDown -1", "wait 2", "screen");
-            Assert.Contains("HUD/HUDFXManager/xpAnimator/xpCounter: + 20  Xp", xp);
+                "press VehicleControlHUDController.GasDown 0", "press VehicleControlHUDController.BrakeDown -1", wait, "screen");
         }
     }
 }

@@ -155,7 +155,7 @@ namespace PolicePatrol2.UI.FX
             CheckTurnPolice();
             CheckJump();
             CheckSpeed();
-            // checkHitProcces is set only while an overtake popup runs with effects on; a
+            // checkHitProcces is set only while an overtake combo waits for its payout; a
             // collision then pays the current combo at once and resets it.
             if (checkHitProcces)
             {
@@ -312,6 +312,13 @@ namespace PolicePatrol2.UI.FX
                 StopCoroutine(showOverTakeComboCoroutine);
                 showOverTakeComboCoroutine = null;
                 overTakeAnimator.gameObject.SetActive(false);
+                // An overtake combo not yet paid is paid before its popup is replaced.
+                if (checkHitProcces)
+                {
+                    XpAdd(overTakeCounter, XpType.OverTake);
+                    overTakeTimer.counterOverTake = 0;
+                    checkHitProcces = false;
+                }
             }
             showOverTakeComboCoroutine = StartCoroutine(ShowTurnCombo(xpType));
         }
@@ -347,6 +354,11 @@ namespace PolicePatrol2.UI.FX
                 yield return new WaitForSeconds(1f);
                 overTakeAnimator.gameObject.SetActive(false);
                 showOverTakeComboCoroutine = null;
+            }
+            else
+            {
+                // With effects off, XP is given at once, without waiting.
+                XpAdd(0, xpType == XpType.Turnback180 ? XpType.Turnback180 : XpType.PoliceTurnBack);
             }
         }
         #endregion
@@ -528,17 +540,22 @@ namespace PolicePatrol2.UI.FX
                 // the higher count.
                 yield return new WaitForSeconds(overTakeTimer.overTakeRate);
                 XpAdd(overTakeCounter, XpType.OverTake);
+                checkHitProcces = false;
                 overTakeAnimator.Play("Hide");
                 HideHudSFX();
                 yield return new WaitForSeconds(1f);
                 overTakeAnimator.gameObject.SetActive(false);
                 showOverTakeComboCoroutine = null;
-                checkHitProcces = false;
             }
             else
             {
-                // With effects off, XP is given at once, without waiting.
+                // With effects off, the combo is paid without the popup once its window has
+                // passed, as a new overtake in the window restarts this coroutine.
+                checkHitProcces = true;
+                yield return new WaitForSeconds(overTakeTimer.overTakeRate);
                 XpAdd(overTakeCounter, XpType.OverTake);
+                checkHitProcces = false;
+                showOverTakeComboCoroutine = null;
             }
         }
         #endregion
@@ -636,6 +653,7 @@ namespace PolicePatrol2.UI.FX
             lastPosition = Vector3.zero;
             decreasFactorPoliceTurn = 0.1f;
             decreasXpFactorPoliceTurn = .9f;
+            decreasXpFactorTurnBack = .9f;
         }
 
         public void Turnoff(GameObject obj) { obj.SetActive(false); }
