@@ -96,6 +96,10 @@ namespace PolicePatrol2.Tests
             Assert.Contains("[HUD page]", retry);
             Assert.Contains("[Dialog page]", retry);
             Assert.DoesNotContain("[Dialog page]", Play("click Dialog/skipButton", "screen"));
+
+            // A dialogue with no lines shows nothing and leaves the panel free for the next one.
+            UI.DialogManager.Instance.Show(new UI.DialogManager.MessageDataClass { Messages = new UI.DialogManager.MessageDataClass.MessageClass[0] });
+            Assert.DoesNotContain("[Dialog page]", Play("wait 1", "screen"));
         }
 
         [Fact]

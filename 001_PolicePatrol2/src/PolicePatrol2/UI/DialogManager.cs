@@ -153,6 +153,10 @@ namespace PolicePatrol2.UI
                     return;
                 }
             }
+            if (messageData.Messages.Length == 0)
+            {
+                return;
+            }
             AudioManager.Instance.SFX.PopUp.bisim.PlayOneShot();
             TimeManager.SlowMotion(messageData.slowmotion);
 
