@@ -281,9 +281,9 @@ namespace PolicePatrol2
             // tenth for SFX. For example, 1.0 becomes 0.2, and an SFX volume of 0.8 becomes 0.08.
             if (Speakers[0].clip)
                 AudioManager.Instance.VolumeVoice = initDialogue / DecreaseSouund;
-            if (Speakers[1].clip)
-                AudioManager.Instance.VolumeSFX = inintSFX / DecreaseSouund / 2f;
             if (Speakers[2].clip)
+                AudioManager.Instance.VolumeSFX = inintSFX / DecreaseSouund / 2f;
+            if (Speakers[1].clip)
                 AudioManager.Instance.VolumeMusic = (inintMusic / DecreaseSouund);
             VehicleCarPlayerManager.Instance.controller.StopCarSound();
         }
@@ -330,14 +330,18 @@ namespace PolicePatrol2
             if (enemyChild && Enemy)
             {
                 // The body goes back under the car before the car moves, so it follows.
-                Enemy.bodyMeshRoot.parent = Enemy.transform;
+                if (Enemy.bodyMeshRoot)
+                    Enemy.bodyMeshRoot.parent = Enemy.transform;
                 // The car is placed under LevelManager if present, otherwise under
                 // FreeRideManager.
                 Enemy.transform.SetParent(LevelManager.Instance ? LevelManager.Instance.transform : FreeRideManager.Instance.transform);
                 Enemy.transform.position = initEnemyPosition;
                 Enemy.transform.rotation = initEnemyRotation;
-                Enemy.bodyMeshRoot.localRotation = Quaternion.identity;
-                Enemy.bodyMeshRoot.localPosition = initEnemyBodyPosition;
+                if (Enemy.bodyMeshRoot)
+                {
+                    Enemy.bodyMeshRoot.localRotation = Quaternion.identity;
+                    Enemy.bodyMeshRoot.localPosition = initEnemyBodyPosition;
+                }
 
                 Enemy.wheels[0].wheelTrans.parent = EnemyWheelRoot;
                 Enemy.wheels[1].wheelTrans.parent = EnemyWheelRoot;
@@ -351,6 +355,7 @@ namespace PolicePatrol2
 
                 if (Enemy.shadowMObject)
                     Enemy.shadowMObject.SetActive(true);
+                Enemy.enabled = true;
             }
             if (colleagueChild && colleague)
             {
