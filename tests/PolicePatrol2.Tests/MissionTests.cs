@@ -44,6 +44,16 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void ALevelWithNoTimeLimitIsWonAndRatedOnItsHealth()
+        {
+            UnityEngine.Resources.Load<UnityEngine.GameObject>("Levels/Level1").GetComponent<Core.Managers.LevelManager>().GeneralProperty.TimeData.time = 0;
+            OpenLevelInfo(0);
+            StartLevel();
+            Assert.Contains(Win, WinLevel());
+            Assert.Equal(3, DatabaseManager.Instance.ChapterData.ChaptersData[0].levels[0].stars);
+        }
+
+        [Fact]
         public void ALockedChapterAndALockedLevelRefuseToOpen()
         {
             string chapter = Play("press MainPageController.GoToMap", "press MapPageController.OpenChapterData 1", "screen");

@@ -994,7 +994,7 @@ namespace PolicePatrol2.Core.Managers
                     #region Out Condition
 
                     //Out Range Alert
-                    if (LevelManager.Instance.GeneralProperty.TimeData.timeBase && LevelManager.Instance.GeneralProperty.TimeData.RemainingTimePercent < 20)
+                    if (LevelManager.Instance.GeneralProperty.TimeData.TimeBase && LevelManager.Instance.GeneralProperty.TimeData.RemainingTimePercent < 20)
                     {
                         VehicleControlHUDController.Instance.OutOfArenaData.Active(LevelManager.Instance.GeneralProperty.TimeData.RemainingTime, () => { if (LevelManager.Instance) { LevelManager.Instance.Lose(); } }, false, "( ﺭﺍﺮﻓ ﻝﺎﺣ ﺭﺩ) ﻩﺩﻭﺪﺤﻣ ﺯﺍ ﺝﺭﺎﺧ", "ﺪﺷ مﺎﻤﺗ ﺖﻗﻭ");
                         VehicleControlHUDController.Instance.ClearTime();
@@ -1766,13 +1766,14 @@ namespace PolicePatrol2.Core.Managers
             /// <summary>
             /// Stars run from 1 to 3. A pursuit rates on alarm count and health. Other levels rate
             /// on remaining time and health: with defaults 40/80 and 20/50, 50 % time and 85 %
-            /// health give 3, 30 % and 85 % give 2, and 10 % gives 1.
+            /// health give 3, 30 % and 85 % give 2, and 10 % gives 1. With no time limit all the
+            /// time counts as left.
             /// </summary>
             public int LevelState
             {
                 get
                 {
-                    float time = TimeData.RemainingTimePercent;
+                    float time = TimeData.Exist ? TimeData.RemainingTimePercent : 100;
                     float health = HealthPercent;
                     if (LevelManager.Instance.PursuitData.isPursuit)
                     {
