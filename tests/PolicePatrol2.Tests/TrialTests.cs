@@ -71,7 +71,9 @@ namespace PolicePatrol2.Tests
             StartTrial();
             Assert.Contains("MissionState/endLevelTimeTxt: 1:40.93", FinishAfter(100, out int bronze));
             Assert.Equal(500, bronze);
-            Assert.Contains("MainMenu/bestMyReocrdTxt: 0:30.96", Play("screen"));
+            string after = Play("wait 15", "screen");
+            Assert.Contains("MainMenu/bestMyReocrdTxt: 0:30.96", after);
+            Assert.DoesNotContain("MissionState", after);
 
             StartTrial();
             int coin = Coin;
@@ -85,6 +87,16 @@ namespace PolicePatrol2.Tests
             string refused = Play("click MainMenu/btn", "wait 1", "screen");
             Assert.Contains("PopUp/messageTxt: ﻦﮐ ﺮﺒﺻ ﺪﻌﺑ ﺖﺑﻮﻧ ﺎﺗ ،ﻩﺪﻧﺎﻤﻧ ﯼﺮﮕﯾﺩ ﯼﺯﺎﺑ ﻦﯿﺷﺎﻣ ﻦﯾﺍ ﺎﺑ", refused);
             Assert.DoesNotContain("Map/titleTxt", refused);
+        }
+
+        [Fact]
+        public void ATrackWhoseTimeIsNoLimitIsNotLostWhenItsTimeRunsOut()
+        {
+            UnityEngine.Resources.Load<UnityEngine.GameObject>("TimeTrial/Pist2").GetComponent<Core.Managers.TimeTrialManager>().GeneralProperty.TimeData.timeBase = false;
+            LogIn();
+            StartTrial();
+            Assert.DoesNotContain("MissionState", Play("wait 125", "screen"));
+            Assert.Contains("MissionState/txt: ﺪﺷ ﻡﺎﺠﻧﺍ ﺖﯾﺭﻮﻣﺎﻣ", Play(Finish, "wait 1", "screen"));
         }
 
         [Fact]

@@ -431,7 +431,8 @@ namespace PolicePatrol2.Core.Managers
         }
         /// <summary>
         /// Several goal checks can raise Win. WinProcess clears levelStart before its first yield,
-        /// so no further checks run during the end cutscene.
+        /// so no further checks run during the end cutscene, and cancels the HUD countdown they
+        /// armed.
         /// </summary>
         public void Win()
         {
@@ -441,6 +442,7 @@ namespace PolicePatrol2.Core.Managers
         private IEnumerator WinProcess()
         {
             levelStart = false;
+            VehicleControlHUDController.Instance.OutOfArenaData.Deactive();
             //Cutscene
             if (GeneralProperty.forceCinematicEndSuccess)
             {

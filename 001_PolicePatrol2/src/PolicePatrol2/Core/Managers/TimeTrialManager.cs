@@ -304,9 +304,9 @@ namespace PolicePatrol2.Core.Managers
             if (!levelStart) return;
 
             if (UpdateActions != null) UpdateActions();
-            // Under 20% time left, the HUD countdown is re-armed every frame with Lose as its end
-            // callback.
-            if (TimeTrialManager.Instance.GeneralProperty.TimeData.RemainingTimePercent < 20)
+            // Under 20% time left on a time-based level, the HUD countdown is re-armed every frame
+            // with Lose as its end callback.
+            if (TimeTrialManager.Instance.GeneralProperty.TimeData.TimeBase && TimeTrialManager.Instance.GeneralProperty.TimeData.RemainingTimePercent < 20)
             {
                 // HUD texts for the out-of-arena banner and its end message.
                 VehicleControlHUDController.Instance.OutOfArenaData.Active(TimeTrialManager.Instance.GeneralProperty.TimeData.RemainingTime, TimeTrialManager.Instance.Lose, false, "( ﺭﺍﺮﻓ ﻝﺎﺣ ﺭﺩ) ﻩﺩﻭﺪﺤﻣ ﺯﺍ ﺝﺭﺎﺧ", "ﺪﺷ مﺎﻤﺗ ﺖﻗﻭ");
@@ -379,9 +379,10 @@ namespace PolicePatrol2.Core.Managers
         public void Win()
         {
             // Runs once; clearing levelStart also stops the timer and lose checks during the end
-            // sequence.
+            // sequence, and the HUD countdown they armed is cancelled.
             if (!levelStart) return;
             levelStart = false;
+            VehicleControlHUDController.Instance.OutOfArenaData.Deactive();
             StartCoroutine(WinProcess());
         }
 
