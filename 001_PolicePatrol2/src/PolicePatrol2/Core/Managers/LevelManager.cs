@@ -23,7 +23,7 @@ namespace PolicePatrol2.Core.Managers
         public static int levelIndex;
         public static DatabaseManager.ChapterClass.LevelDataClass LevelNow;
         /// <summary>
-        /// This is the only loader that sets chapterIndex and levelIndex. Start, Lose and
+        /// Every loader sets chapterIndex and levelIndex with the level it picks. Start, Lose and
         /// WinProcess read those two for analytics.
         /// </summary>
         public static void OpenLevelNow(int chapterIndex, int levelIndex)
@@ -72,6 +72,7 @@ namespace PolicePatrol2.Core.Managers
                     !DatabaseManager.Instance.ChapterData.ChaptersData[DatabaseManager.Instance.ChapterData.LastChapter].levels[i].Lock)
                 {
                     LevelNow = DatabaseManager.Instance.ChapterData.ChaptersData[DatabaseManager.Instance.ChapterData.LastChapter].levels[i];
+                    chapterIndex = DatabaseManager.Instance.ChapterData.LastChapter; levelIndex = i;
                     return;
                 }
             }
@@ -84,6 +85,7 @@ namespace PolicePatrol2.Core.Managers
                     {
                         LevelNow = DatabaseManager.Instance.ChapterData.ChaptersData[i].levels[j];
                         DatabaseManager.Instance.ChapterData.LastChapter = i;
+                        chapterIndex = i; levelIndex = j;
                         return;
                     }
                 }
@@ -101,6 +103,7 @@ namespace PolicePatrol2.Core.Managers
                 LevelNow = DatabaseManager.Instance.ChapterData.ChaptersData[randomChapter].levels[randomLevel];
                 DatabaseManager.Instance.ChapterData.LastChapter = randomChapter;
             }
+            chapterIndex = randomChapter; levelIndex = randomLevel;
         }
         public static void OpenNextLevel()
         {
@@ -111,17 +114,19 @@ namespace PolicePatrol2.Core.Managers
             
             // Every chapter with a remaining level overwrites LevelNow, so the last such chapter
             // wins.
+            LevelNow = null;
             for (int i = 0; i < DatabaseManager.Instance.ChapterData.ChaptersData.Length; i++)
             {
                 if (DatabaseManager.Instance.ChapterData.ChaptersData[i].ExistLevel)
                 {
                     LevelNow = DatabaseManager.Instance.ChapterData.ChaptersData[i].GetRemainingLevel;
+                    chapterIndex = i;
                 }
             }
 
-            // Reached only while LevelNow is still null, since the loop leaves it untouched when
-            // no chapter has a remaining level.
-            if (LevelNow == null) { LevelNow = DatabaseManager.Instance.ChapterData.ChaptersData[Random.Range(0, DatabaseManager.Instance.ChapterData.ChaptersData.Length)].GetRandomLevel; }
+            // Reached when no chapter has a remaining level.
+            if (LevelNow == null) { chapterIndex = Random.Range(0, DatabaseManager.Instance.ChapterData.ChaptersData.Length); LevelNow = DatabaseManager.Instance.ChapterData.ChaptersData[chapterIndex].GetRandomLevel; }
+            levelIndex = System.Array.IndexOf(DatabaseManager.Instance.ChapterData.ChaptersData[chapterIndex].levels, LevelNow);
 
             //Show Instance
             GameObject temp = Instantiate(LevelNow.GetLevel);
