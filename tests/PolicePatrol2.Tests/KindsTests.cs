@@ -86,6 +86,17 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void ASirenColourUnlockTriggerUnlocksTheColour()
+        {
+            var colour = DatabaseManager.Instance.VehiclesData.VehiclesSorted[0].SirenColorCustomize.Items[1];
+            colour._lock = true;
+            JsonUtility.FromJsonOverwrite("{\"itemType\": 20}", Resources.Load<GameObject>("Levels/Level1").transform.Find("Spoiler").GetComponent<TriggerController>());
+            Play("press MainPageController.GoToMap", "click Map/itemsAnimator", "click Map/parent/prefabItem(Clone)[0]/btn",
+                "click Map/nextFooterBtn", "click Garage/playBtn", "wait 7", "call Level1(Clone)/Spoiler" + Enter);
+            Assert.False(colour._lock);
+        }
+
+        [Fact]
         public void ARideInMissionModeOffersASuspectTheDriveTakesItAndStoppingItPaysTheRun()
         {
             DatabaseManager.Instance.CurrencyData.AddXP(500, true);

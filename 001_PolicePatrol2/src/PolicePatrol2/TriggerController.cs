@@ -339,13 +339,13 @@ namespace PolicePatrol2
                                 + transform.forward * CameraDirectorOffset.z;
                         }
 
-                        VehicleCameraController.Instance.DirectorCameraOn(newPos, CameraDirectorTime, 1, CameraDirectorFOV, false);
+                        VehicleCameraController.Instance.DirectorCameraOn(newPos, CameraDirectorTime, CameraDirectorShake, CameraDirectorFOV, false);
                     }
                 }
                 #endregion
                 #region Slowmotion
                 // Slow motion only starts while a GameManager exists. A positive SlowmotionTime
-                // ends it after that many real seconds; a time of exactly 0 leaves it to
+                // ends it after that many real seconds; a time of 0 or less leaves it to
                 // OnTriggerExit.
                 if (Slowmotion)
                 {
@@ -595,7 +595,7 @@ namespace PolicePatrol2
 
                 // Only timed-out-by-exit slow motion is ended here; a positive time is ended by
                 // StopSlowmotion.
-                if (Slowmotion && SlowmotionTime == 0)
+                if (Slowmotion && SlowmotionTime <= 0)
                 {
                     TimeManager.SlowMotion(false);
                 }
@@ -1087,6 +1087,12 @@ namespace PolicePatrol2
                     break;
                 case ItemsType.ShieldColor:
                     if (itemIndex < DatabaseManager.Instance.VehiclesData.VehiclesSorted[vehicleType.index].ShieldColorCustomize.Items.Length && DatabaseManager.Instance.VehiclesData.VehiclesSorted[vehicleType.index].ShieldColorCustomize.Items[itemIndex]._lock)
+                    {
+                        return true;
+                    }
+                    break;
+                case ItemsType.SirenColor:
+                    if (itemIndex < DatabaseManager.Instance.VehiclesData.VehiclesSorted[vehicleType.index].SirenColorCustomize.Items.Length && DatabaseManager.Instance.VehiclesData.VehiclesSorted[vehicleType.index].SirenColorCustomize.Items[itemIndex]._lock)
                     {
                         return true;
                     }
