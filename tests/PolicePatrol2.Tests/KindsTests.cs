@@ -112,5 +112,19 @@ namespace PolicePatrol2.Tests
             Assert.Contains("MissionState/compeletMissionTxt: 1", result);
             Assert.Contains("MissionState/root/earnedCoinPanel/earnedCoinTxt: +100", result);
         }
+
+        [Fact]
+        public void ASuspectFarFromItsPathTakesItAgainFromTheNearestPointOn()
+        {
+            DatabaseManager.Instance.CurrencyData.AddXP(500, true);
+            Play("press MainPageController.GoToMap", "click Map/itemsAnimator[6]", "press MapPageController.OpenFreeRideGame 1",
+                "click Map/nextFooterBtn", "click Garage/playBtn", "wait 12");
+            Transform suspect = Commands.Find("City2(Clone)/Suspect(Clone)").transform, target = Commands.Find("PathFinder Suspect(Clone)").transform;
+            Assert.Equal(280f, target.position.z);
+            // The lane's points are 20 apart; rebuilt at its point 60, the path goes on to the points within 50 of the car.
+            suspect.position = new Vector3(0, 0, 55);
+            Play("wait 0.5");
+            Assert.Equal(120f, target.position.z);
+        }
     }
 }

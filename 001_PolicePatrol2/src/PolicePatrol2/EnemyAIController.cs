@@ -1186,6 +1186,7 @@ namespace PolicePatrol2
             }
 
             allPath = myPoints.ToArray();
+            currentPath = 0;
 
             if (allPath.Length != 0)
             {
