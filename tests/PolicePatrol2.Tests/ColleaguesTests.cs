@@ -39,6 +39,22 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void ASecondPartnerCalledBeforeTheFirstIsCountedTakesItsOwnSlot()
+        {
+            DatabaseManager.Instance.Colleague.items[0].count = 2;
+            foreach (int done in new[] { 0, 1 })
+                DatabaseManager.Instance.ChapterData.ChaptersData[0].levels[done].Done(3, Core.Managers.AnalyticsManager.ResourceID.Test);
+            Play("press MainPageController.GoToMap", "click Map/itemsAnimator", "click Map/parent/prefabItem(Clone)[2]/btn",
+                "click Map/nextFooterBtn", "click Garage/playBtn", "wait 5.3", "click HUD/CinematicSkip/cinematicSkipBtn", "wait 3",
+                "press VehicleControlHUDController.Colleague", "click HUD/pauseBtn", "wait 21", "click HUD/resumeBtn");
+            Assert.True(Host.Commands.Find("HUD/ColleagueButton").activeSelf);
+            Play("press VehicleControlHUDController.Colleague", "wait 4");
+            var partners = Core.Managers.ColleagueManager.Instance;
+            Assert.Equal(2, partners.colleagueCounter);
+            Assert.NotSame(partners.Colleague[0], partners.Colleague[1]);
+        }
+
+        [Fact]
         public void ItemsOfANewLevelAreAnnouncedOneByOne()
         {
             Restart();

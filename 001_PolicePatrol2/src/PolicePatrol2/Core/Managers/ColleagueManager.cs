@@ -54,33 +54,35 @@ namespace PolicePatrol2.Core.Managers
 
         public bool InitColleague()
         {
-            // Fails without an owned item or once maxColleagueCount partners exist; the counter
+            // Fails without an owned item or once maxColleagueCount partners exist; the list
             // resets only in DestroyColleague.
-            if (DatabaseManager.Instance.Colleague.HaveItem() == false || colleagueCounter >= maxColleagueCount)
+            if (DatabaseManager.Instance.Colleague.HaveItem() == false || colleagueList.Count >= maxColleagueCount)
             {
                 return false;
             }
             var itemData = DatabaseManager.Instance.Colleague.ItemNow;
+            // Each partner takes the next slot, even while an earlier one is not counted yet.
+            int slot = colleagueList.Count;
             // Parented under the level manager when one exists, otherwise under the free ride
             // manager.
-            Colleague[colleagueCounter] = Instantiate(itemData.Item, LevelManager.Instance ? LevelManager.Instance.transform : FreeRideManager.Instance.transform);
-            currentColleagueAi = Colleague[colleagueCounter].GetComponent<EnemyAIController>();
-            colleagueList.Add(Colleague[colleagueCounter]);
+            Colleague[slot] = Instantiate(itemData.Item, LevelManager.Instance ? LevelManager.Instance.transform : FreeRideManager.Instance.transform);
+            currentColleagueAi = Colleague[slot].GetComponent<EnemyAIController>();
+            colleagueList.Add(Colleague[slot]);
             itemData.Use();
 
             currentColleagueAi.GetComponent<global::PolicePatrol2.Core.Pool.PoolPackActivator>().occupiedRoadpack = SingltonPersistantMonoBehaviour<PolicePatrol2.VehicleCarPlayerManager>.Instance.GetComponent<global::PolicePatrol2.Core.Pool.PoolPackActivator>().neighboursFrontOccupied;
             DialogManager.Instance.Show(messages[Random.Range(0, messages.Length)]);
             DatabaseManager.Instance.Colleague.Save();
 
-            // Only the first ground partner (counter 0) gets an intro cutscene; later ones appear
+            // Only the first ground partner (slot 0) gets an intro cutscene; later ones appear
             // at once.
-            if (CutscenesCar.Length != 0 && colleagueCounter < 1)
+            if (CutscenesCar.Length != 0 && slot < 1)
             {
                 StartCoroutine(PlayCutscene(false));
             }
             else
             {
-                Colleague[colleagueCounter].SetActive(true);
+                Colleague[slot].SetActive(true);
             }
             // colleagueCounter is advanced later, not here. PlayCutscene keeps indexing
             // Colleague[colleagueCounter] across its waits, and CounterPlus increments only after
