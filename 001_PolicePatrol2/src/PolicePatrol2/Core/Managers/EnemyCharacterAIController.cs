@@ -199,11 +199,12 @@ namespace PolicePatrol2.Core.Managers
 
             rateofFire = UnityEngine.Random.Range(rateofFireRange.x, rateofFireRange.y);
 
-            if (vfxGunShot)
+            // A flash still showing from the last shot is restarted; with no flash none is shown.
+            if (vfxGunShot && !vfxGunShot.activeSelf)
             {
                 StartCoroutine(MuzzleFlashEffect());
             }
-            else
+            else if (vfxGunShot)
             {
                 StopAllCoroutines();
                 vfxGunShot.SetActive(false);
@@ -260,12 +261,12 @@ namespace PolicePatrol2.Core.Managers
             lastFireTime += 1;
         }
         /// <summary>
-        /// Climbs up to 100 ancestors looking for Health. tr is moved while climbing, so afterwards
-        /// it no longer points at this object.
+        /// Climbs up to 100 ancestors looking for Health, null when the root has none. tr is moved
+        /// while climbing, so afterwards it no longer points at this object.
         /// </summary>
         private Health GetEnemyHealth()
         {
-            for (int i = 0; i < 100; i++)
+            for (int i = 0; i < 100 && tr.parent; i++)
             {
                 if (tr.parent.GetComponent<Health>())
                 {
