@@ -25,6 +25,8 @@ namespace PolicePatrol2.Core.Pool
             {
                 ch.gameObject.SetActive(false);
             }
+            if (Player)
+                StartCoroutine(CheckDistance());
         }
 
         // Update is called once per frame
@@ -37,7 +39,7 @@ namespace PolicePatrol2.Core.Pool
                 if (Camera.main)
                 {
                     Player = Camera.main.transform;
-                    // The scan starts only here, when Update picks up the camera.
+                    // The scan starts here when the camera appears after Start.
                     StartCoroutine(CheckDistance());
                 }
             }
