@@ -86,6 +86,17 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void ASirenColourUnlockTriggerUnlocksTheColour()
+        {
+            var colour = DatabaseManager.Instance.VehiclesData.VehiclesSorted[0].SirenColorCustomize.Items[1];
+            colour._lock = true;
+            JsonUtility.FromJsonOverwrite("{\"itemType\": 20}", Resources.Load<GameObject>("Levels/Level1").transform.Find("Spoiler").GetComponent<TriggerController>());
+            Play("press MainPageController.GoToMap", "click Map/itemsAnimator", "click Map/parent/prefabItem(Clone)[0]/btn",
+                "click Map/nextFooterBtn", "click Garage/playBtn", "wait 7", "call Level1(Clone)/Spoiler" + Enter);
+            Assert.False(colour._lock);
+        }
+
+        [Fact]
         public void ARideInMissionModeOffersASuspectTheDriveTakesItAndStoppingItPaysTheRun()
         {
             DatabaseManager.Instance.CurrencyData.AddXP(500, true);
@@ -111,6 +122,20 @@ namespace PolicePatrol2.Tests
                 Play("press MainPageController.GoToMap", "click Map/quickPlayBtn");
                 Assert.Equal("City1(Clone)", Core.Managers.FreeRideManager.Instance.name);
             }
+        }
+
+        [Fact]
+        public void ASuspectFarFromItsPathTakesItAgainFromTheNearestPointOn()
+        {
+            DatabaseManager.Instance.CurrencyData.AddXP(500, true);
+            Play("press MainPageController.GoToMap", "click Map/itemsAnimator[6]", "press MapPageController.OpenFreeRideGame 1",
+                "click Map/nextFooterBtn", "click Garage/playBtn", "wait 12");
+            Transform suspect = Commands.Find("City2(Clone)/Suspect(Clone)").transform, target = Commands.Find("PathFinder Suspect(Clone)").transform;
+            Assert.Equal(280f, target.position.z);
+            // The lane's points are 20 apart; rebuilt at its point 60, the path goes on to the points within 50 of the car.
+            suspect.position = new Vector3(0, 0, 55);
+            Play("wait 0.5");
+            Assert.Equal(120f, target.position.z);
         }
     }
 }

@@ -23,7 +23,7 @@ namespace PolicePatrol2.Core.Managers
         public static int levelIndex;
         public static DatabaseManager.ChapterClass.LevelDataClass LevelNow;
         /// <summary>
-        /// This is the only loader that sets chapterIndex and levelIndex. Start, Lose and
+        /// Every loader sets chapterIndex and levelIndex with the level it picks. Start, Lose and
         /// WinProcess read those two for analytics.
         /// </summary>
         public static void OpenLevelNow(int chapterIndex, int levelIndex)
@@ -72,6 +72,7 @@ namespace PolicePatrol2.Core.Managers
                     !DatabaseManager.Instance.ChapterData.ChaptersData[DatabaseManager.Instance.ChapterData.LastChapter].levels[i].Lock)
                 {
                     LevelNow = DatabaseManager.Instance.ChapterData.ChaptersData[DatabaseManager.Instance.ChapterData.LastChapter].levels[i];
+                    chapterIndex = DatabaseManager.Instance.ChapterData.LastChapter; levelIndex = i;
                     return;
                 }
             }
@@ -84,6 +85,7 @@ namespace PolicePatrol2.Core.Managers
                     {
                         LevelNow = DatabaseManager.Instance.ChapterData.ChaptersData[i].levels[j];
                         DatabaseManager.Instance.ChapterData.LastChapter = i;
+                        chapterIndex = i; levelIndex = j;
                         return;
                     }
                 }
@@ -101,6 +103,7 @@ namespace PolicePatrol2.Core.Managers
                 LevelNow = DatabaseManager.Instance.ChapterData.ChaptersData[randomChapter].levels[randomLevel];
                 DatabaseManager.Instance.ChapterData.LastChapter = randomChapter;
             }
+            chapterIndex = randomChapter; levelIndex = randomLevel;
         }
         public static void OpenNextLevel()
         {
@@ -111,17 +114,19 @@ namespace PolicePatrol2.Core.Managers
             
             // Every chapter with a remaining level overwrites LevelNow, so the last such chapter
             // wins.
+            LevelNow = null;
             for (int i = 0; i < DatabaseManager.Instance.ChapterData.ChaptersData.Length; i++)
             {
                 if (DatabaseManager.Instance.ChapterData.ChaptersData[i].ExistLevel)
                 {
                     LevelNow = DatabaseManager.Instance.ChapterData.ChaptersData[i].GetRemainingLevel;
+                    chapterIndex = i;
                 }
             }
 
-            // Reached only while LevelNow is still null, since the loop leaves it untouched when
-            // no chapter has a remaining level.
-            if (LevelNow == null) { LevelNow = DatabaseManager.Instance.ChapterData.ChaptersData[Random.Range(0, DatabaseManager.Instance.ChapterData.ChaptersData.Length)].GetRandomLevel; }
+            // Reached when no chapter has a remaining level.
+            if (LevelNow == null) { chapterIndex = Random.Range(0, DatabaseManager.Instance.ChapterData.ChaptersData.Length); LevelNow = DatabaseManager.Instance.ChapterData.ChaptersData[chapterIndex].GetRandomLevel; }
+            levelIndex = System.Array.IndexOf(DatabaseManager.Instance.ChapterData.ChaptersData[chapterIndex].levels, LevelNow);
 
             //Show Instance
             GameObject temp = Instantiate(LevelNow.GetLevel);
@@ -431,7 +436,8 @@ namespace PolicePatrol2.Core.Managers
         }
         /// <summary>
         /// Several goal checks can raise Win. WinProcess clears levelStart before its first yield,
-        /// so no further checks run during the end cutscene.
+        /// so no further checks run during the end cutscene, and cancels the HUD countdown they
+        /// armed.
         /// </summary>
         public void Win()
         {
@@ -441,6 +447,7 @@ namespace PolicePatrol2.Core.Managers
         private IEnumerator WinProcess()
         {
             levelStart = false;
+            VehicleControlHUDController.Instance.OutOfArenaData.Deactive();
             //Cutscene
             if (GeneralProperty.forceCinematicEndSuccess)
             {
@@ -994,7 +1001,7 @@ namespace PolicePatrol2.Core.Managers
                     #region Out Condition
 
                     //Out Range Alert
-                    if (LevelManager.Instance.GeneralProperty.TimeData.timeBase && LevelManager.Instance.GeneralProperty.TimeData.RemainingTimePercent < 20)
+                    if (LevelManager.Instance.GeneralProperty.TimeData.TimeBase && LevelManager.Instance.GeneralProperty.TimeData.RemainingTimePercent < 20)
                     {
                         VehicleControlHUDController.Instance.OutOfArenaData.Active(LevelManager.Instance.GeneralProperty.TimeData.RemainingTime, () => { if (LevelManager.Instance) { LevelManager.Instance.Lose(); } }, false, "( ﺭﺍﺮﻓ ﻝﺎﺣ ﺭﺩ) ﻩﺩﻭﺪﺤﻣ ﺯﺍ ﺝﺭﺎﺧ", "ﺪﺷ مﺎﻤﺗ ﺖﻗﻭ");
                         VehicleControlHUDController.Instance.ClearTime();
@@ -1766,13 +1773,14 @@ namespace PolicePatrol2.Core.Managers
             /// <summary>
             /// Stars run from 1 to 3. A pursuit rates on alarm count and health. Other levels rate
             /// on remaining time and health: with defaults 40/80 and 20/50, 50 % time and 85 %
-            /// health give 3, 30 % and 85 % give 2, and 10 % gives 1.
+            /// health give 3, 30 % and 85 % give 2, and 10 % gives 1. With no time limit all the
+            /// time counts as left.
             /// </summary>
             public int LevelState
             {
                 get
                 {
-                    float time = TimeData.RemainingTimePercent;
+                    float time = TimeData.Exist ? TimeData.RemainingTimePercent : 100;
                     float health = HealthPercent;
                     if (LevelManager.Instance.PursuitData.isPursuit)
                     {
