@@ -119,6 +119,9 @@ namespace PolicePatrol2.Tests
 
             // The next level's two targets, copies of one prefab at the root, are each reached by name[n].
             Play("press MissionStatePageController.ApplyNextMission", "wait 2", "click Map/nextFooterBtn", "click Garage/playBtn", "wait 7");
+            // A target vehicle touched by a collider with no parent (the car's root one here) finds no Health to hurt.
+            Commands.Find("targetPrefab").GetComponent<Health>().vehicleType = Health.VehicleType.Target;
+            Assert.DoesNotContain("error", Play("call targetPrefab Health.OnTriggerEnter PlayerCar"));
             Assert.DoesNotContain("HUD/healthCounter", Play("call targetPrefab Health.ApplyDamage 100", "wait 1", "screen"));
             Assert.Contains("MissionState/txt: ﺪﺷ ﻡﺎﺠﻧﺍ ﺖﯾﺭﻮﻣﺎﻣ", Play("call targetPrefab[1] Health.ApplyDamage 100", "wait 10", "screen"));
         }

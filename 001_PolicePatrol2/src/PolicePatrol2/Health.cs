@@ -313,8 +313,10 @@ namespace PolicePatrol2
             // reads this field in its own collision handler, so it must be set before any use
             // below.
             lastSpeed = collision.relativeVelocity.magnitude * 2.7f; //Kmh
-            CollidedObjectHealth = collision.collider.transform.parent.GetComponent<Health>();
-            targetRigidbody = collision.collider.transform.parent.GetComponent<Rigidbody>();
+            // A collider at the root of its hierarchy, such as a wall, has no parent to look on.
+            var colliderParent = collision.collider.transform.parent;
+            CollidedObjectHealth = colliderParent ? colliderParent.GetComponent<Health>() : null;
+            targetRigidbody = colliderParent ? colliderParent.GetComponent<Rigidbody>() : null;
 
             // bandit car doesnt damage after crash
             if (vehicleType == VehicleType.Enemy && currentHealth < 20)
@@ -535,7 +537,7 @@ namespace PolicePatrol2
             if (vehicleType != VehicleType.Target)
                 return;
 
-            CollidedObjectHealth = collider.transform.parent.GetComponent<Health>();
+            CollidedObjectHealth = collider.transform.parent ? collider.transform.parent.GetComponent<Health>() : null;
 
             // Target vehicles are destroyed as soon as the player touches their trigger.
             if (vehicleType == VehicleType.Target && CollidedObjectHealth && CollidedObjectHealth.vehicleType == VehicleType.Player)
