@@ -659,8 +659,10 @@ namespace PolicePatrol2
 
             currentHealth -= damage * newPlayerDamageFactor;
 
-            // Checked before clamping, so a NaN result also counts as death.
-            if (Single.IsNaN(currentHealth) || currentHealth <= 0)
+            // Checked before clamping, so a NaN result also counts as death. Only the hit that
+            // kills runs the death effects; later hits on a dead vehicle do not repeat them.
+            var wasDead = dead;
+            if (!wasDead && (Single.IsNaN(currentHealth) || currentHealth <= 0))
             {
                 dead = true;
 
@@ -672,7 +674,7 @@ namespace PolicePatrol2
             // Health never exceeds 100 after a hit, whatever costumeHealth is.
             currentHealth = Mathf.Clamp(currentHealth, 0f, 100f);
 
-            if (dead)
+            if (dead && !wasDead)
             {
                 DeadFX();
             }
