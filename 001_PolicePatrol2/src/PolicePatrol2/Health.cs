@@ -489,6 +489,10 @@ namespace PolicePatrol2
 
         public void OnCollisionStay(Collision collision)
         {
+            // A collision's speed is kept only for the step it began in, so a later crash never
+            // reads the speed of an earlier, unrelated one.
+            lastSpeed = 0f;
+
             // The first stay call only starts a 2-second timer. Push damage applies only after
             // contact has lasted that long, only to enemies, and only against a player or
             // colleague. It uses the Health from the last OnCollisionEnter.
@@ -516,6 +520,7 @@ namespace PolicePatrol2
 
         private void OnCollisionExit(Collision collision)
         {
+            lastSpeed = 0f;
             ColStayDelayed = false;
             ColStayStart = false;
             StopCoroutine("CheckDelayedColStay");
