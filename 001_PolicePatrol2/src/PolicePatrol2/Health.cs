@@ -676,8 +676,8 @@ namespace PolicePatrol2
                     OnEnemyDeath();
             }
             
-            // Health never exceeds 100 after a hit, whatever costumeHealth is.
-            currentHealth = Mathf.Clamp(currentHealth, 0f, 100f);
+            // Health never exceeds costumeHealth after a hit.
+            currentHealth = Mathf.Clamp(currentHealth, 0f, costumeHealth);
 
             if (dead && !wasDead)
             {
@@ -873,8 +873,8 @@ namespace PolicePatrol2
         public void AddHealth(int extraHealth)
         {
             currentHealth += extraHealth;
-            // Same 0 to 100 range as damage.
-            currentHealth = Mathf.Clamp(currentHealth, 0, 100);
+            // Same 0 to costumeHealth range as damage.
+            currentHealth = Mathf.Clamp(currentHealth, 0, costumeHealth);
         }
 
         private void SetLevelNowDamageFactor()
