@@ -117,8 +117,12 @@ namespace PolicePatrol2.Tests
             Application.logMessageReceived -= record;
             Assert.Empty(exceptions);
 
-            // The next level's two targets, copies of one prefab at the root, are each reached by name[n].
+            // The next level's two targets, copies of one prefab at the root, are each reached by name[n]. A window
+            // mount left turned is straightened when the car is brought out.
+            Transform window = Commands.Find("PlayerCar/vehicleMesh/windowFRPoint").transform;
+            window.localRotation = Quaternion.Euler(0, 0, 40);
             Play("press MissionStatePageController.ApplyNextMission", "wait 2", "click Map/nextFooterBtn", "click Garage/playBtn", "wait 7");
+            Assert.Equal(0f, window.localEulerAngles.z, 3);
             // A target vehicle touched by a collider with no parent (the car's root one here) finds no Health to hurt.
             Commands.Find("targetPrefab").GetComponent<Health>().vehicleType = Health.VehicleType.Target;
             Assert.DoesNotContain("error", Play("call targetPrefab Health.OnTriggerEnter PlayerCar"));

@@ -917,6 +917,7 @@ namespace PolicePatrol2 {
             windowFLPoint.localRotation = Quaternion.identity;
             mirrorWindowLPoint.localRotation = Quaternion.identity;
             doorFRPoint.localRotation = Quaternion.identity;
+            windowFRPoint.localRotation = Quaternion.identity;
             mirrorWindowRPoint.localRotation = Quaternion.identity;
 
             exhaustPoint.localRotation = Quaternion.identity;
