@@ -63,6 +63,11 @@ namespace PolicePatrol2.Tests
             Play("click HUD/hornBtn", "wait 0.2");
             Assert.Equal("Show", Commands.Find("HUD/hornAnimator").GetComponent<Animator>().lastState);
 
+            // An FPS view as the last entry is passed over while this level allows guns.
+            var views = VehicleCameraController.Instance.viewsPoint;
+            var fps = views[1];
+            fps.Name = "FPS";
+            VehicleCameraController.Instance.viewsPoint = new[] { views[0], views[1], fps };
             Assert.Equal(0, VehicleCameraController.Instance.GetCurrentViewIndex);
             Play("press VehicleControlHUDController.ChangeCam");
             Assert.Equal(1, VehicleCameraController.Instance.GetCurrentViewIndex);

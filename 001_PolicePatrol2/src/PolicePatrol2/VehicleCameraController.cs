@@ -143,13 +143,11 @@ namespace PolicePatrol2
         public void NextViewPoint()
         {
             PreviousIndex = viewIndex;
+            // When guns are allowed, the FPS view is passed over like an unreachable one.
             do
             {
                 viewIndex = viewIndex < viewsPoint.Length - 1 ? viewIndex + 1 : 0;
-            } while (!viewsPoint[viewIndex].Reachable);
-
-            // When guns are allowed, the FPS view is passed over to the next index.
-            if (viewsPoint[viewIndex].Name == "FPS" && LevelManager.Instance && LevelManager.Instance.GeneralProperty.allowUsingGun) viewIndex++;
+            } while (!viewsPoint[viewIndex].Reachable || (viewsPoint[viewIndex].Name == "FPS" && LevelManager.Instance && LevelManager.Instance.GeneralProperty.allowUsingGun));
 
             OffsetPos();
 
@@ -212,6 +210,8 @@ namespace PolicePatrol2
             if (!Active || Timer == 0f)
             {
                 viewIndex = PreviousIndex;
+                OffsetPos();
+                VehicleControlHUDController.Instance.ChangeAimSizByCam(viewsPoint[viewIndex].Name);
                 return;
             }
         }
