@@ -192,8 +192,11 @@ namespace PolicePatrol2
         {
             if (siren.sirenState)
             {
-                // A new alarm loop starts only when the siren is on.
-                StartCoroutine(AlarmToTraffics());
+                // A new alarm loop starts only when the siren is on, and replaces any loop still
+                // running, so only one is ever in flight.
+                if (alarmProcces != null)
+                    StopCoroutine(alarmProcces);
+                alarmProcces = StartCoroutine(AlarmToTraffics());
             }
         }
 
@@ -201,13 +204,14 @@ namespace PolicePatrol2
         RaycastHit trafficHitResult;
         const string trafficTag = "TrafficCar";
         string lastAlarmedCar;
+        Coroutine alarmProcces;
 
         IEnumerator AlarmToTraffics()
         {
 
             // The siren state is only checked here, so turning the siren off ends the loop after
-            // the current wait. Each call to SendAlarmToTraffics while the siren is on starts
-            // another loop, and all of them stop together.
+            // the current wait. Each call to SendAlarmToTraffics while the siren is on restarts
+            // the loop.
             while (siren.sirenState)
             {
                 yield return new WaitForSeconds(alarmDelay);
@@ -223,10 +227,10 @@ namespace PolicePatrol2
                     if (UnityEngine.Random.value < siren.TrafficSensitivityPercent * 0.01)
                     {
                         TrafficAI = trafficHitResult.transform.GetComponent<TSTrafficAISimple>();
-                        // This compares the two world positions, not a direction, around the
-                        // forward axis. A negative angle tries the right lane first and falls back
-                        // to the left lane.
-                        if (Vector3.SignedAngle(transform.position, trafficHitResult.transform.position, transform.forward) < 0)
+                        // The side is judged from the direction to the car around the up axis. A
+                        // car on the right (negative angle) tries the right lane first and falls
+                        // back to the left lane.
+                        if (Vector3.SignedAngle(trafficHitResult.transform.position - transform.position, transform.forward, transform.up) < 0)
                         {
                             if (!TrafficAI.MoveToRightLane())
                                 TrafficAI.MoveToLeftLane();
@@ -253,7 +257,7 @@ namespace PolicePatrol2
                         if (UnityEngine.Random.value < siren.TrafficSensitivityPercent * 0.01)
                         {
                             TrafficAI = trafficHitResult.transform.GetComponent<TSTrafficAISimple>();
-                            if (Vector3.SignedAngle(transform.position, trafficHitResult.transform.position, transform.forward) < 0)
+                            if (Vector3.SignedAngle(trafficHitResult.transform.position - transform.position, transform.forward, transform.up) < 0)
                             {
                                 if (!TrafficAI.MoveToRightLane())
                                     TrafficAI.MoveToLeftLane();
@@ -277,7 +281,7 @@ namespace PolicePatrol2
                             if (UnityEngine.Random.value < siren.TrafficSensitivityPercent * 0.01)
                             {
                                 TrafficAI = trafficHitResult.transform.GetComponent<TSTrafficAISimple>();
-                                if (Vector3.SignedAngle(transform.position, trafficHitResult.transform.position, transform.forward) < 0)
+                                if (Vector3.SignedAngle(trafficHitResult.transform.position - transform.position, transform.forward, transform.up) < 0)
                                 {
                                     if (!TrafficAI.MoveToRightLane())
                                         TrafficAI.MoveToLeftLane();
@@ -333,8 +337,8 @@ namespace PolicePatrol2
                     {
                         TSTrafficAISimple TrafficAI =
                             trafficHitResult.transform.GetComponent<TSTrafficAISimple>();
-                        if (Vector3.SignedAngle(transform.position, trafficHitResult.transform.position,
-                            transform.forward) < 0)
+                        if (Vector3.SignedAngle(trafficHitResult.transform.position - transform.position,
+                            transform.forward, transform.up) < 0)
                         {
                             if (!TrafficAI.MoveToRightLane())
                                 TrafficAI.MoveToLeftLane();
@@ -374,8 +378,8 @@ namespace PolicePatrol2
                     {
                         TSTrafficAISimple TrafficAI =
                             trafficHitResult.transform.GetComponent<TSTrafficAISimple>();
-                        if (Vector3.SignedAngle(transform.position, trafficHitResult.transform.position,
-                            transform.forward) < 0)
+                        if (Vector3.SignedAngle(trafficHitResult.transform.position - transform.position,
+                            transform.forward, transform.up) < 0)
                         {
                             if (!TrafficAI.MoveToRightLane())
                                 TrafficAI.MoveToLeftLane();
@@ -415,8 +419,8 @@ namespace PolicePatrol2
                     {
                         TSTrafficAISimple TrafficAI =
                             trafficHitResult.transform.GetComponent<TSTrafficAISimple>();
-                        if (Vector3.SignedAngle(transform.position, trafficHitResult.transform.position,
-                            transform.forward) < 0)
+                        if (Vector3.SignedAngle(trafficHitResult.transform.position - transform.position,
+                            transform.forward, transform.up) < 0)
                         {
                             if (!TrafficAI.MoveToRightLane())
                                 TrafficAI.MoveToLeftLane();
