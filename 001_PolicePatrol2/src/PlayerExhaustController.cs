@@ -9,7 +9,7 @@ public class PlayerExhaustController : MonoBehaviour
 	{
 		for(int i=0; i<nitroPoints.Length; i++)
 		{
-			GameObject.Instantiate(nitroPrefab, Vector3.zero, Quaternion.identity, nitroPoints[i]);
+			GameObject.Instantiate(nitroPrefab, nitroPoints[i].position, nitroPoints[i].rotation, nitroPoints[i]);
 			// Points start disabled; nitro is switched by toggling each point, which shows or
 			// hides its spawned flame.
 			nitroPoints[i].gameObject.SetActive(false);
