@@ -63,6 +63,11 @@ namespace PolicePatrol2.Tests
             Play("click HUD/hornBtn", "wait 0.2");
             Assert.Equal("Show", Commands.Find("HUD/hornAnimator").GetComponent<Animator>().lastState);
 
+            // An FPS view as the last entry is passed over while this level allows guns.
+            var views = VehicleCameraController.Instance.viewsPoint;
+            var fps = views[1];
+            fps.Name = "FPS";
+            VehicleCameraController.Instance.viewsPoint = new[] { views[0], views[1], fps };
             Assert.Equal(0, VehicleCameraController.Instance.GetCurrentViewIndex);
             Play("press VehicleControlHUDController.ChangeCam");
             Assert.Equal(1, VehicleCameraController.Instance.GetCurrentViewIndex);
@@ -126,8 +131,15 @@ namespace PolicePatrol2.Tests
             Application.logMessageReceived -= record;
             Assert.Empty(exceptions);
 
-            // The next level's two targets, copies of one prefab at the root, are each reached by name[n].
+            // The next level's two targets, copies of one prefab at the root, are each reached by name[n]. A window
+            // mount left turned is straightened when the car is brought out.
+            Transform window = Commands.Find("PlayerCar/vehicleMesh/windowFRPoint").transform;
+            window.localRotation = Quaternion.Euler(0, 0, 40);
             Play("press MissionStatePageController.ApplyNextMission", "wait 2", "click Map/nextFooterBtn", "click Garage/playBtn", "wait 7");
+            Assert.Equal(0f, window.localEulerAngles.z, 3);
+            // A target vehicle touched by a collider with no parent (the car's root one here) finds no Health to hurt.
+            Commands.Find("targetPrefab").GetComponent<Health>().vehicleType = Health.VehicleType.Target;
+            Assert.DoesNotContain("error", Play("call targetPrefab Health.OnTriggerEnter PlayerCar"));
             Assert.DoesNotContain("HUD/healthCounter", Play("call targetPrefab Health.ApplyDamage 100", "wait 1", "screen"));
             Assert.Contains("MissionState/txt: ﺪﺷ ﻡﺎﺠﻧﺍ ﺖﯾﺭﻮﻣﺎﻣ", Play("call targetPrefab[1] Health.ApplyDamage 100", "wait 10", "screen"));
         }

@@ -313,8 +313,10 @@ namespace PolicePatrol2
             // reads this field in its own collision handler, so it must be set before any use
             // below.
             lastSpeed = collision.relativeVelocity.magnitude * 2.7f; //Kmh
-            CollidedObjectHealth = collision.collider.transform.parent.GetComponent<Health>();
-            targetRigidbody = collision.collider.transform.parent.GetComponent<Rigidbody>();
+            // A collider at the root of its hierarchy, such as a wall, has no parent to look on.
+            var colliderParent = collision.collider.transform.parent;
+            CollidedObjectHealth = colliderParent ? colliderParent.GetComponent<Health>() : null;
+            targetRigidbody = colliderParent ? colliderParent.GetComponent<Rigidbody>() : null;
 
             // bandit car doesnt damage after crash
             if (vehicleType == VehicleType.Enemy && currentHealth < 20)
@@ -487,6 +489,10 @@ namespace PolicePatrol2
 
         public void OnCollisionStay(Collision collision)
         {
+            // A collision's speed is kept only for the step it began in, so a later crash never
+            // reads the speed of an earlier, unrelated one.
+            lastSpeed = 0f;
+
             // The first stay call only starts a 2-second timer. Push damage applies only after
             // contact has lasted that long, only to enemies, and only against a player or
             // colleague. It uses the Health from the last OnCollisionEnter.
@@ -514,6 +520,7 @@ namespace PolicePatrol2
 
         private void OnCollisionExit(Collision collision)
         {
+            lastSpeed = 0f;
             ColStayDelayed = false;
             ColStayStart = false;
             StopCoroutine("CheckDelayedColStay");
@@ -535,7 +542,7 @@ namespace PolicePatrol2
             if (vehicleType != VehicleType.Target)
                 return;
 
-            CollidedObjectHealth = collider.transform.parent.GetComponent<Health>();
+            CollidedObjectHealth = collider.transform.parent ? collider.transform.parent.GetComponent<Health>() : null;
 
             // Target vehicles are destroyed as soon as the player touches their trigger.
             if (vehicleType == VehicleType.Target && CollidedObjectHealth && CollidedObjectHealth.vehicleType == VehicleType.Player)
@@ -657,8 +664,10 @@ namespace PolicePatrol2
 
             currentHealth -= damage * newPlayerDamageFactor;
 
-            // Checked before clamping, so a NaN result also counts as death.
-            if (Single.IsNaN(currentHealth) || currentHealth <= 0)
+            // Checked before clamping, so a NaN result also counts as death. Only the hit that
+            // kills runs the death effects; later hits on a dead vehicle do not repeat them.
+            var wasDead = dead;
+            if (!wasDead && (Single.IsNaN(currentHealth) || currentHealth <= 0))
             {
                 dead = true;
 
@@ -667,10 +676,10 @@ namespace PolicePatrol2
                     OnEnemyDeath();
             }
             
-            // Health never exceeds 100 after a hit, whatever costumeHealth is.
-            currentHealth = Mathf.Clamp(currentHealth, 0f, 100f);
+            // Health never exceeds costumeHealth after a hit.
+            currentHealth = Mathf.Clamp(currentHealth, 0f, costumeHealth);
 
-            if (dead)
+            if (dead && !wasDead)
             {
                 DeadFX();
             }
@@ -864,8 +873,8 @@ namespace PolicePatrol2
         public void AddHealth(int extraHealth)
         {
             currentHealth += extraHealth;
-            // Same 0 to 100 range as damage.
-            currentHealth = Mathf.Clamp(currentHealth, 0, 100);
+            // Same 0 to costumeHealth range as damage.
+            currentHealth = Mathf.Clamp(currentHealth, 0, costumeHealth);
         }
 
         private void SetLevelNowDamageFactor()
