@@ -21,7 +21,7 @@ namespace PolicePatrol2.Tests
             server = Process.Start(start);
             string line = server.StandardOutput.ReadLine() ?? throw new InvalidOperationException("GameServer did not start");
             string url = line.Substring(line.IndexOf("http://", StringComparison.Ordinal));
-            Environment.SetEnvironmentVariable("UNITY_URL_REWRITE", "http://game-backend.example/=" + url + " https://www.connectivity-check.example/=" + url);
+            Environment.SetEnvironmentVariable("UNITY_URL_REWRITE", "https://game-backend.example/=" + url + " https://www.connectivity-check.example/=" + url);
         }
 
         public void Dispose()

@@ -34,7 +34,7 @@ namespace PolicePatrol2.Core.Server
 
         #region Private Fields
 
-        private const string URL_BASE = "http://game-backend.example/";
+        private const string URL_BASE = "https://game-backend.example/";
         private const string OAUTH_TOKEN_URL = "/oauth/token";        
         private const string OAUTH_USERNAME = "OAUTH_USERNAME_PLACEHOLDER";
         private const string OAUTH_PASSWORD = "OAUTH_PASSWORD_PLACEHOLDER";
