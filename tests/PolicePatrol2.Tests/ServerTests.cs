@@ -86,6 +86,12 @@ namespace PolicePatrol2.Tests
             {
                 Assert.Contains("RegisterLogin/messageTxt: Error: Cannot resolve destination host", LogIn("sara", "sara1234"));
                 Assert.False(DatabaseManager.Instance.ProfileData.Logined);
+                Restart();
+                int failed = 0;
+                ServerManager.Instance.CommandGetNews(1, result => failed += result.success ? 0 : 1);
+                ServerManager.Instance.CommandGetUsersPoints(result => failed += result.success ? 0 : 1);
+                Play("wait 1");
+                Assert.Equal(2, failed);
             }
             finally { Environment.SetEnvironmentVariable("UNITY_URL_REWRITE", rewrite); }
         }
@@ -128,6 +134,10 @@ namespace PolicePatrol2.Tests
         [Fact]
         public void TestServerCommandsReturnWhatTheServerStored()
         {
+            bool? unbanned = null;
+            ServerCallback sent = null;
+            ServerManager.Instance.CommandCheckUnbanned("sara", result => unbanned = result);
+            ServerManager.Instance.CommandSendCheatCode("sara", "SARA2024", result => sent = result);
             Play("invoke TestServer.Login", "wait 1", "invoke TestServer.SetCurrency", "invoke TestServer.AddAchievement",
                 "invoke TestServer.SetLivingCity", "invoke TestServer.GetTop10LeaderboardbyCity", "invoke TestServer.ReadNews",
                 "invoke TestServer.GetMessageBox", "invoke TestServer.GetStaticMessages", "invoke TestServer.GetCalendarEvents",
@@ -140,6 +150,8 @@ namespace PolicePatrol2.Tests
             Assert.Equal("https://www.game-studio.example/", Assert.Single(test.staticMessages).messageLink);
             Assert.Equal("2099-12-31", Assert.Single(test.calendarEvents).endEventDate);
             Assert.Equal(1f, test.gameVersionData.forceUpdateVer);
+            Assert.False(unbanned);
+            Assert.True(sent.success);
         }
     }
 }

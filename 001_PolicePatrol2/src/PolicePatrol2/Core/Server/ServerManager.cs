@@ -82,11 +82,9 @@ namespace PolicePatrol2.Core.Server
                 URL_BASE + "/api/v1/dynamictable/endpoints/alphadata/find", RequestType.RawBody, RequestMethod.Post,
                 null, bodyRaw, vaslRespond =>
                 {
+                    AlphaGameData[] found = JsonUtility.FromJson<FindCallback<AlphaGameData>>(vaslRespond).findData;
                     findAlpha.Invoke(
-                        Convert.ToBoolean(JsonUtility
-                                          .FromJson<FindCallback<AlphaGameData>>(vaslRespond)
-                                          .findData[0]
-                                          .alphaEnded));
+                        found != null && found.Length > 0 && Convert.ToBoolean(found[0].alphaEnded));
                 }, (result, status) =>
                 {
                     findAlphaError.Invoke();
@@ -455,7 +453,7 @@ namespace PolicePatrol2.Core.Server
                 vaslRespond =>
                 {
                     FindCallback<BannedUserInsertClass> respond = JsonUtility.FromJson<FindCallback<BannedUserInsertClass>>( vaslRespond);
-                    callback.Invoke(respond.findData[0].unbanned);
+                    callback.Invoke(respond.findData != null && respond.findData.Length > 0 && respond.findData[0].unbanned);
                 },
                 (result, error) =>
                 {
@@ -641,10 +639,10 @@ namespace PolicePatrol2.Core.Server
            
             ServerCallback respond = new ServerCallback();
             JsonSerializerSettings setting = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
-            FindDynamicData<CheatCodeQueryClass> body = new FindDynamicData<CheatCodeQueryClass>();
+            InsertDynamicData<CheatCodeQueryClass> body = new InsertDynamicData<CheatCodeQueryClass>();
             body.sessionId = lastSessionID;
-            body.find = new CheatCodeQueryClass();
-            body.find.cheatCode = cheatCode;
+            body.data = new CheatCodeQueryClass();
+            body.data.cheatCode = cheatCode;
 
             var ss = new UTF8Encoding();
             byte[] bodyRaw = ss.GetBytes(JsonConvert.SerializeObject(body, setting));
@@ -652,13 +650,14 @@ namespace PolicePatrol2.Core.Server
                 URL_BASE + "/api/v1/dynamictable/endpoints/cheatcodes/insert", RequestType.RawBody, RequestMethod.Post,
                 null, bodyRaw, vaslRespond =>
                 {
-                    
+                    respond = JsonConvert.DeserializeObject<ServerCallback>(vaslRespond);
+                    callback.Invoke(respond);
                 },
                 (result, status) =>
                 {
-                    respond.success = true;
-                      respond.msg = "Success (Free To Use)";
-                    respond.code = RequestResult.Seccess;
+                    respond.success = false;
+                      respond.msg = "Server Error: " + status;
+                    respond.code = RequestResult.ServerError;
                       callback.Invoke(respond);
                 });
         }
@@ -782,7 +781,8 @@ namespace PolicePatrol2.Core.Server
 
                 if (string.IsNullOrEmpty(accessToken))
                 {
-                    allRequests[0].failedRespond(RequestResult.ServerError, "ServerError: Can't Authenticate");
+                    foreach (RequestStruct failedRequest in allRequests.ToArray())
+                        failedRequest.failedRespond(RequestResult.ServerError, "ServerError: Can't Authenticate");
                     allRequests.Clear();
                     isRequestsProccessing = false;
                     hasAccess = false;
@@ -874,7 +874,7 @@ namespace PolicePatrol2.Core.Server
                 {
                     ServerCallback<ServerNewsRespondeClass[]> respo =
                         JsonConvert.DeserializeObject<ServerCallback<ServerNewsRespondeClass[]>>(vaslRespond);
-                    for (int i = 0; i < respo.data.Length; i++)
+                    for (int i = 0; respo.data != null && i < respo.data.Length; i++)
                     {
                         news.Add(new NewsContentClass(respo.data[i]));
                     }
