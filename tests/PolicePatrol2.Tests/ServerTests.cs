@@ -132,6 +132,15 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void MyPositionInMyStateMarksMyRowByTheServersFlag()
+        {
+            LogIn("Sara", "sara1234");
+            string state = Play("press MainPageController.GoToProfile", "press ProfilePageController.ShowLeaderboard", "wait 1",
+                "click Profile/showMyPositionInStateBtn", "wait 1", "screen");
+            Assert.Contains("rankTxt: 1\n  Profile/itemParent/itemPrefab(Clone)/userNameTxt: Sara\n", state.Replace("\r", ""));
+        }
+
+        [Fact]
         public void TestServerCommandsReturnWhatTheServerStored()
         {
             bool? unbanned = null;

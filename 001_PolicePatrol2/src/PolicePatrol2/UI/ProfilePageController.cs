@@ -453,7 +453,7 @@ namespace PolicePatrol2.UI
                     HideItems();
                     BackItems.ChangePoint(3);
                     if (DatabaseManager.Instance.ProfileData.Logined)
-                        ServerManager.Instance.CommandGetPlayerLeaderboard(0, ShowItems);
+                        ServerManager.Instance.CommandGetPlayerLeaderboard(0, ShowMyPos);
                     else
                     {
                         UIHelper.Instance.AddBack(()=>ProfilePageController.Instance.SetSelfStateFooter(true));
