@@ -16,6 +16,8 @@ namespace UnityEngine
 
         public override bool keepWaiting { get { return !request.isDone; } }
 
+        public void Dispose() { request.Dispose(); }
+
         public string error
         {
             get

@@ -178,6 +178,7 @@ namespace PolicePatrol2.UI
 			if (!callBack.success  )
 			{
 				messageTxt.text = PersianTextFixHelper.GetStringFixed(callBack.msg, 5);
+				messageTxt.color = Color.red;
 
 				return;
 			}

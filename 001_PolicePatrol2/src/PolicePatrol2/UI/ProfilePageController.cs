@@ -98,6 +98,7 @@ namespace PolicePatrol2.UI
             {
                 UIHelper.Instance.ShowPopUpNetworkConnectionProblem(null);
             }
+            www.Dispose();
         }
 
         /// <summary>

@@ -127,6 +127,7 @@ namespace PolicePatrol2.UI
             screenTexture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
             screenTexture.Apply();
             byte[] dataToSave = screenTexture.EncodeToPNG();
+            Destroy(screenTexture);
             Directory.CreateDirectory(screeenshotPath); // ensure screenshot directory exists
 
             // The name combines the current vehicle and a local timestamp to the second, so two

@@ -747,6 +747,7 @@ namespace PolicePatrol2.Core.Server
             {
                 accessToken = "";
             }
+            req.Dispose();
         }
 
         public void RunNewRequest(string url, RequestType requestType, RequestMethod requestMethod,
@@ -843,6 +844,7 @@ namespace PolicePatrol2.Core.Server
                     allRequests[0].successRespond(req.downloadHandler.text);
                 }
 
+                req.Dispose();
                 allRequests.RemoveAt(0);
             }
 
