@@ -21,7 +21,7 @@ namespace PolicePatrol2.Tests
             server = Process.Start(start);
             string line = server.StandardOutput.ReadLine() ?? throw new InvalidOperationException("GameServer did not start");
             string url = line.Substring(line.IndexOf("http://", StringComparison.Ordinal));
-            Environment.SetEnvironmentVariable("UNITY_URL_REWRITE", "http://game-backend.example/=" + url + " https://www.connectivity-check.example/=" + url);
+            Environment.SetEnvironmentVariable("UNITY_URL_REWRITE", "https://game-backend.example/=" + url + " https://www.connectivity-check.example/=" + url);
         }
 
         public void Dispose()
@@ -101,6 +101,12 @@ namespace PolicePatrol2.Tests
             {
                 Assert.Contains("RegisterLogin/messageTxt: Error: Cannot resolve destination host", LogIn("sara", "sara1234"));
                 Assert.False(DatabaseManager.Instance.ProfileData.Logined);
+                Restart();
+                int failed = 0;
+                ServerManager.Instance.CommandGetNews(1, result => failed += result.success ? 0 : 1);
+                ServerManager.Instance.CommandGetUsersPoints(result => failed += result.success ? 0 : 1);
+                Play("wait 1");
+                Assert.Equal(2, failed);
             }
             finally { Environment.SetEnvironmentVariable("UNITY_URL_REWRITE", rewrite); }
         }
@@ -141,8 +147,21 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void MyPositionInMyStateMarksMyRowByTheServersFlag()
+        {
+            LogIn("Sara", "sara1234");
+            string state = Play("press MainPageController.GoToProfile", "press ProfilePageController.ShowLeaderboard", "wait 1",
+                "click Profile/showMyPositionInStateBtn", "wait 1", "screen");
+            Assert.Contains("rankTxt: 1\n  Profile/itemParent/itemPrefab(Clone)/userNameTxt: Sara\n", state.Replace("\r", ""));
+        }
+
+        [Fact]
         public void TestServerCommandsReturnWhatTheServerStored()
         {
+            bool? unbanned = null;
+            ServerCallback sent = null;
+            ServerManager.Instance.CommandCheckUnbanned("sara", result => unbanned = result);
+            ServerManager.Instance.CommandSendCheatCode("sara", "SARA2024", result => sent = result);
             Play("invoke TestServer.Login", "wait 1", "invoke TestServer.SetCurrency", "invoke TestServer.AddAchievement",
                 "invoke TestServer.SetLivingCity", "invoke TestServer.GetTop10LeaderboardbyCity", "invoke TestServer.ReadNews",
                 "invoke TestServer.GetMessageBox", "invoke TestServer.GetStaticMessages", "invoke TestServer.GetCalendarEvents",
@@ -155,6 +174,8 @@ namespace PolicePatrol2.Tests
             Assert.Equal("https://www.game-studio.example/", Assert.Single(test.staticMessages).messageLink);
             Assert.Equal("2099-12-31", Assert.Single(test.calendarEvents).endEventDate);
             Assert.Equal(1f, test.gameVersionData.forceUpdateVer);
+            Assert.False(unbanned);
+            Assert.True(sent.success);
         }
     }
 }
