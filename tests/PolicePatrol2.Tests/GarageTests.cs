@@ -139,6 +139,12 @@ namespace PolicePatrol2.Tests
         {
             Damage(450);
             Assert.Contains("Exhibition/itemsRoot/itemPrefab(Clone)/fixRoot/repairingTimeTxt: 01:4", Play("press MainPageController.GoToExhibition", "wait 1", "screen"));
+            // A redrawn card shows only the roots of its new state.
+            Vehicles.VehiclesSorted[0].notAvailable = true;
+            Assert.DoesNotContain("fixRoot", Play("key Escape", "wait 1", "press MainPageController.GoToExhibition", "screen"));
+            Vehicles.VehiclesSorted[0].notAvailable = false;
+            Play("key Escape", "wait 1", "press MainPageController.GoToExhibition");
+            Assert.False(Host.Commands.Find("Exhibition/itemsRoot/itemPrefab(Clone)/unavilableRoot").activeSelf);
             Assert.Contains("؟ﯽﻨﮐ‌ﯽﻣ ﺵﺮﯿﻤﻌﺗ ﺱﺎﻤﻟﺍ 1 ﺎﺑ ﻥﻻﺍ", Play("click Exhibition/itemsRoot/itemPrefab(Clone)[0]", "screen"));
             Assert.Contains("Canvas/gemTxt: 49", Play("press PopUpController.Yes", "screen"));
             Assert.Equal(100, Vehicles.vehicleNow.curHealth);

@@ -113,27 +113,33 @@ namespace PolicePatrol2.UI
                     lockRoot.SetActive(false);
                     priceRoot.SetActive(false);
                     selectRoot.SetActive(false);
+                    fixRoot.SetActive(false);
                     textBg.color = outLine.color = textBgColor;
                     bgImg.color = Color.white;
                     splashImg.color = MonoBehaviourUI<ExhibitionPage>.Instance.UnavailableColor;
                     break;
                 case StateEnum.Lock:
+                    unavilableRoot.SetActive(false);
                     lockRoot.SetActive(true);
                     priceRoot.SetActive(false);
                     selectRoot.SetActive(false);
+                    fixRoot.SetActive(false);
                     textBg.color = outLine.color = textBgColor;
                     bgImg.color = Color.white;
                     splashImg.color = MonoBehaviourUI<ExhibitionPage>.Instance.UnavailableColor;
                     break;
                 case StateEnum.Buy:
+                    unavilableRoot.SetActive(false);
                     lockRoot.SetActive(false);
                     priceRoot.SetActive(true);
                     selectRoot.SetActive(false);
+                    fixRoot.SetActive(false);
                     textBg.color = outLine.color = textBgColor;
                     bgImg.color = Color.white;
                     splashImg.color = MonoBehaviourUI<ExhibitionPage>.Instance.UnavailableColor;
                     break;
                 case StateEnum.Default:
+                    unavilableRoot.SetActive(false);
                     lockRoot.SetActive(false);
                     priceRoot.SetActive(false);
                     // A vehicle that is forced to repair or is already repairing shows the fix
