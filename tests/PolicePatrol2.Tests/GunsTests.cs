@@ -74,5 +74,14 @@ namespace PolicePatrol2.Tests
             Restart();
             Assert.DoesNotContain("lockLevelNeeded", Play(Store, Right, Right, "screen"));
         }
+
+        [Fact]
+        public void OpenedWithAPlayActionThePlayButtonRunsIt()
+        {
+            bool played = false;
+            UI.GunStorePageController.Instance.Show(null, () => played = true);
+            Play("click GunStore/playBtn");
+            Assert.True(played);
+        }
     }
 }

@@ -390,6 +390,7 @@ namespace PolicePatrol2.UI
             {
                 PlayEventState = true;
                 havePlayAction = true;
+                playBtn.onClick.AddListener(action);
                 // The play button appears only when the page was opened with an action and the gun
                 // shown is both bought and selected.
                 ChangePlayState(DatabaseManager.Instance.GunsData.indexSelected == itemsShow[itemSelectedIndex] && itemNow.bought);
