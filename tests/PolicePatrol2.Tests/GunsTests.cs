@@ -76,6 +76,14 @@ namespace PolicePatrol2.Tests
         }
 
         [Fact]
+        public void AGemUnlockPastAHiddenGunUnlocksTheGunShown()
+        {
+            DatabaseManager.Instance.GunsData.Guns[1].visible = false;
+            Assert.Contains("gemTxt: 35", Play(Store, Right, "click GunStore/lockPanel", Yes, "screen"));
+            Assert.True(DatabaseManager.Instance.GunsData.Guns[2].unlockedLevel);
+        }
+
+        [Fact]
         public void OpenedWithAPlayActionThePlayButtonRunsIt()
         {
             bool played = false;

@@ -237,7 +237,7 @@ namespace PolicePatrol2.UI
                     // without one only tell the player which level they need.
                     if (itemNow.gemNeeded > 0)
                     {
-                        UIHelper.Instance.ShowPopUpLevelAndGem(" \" " + itemNow.persianName + " \"  ﮓﻨﻔﺗ ", itemNow.levelNeeded, itemNow.gemNeeded, itemSelectedIndex, UnlockItem.Gun);
+                        UIHelper.Instance.ShowPopUpLevelAndGem(" \" " + itemNow.persianName + " \"  ﮓﻨﻔﺗ ", itemNow.levelNeeded, itemNow.gemNeeded, itemsShow[itemSelectedIndex], UnlockItem.Gun);
                     }
                     else
                     {
