@@ -54,7 +54,9 @@ namespace PolicePatrol2.Tests
         [Fact]
         public void PaidRemoveAdsStopsTheShopsNativeAd()
         {
-            Assert.Contains("NativeAdPopUp/root/title", Play("press MainPageController.GoToShop", "wait 4", "screen"));
+            string shop = Play("press MainPageController.GoToShop", "wait 4", "screen");
+            Assert.Contains("NativeAdPopUp/root/title", shop);
+            Assert.Contains("Shop/Items8/oldPriceTxt: 12,000\n  Shop/Items8/offerPercent: 0\n", shop);
             Billing.Store.PayNextPurchase();
             Play("click NativeAdPopUp/root/closeBtn", "click Shop/Items8/btn", "wait 1", "click Canvas/backBtn");
             Assert.DoesNotContain("NativeAdPopUp/root/title", Play("press MainPageController.GoToShop", "wait 4", "screen"));

@@ -527,7 +527,7 @@ namespace PolicePatrol2.UI
                         Items[i].Init(0, 0, Messages.specialIAPReward, 0, IAPManager.Instance.specialPacks[Items[i].IAPIndex].price);
                         break;
                     case ShopPageController.ItemData.TypeEnum.RemoveAd:
-                        Items[i].Init(0, 0, Messages.specialIAPReward, IAPManager.Instance.specialPacks[Items[i].IAPIndex].price, IAPManager.Instance.specialPacks[Items[i].IAPIndex].price);
+                        Items[i].Init(0, IAPManager.Instance.specialPacks[Items[i].IAPIndex].price, Messages.specialIAPReward, 0, IAPManager.Instance.specialPacks[Items[i].IAPIndex].price);
                         if (DatabaseManager.Instance.ProfileData.noForceAds)
                         {
                             Items[i].btn.interactable = false;
