@@ -111,7 +111,7 @@ namespace PolicePatrol2.UI
 
                             if (priceTxt)
                             {
-                                priceTxt.text = StringHelper.MoneyFormat(newPrice);
+                                priceTxt.text = StringHelper.MoneyFormat(price);
                             }
                         }
 
