@@ -74,5 +74,22 @@ namespace PolicePatrol2.Tests
             Restart();
             Assert.DoesNotContain("lockLevelNeeded", Play(Store, Right, Right, "screen"));
         }
+
+        [Fact]
+        public void AGemUnlockPastAHiddenGunUnlocksTheGunShown()
+        {
+            DatabaseManager.Instance.GunsData.Guns[1].visible = false;
+            Assert.Contains("gemTxt: 35", Play(Store, Right, "click GunStore/lockPanel", Yes, "screen"));
+            Assert.True(DatabaseManager.Instance.GunsData.Guns[2].unlockedLevel);
+        }
+
+        [Fact]
+        public void OpenedWithAPlayActionThePlayButtonRunsIt()
+        {
+            bool played = false;
+            UI.GunStorePageController.Instance.Show(null, () => played = true);
+            Play("click GunStore/playBtn");
+            Assert.True(played);
+        }
     }
 }

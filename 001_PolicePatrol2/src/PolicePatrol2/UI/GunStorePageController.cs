@@ -237,7 +237,7 @@ namespace PolicePatrol2.UI
                     // without one only tell the player which level they need.
                     if (itemNow.gemNeeded > 0)
                     {
-                        UIHelper.Instance.ShowPopUpLevelAndGem(" \" " + itemNow.persianName + " \"  ﮓﻨﻔﺗ ", itemNow.levelNeeded, itemNow.gemNeeded, itemSelectedIndex, UnlockItem.Gun);
+                        UIHelper.Instance.ShowPopUpLevelAndGem(" \" " + itemNow.persianName + " \"  ﮓﻨﻔﺗ ", itemNow.levelNeeded, itemNow.gemNeeded, itemsShow[itemSelectedIndex], UnlockItem.Gun);
                     }
                     else
                     {
@@ -390,6 +390,7 @@ namespace PolicePatrol2.UI
             {
                 PlayEventState = true;
                 havePlayAction = true;
+                playBtn.onClick.AddListener(action);
                 // The play button appears only when the page was opened with an action and the gun
                 // shown is both bought and selected.
                 ChangePlayState(DatabaseManager.Instance.GunsData.indexSelected == itemsShow[itemSelectedIndex] && itemNow.bought);
