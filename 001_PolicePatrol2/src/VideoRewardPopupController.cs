@@ -156,6 +156,8 @@ public class VideoRewardPopupController : MonoBehaviourSinglton<VideoRewardPopup
         }
         root.Play("Show");
         AudioManager.Instance.SFX.Quiz.correctAnswer.PlayOneShot();
+        // The ad is requested as soon as the popup appears, without a button press.
+        PlayVideo();
 
         switch (rewardType)
         {

@@ -116,8 +116,7 @@ namespace PolicePatrol2.Tests
             Assert.Contains("[VideoRewardPopup popup]", shown);
             int reward = int.Parse(shown.Split("VideoRewardPopup/valueText: +")[1].Split('\n')[0]);
 
-            Assert.Contains("Canvas/coinTxt: 50000\n", Play("wait 16", "screen"));
-            Assert.Contains("Canvas/coinTxt: " + (50000 + reward) + "\n", Play("click VideoRewardPopup/watchVideo", "wait 17", "screen"));
+            Assert.Contains("Canvas/coinTxt: " + (50000 + reward) + "\n", Play("wait 16", "screen"));
         }
 
         [Fact]
