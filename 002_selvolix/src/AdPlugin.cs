@@ -190,8 +190,7 @@ public class AdPlugin
     /// </summary>
     public bool isReadyVideo(){
         AndroidJavaClass jc = new AndroidJavaClass("com.fenvedor.Fenvedor");
-        bool result =  jc.CallStatic<bool>("isReadyVideo", m_activity);
-        return result;
+        return jc.CallStatic<bool>("isReadyVideo", m_activity);
     }
 
     /// <summary>
