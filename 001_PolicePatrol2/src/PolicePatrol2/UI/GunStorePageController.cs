@@ -319,22 +319,22 @@ namespace PolicePatrol2.UI
             // Rate is inverted so that a lower value fills more of the bar. The bar shows (maxRate
             // - value) / maxRate, so with maxRate 10 a Rate of 4 shows 0.6 and a Rate of 0 shows a
             // full bar.
-            Rate.slider.value = Mathf.Lerp(Rate.slider.value, (float)(DatabaseManager.Instance.GunsData.maxRate - itemNow.Rate.Now.value) / DatabaseManager.Instance.GunsData.maxRate, sliderSpeed * Time.unscaledDeltaTime);
+            Rate.slider.value = Mathf.Lerp(Rate.slider.value, (DatabaseManager.Instance.GunsData.maxRate - itemNow.Rate.Now.value) / DatabaseManager.Instance.GunsData.maxRate, sliderSpeed * Time.unscaledDeltaTime);
             Rate.txt.text = itemNow.Rate.Now.value.ToString();
             showUpgradeSliderTemp = upgradePanelSelected == RateUpgradePanel && itemNow.Rate.allowUpgrade;
-            Rate.upgradeSlider.value = Mathf.Lerp(Rate.upgradeSlider.value, showUpgradeSliderTemp ? (float) (DatabaseManager.Instance.GunsData.maxRate - itemNow.Rate.NextUpgrade.value) / DatabaseManager.Instance.GunsData.maxRate : (float) (DatabaseManager.Instance.GunsData.maxRate - itemNow.Rate.Now.value) / DatabaseManager.Instance.GunsData.maxRate, sliderSpeed * Time.unscaledDeltaTime);
+            Rate.upgradeSlider.value = Mathf.Lerp(Rate.upgradeSlider.value, showUpgradeSliderTemp ? (DatabaseManager.Instance.GunsData.maxRate - itemNow.Rate.NextUpgrade.value) / DatabaseManager.Instance.GunsData.maxRate : (DatabaseManager.Instance.GunsData.maxRate - itemNow.Rate.Now.value) / DatabaseManager.Instance.GunsData.maxRate, sliderSpeed * Time.unscaledDeltaTime);
 
             // ReloadTime uses the same inverted scale as Rate, so a shorter reload shows a fuller
             // bar. With maxReload 5 a reload of 2 shows 0.6.
-            ReloadTime.slider.value = Mathf.Lerp(ReloadTime.slider.value, (float)(DatabaseManager.Instance.GunsData.maxReload - itemNow.ReloadTime.Now.value) / DatabaseManager.Instance.GunsData.maxReload, sliderSpeed * Time.unscaledDeltaTime);
+            ReloadTime.slider.value = Mathf.Lerp(ReloadTime.slider.value, (DatabaseManager.Instance.GunsData.maxReload - itemNow.ReloadTime.Now.value) / DatabaseManager.Instance.GunsData.maxReload, sliderSpeed * Time.unscaledDeltaTime);
             ReloadTime.txt.text = itemNow.ReloadTime.Now.value.ToString();
             showUpgradeSliderTemp = upgradePanelSelected == ReloadTimeUpgradePanel && itemNow.ReloadTime.allowUpgrade;
-            ReloadTime.upgradeSlider.value = Mathf.Lerp(ReloadTime.upgradeSlider.value, showUpgradeSliderTemp ? (float) (DatabaseManager.Instance.GunsData.maxReload - itemNow.ReloadTime.NextUpgrade.value) / DatabaseManager.Instance.GunsData.maxReload : (float) (DatabaseManager.Instance.GunsData.maxReload - itemNow.ReloadTime.Now.value) / DatabaseManager.Instance.GunsData.maxReload, sliderSpeed * Time.unscaledDeltaTime);
+            ReloadTime.upgradeSlider.value = Mathf.Lerp(ReloadTime.upgradeSlider.value, showUpgradeSliderTemp ? (DatabaseManager.Instance.GunsData.maxReload - itemNow.ReloadTime.NextUpgrade.value) / DatabaseManager.Instance.GunsData.maxReload : (DatabaseManager.Instance.GunsData.maxReload - itemNow.ReloadTime.Now.value) / DatabaseManager.Instance.GunsData.maxReload, sliderSpeed * Time.unscaledDeltaTime);
 
-            Range.slider.value = Mathf.Lerp(Range.slider.value, (float)itemNow.Range.Now.value / DatabaseManager.Instance.GunsData.maxRange, sliderSpeed * Time.unscaledDeltaTime);
+            Range.slider.value = Mathf.Lerp(Range.slider.value, itemNow.Range.Now.value / DatabaseManager.Instance.GunsData.maxRange, sliderSpeed * Time.unscaledDeltaTime);
             Range.txt.text = itemNow.Range.Now.value.ToString();
             showUpgradeSliderTemp = upgradePanelSelected == RangeUpgradePanel && itemNow.Range.allowUpgrade;
-            Range.upgradeSlider.value = Mathf.Lerp(Range.upgradeSlider.value, showUpgradeSliderTemp ? (float) itemNow.Range.NextUpgrade.value / DatabaseManager.Instance.GunsData.maxRange : (float) itemNow.Range.Now.value / DatabaseManager.Instance.GunsData.maxRange, sliderSpeed * Time.unscaledDeltaTime);
+            Range.upgradeSlider.value = Mathf.Lerp(Range.upgradeSlider.value, showUpgradeSliderTemp ? itemNow.Range.NextUpgrade.value / DatabaseManager.Instance.GunsData.maxRange : itemNow.Range.Now.value / DatabaseManager.Instance.GunsData.maxRange, sliderSpeed * Time.unscaledDeltaTime);
 
             Clipsize.slider.value = Mathf.Lerp(Clipsize.slider.value, (float)itemNow.Clipsize.Now.value / DatabaseManager.Instance.GunsData.maxClipsize, sliderSpeed * Time.unscaledDeltaTime);
             Clipsize.txt.text = itemNow.Clipsize.Now.value.ToString();
