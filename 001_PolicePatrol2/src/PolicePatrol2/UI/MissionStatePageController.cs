@@ -620,9 +620,9 @@ namespace PolicePatrol2.UI
                     // The score is the share of the target time that was saved. With efficentTime
                     // 100, endLevelTime 60 and goldTimePercent 30, 1 - 0.6 = 0.4 is above 0.3, so
                     // the text is green. A loss is always red.
-                    if (state.degree > 0 && (1 - ((float)state.endLevelTime / state.efficentTime)) > (state.goldTimePercent / 100f))
+                    if (state.degree > 0 && (1 - (state.endLevelTime / state.efficentTime)) > (state.goldTimePercent / 100f))
                         MissionStatistic.endLevelTimeTxt.color = Color.green;
-                    else if (state.degree > 0 && (1 - ((float)state.endLevelTime / state.efficentTime)) > (state.silverTimePercent / 100f))
+                    else if (state.degree > 0 && (1 - (state.endLevelTime / state.efficentTime)) > (state.silverTimePercent / 100f))
                         MissionStatistic.endLevelTimeTxt.color = Color.yellow;
                     else
                     {
