@@ -531,11 +531,11 @@ namespace PolicePatrol2.UI
             Text EfficentTimeTxt = MissionStatistic.efficentLevelTimeTxt,
                 EndTimeTxt = MissionStatistic.endLevelTimeTxt,
                 HealthTxt = MissionStatistic.healthPrecentTxt,
-                TotalDestoryTxt = MissionStatistic.recievedMissionTxt,
-                TotalChaseTxt = MissionStatistic.compeletMissionTxt,
+                ReceivedMissionTxt = MissionStatistic.recievedMissionTxt,
+                CompletedMissionTxt = MissionStatistic.compeletMissionTxt,
                 FreeRideTotalCoinTxt = MissionStatistic.freerideCoinTxt;
 
-            MissionStatistic.pursuitSeenCountTxt.text = MissionStatistic.freerideXpTxt.text = FreeRideTotalCoinTxt.text = TotalChaseTxt.text = TotalDestoryTxt.text = HealthTxt.text = EndTimeTxt.text = EfficentTimeTxt.text = "";
+            MissionStatistic.pursuitSeenCountTxt.text = MissionStatistic.freerideXpTxt.text = FreeRideTotalCoinTxt.text = CompletedMissionTxt.text = ReceivedMissionTxt.text = HealthTxt.text = EndTimeTxt.text = EfficentTimeTxt.text = "";
             #endregion
 
 
