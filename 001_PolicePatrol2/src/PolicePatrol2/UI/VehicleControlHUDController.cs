@@ -1119,7 +1119,7 @@ namespace PolicePatrol2.UI
         /// <summary>
         /// Set to true only after the request completes without error; read by PauseClass.Restart.
         /// </summary>
-        private bool internetChecking;
+        private bool internetConnection;
         IEnumerator CheckNetwork()
         {
             yield return new WaitForEndOfFrame();
@@ -1129,11 +1129,11 @@ namespace PolicePatrol2.UI
 
             if (www.error != null)
             {
-                internetChecking = false;
+                internetConnection = false;
             }
             else
             {
-                internetChecking = true;
+                internetConnection = true;
             }
         }
 
@@ -1587,7 +1587,7 @@ namespace PolicePatrol2.UI
 
             // The ad after a restart is shown only if the last network check in Show or Pause
             // succeeded.
-            if (MonoBehaviourUI<VehicleControlHUDController>.Instance.internetChecking == true)
+            if (MonoBehaviourUI<VehicleControlHUDController>.Instance.internetConnection == true)
             {
                 videoAdsPlayer.Play(() =>
                 {
