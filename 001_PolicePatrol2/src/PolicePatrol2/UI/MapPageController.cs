@@ -94,8 +94,8 @@ namespace PolicePatrol2.UI
             base.Awake();
 
             ItemManager.Init();
-            (allPanelItemAnimator.GetComponentInChildren<Button>().onClick as UnityEvent).AddListener(ShowAll);
-            (quickPlayBtn.onClick as UnityEvent).AddListener(QuickPlay);
+            allPanelItemAnimator.GetComponentInChildren<Button>().onClick.AddListener(ShowAll);
+            quickPlayBtn.onClick.AddListener(QuickPlay);
         }
 
         public override void Show()
@@ -841,7 +841,7 @@ namespace PolicePatrol2.UI
                     var index = i;
                     // Called on every Show: the previous Show's listener is replaced, not stacked.
                     itemitemGamesButton[i].itemsAnimator.GetComponent<Button>().onClick.RemoveAllListeners();
-                    (itemitemGamesButton[i].itemsAnimator.GetComponent<Button>().onClick as UnityEvent).AddListener(() =>
+                    itemitemGamesButton[i].itemsAnimator.GetComponent<Button>().onClick.AddListener(() =>
                     {
                         openItemAction(index);
                     });
@@ -875,7 +875,7 @@ namespace PolicePatrol2.UI
 
                 //init panel's button
                 panelItemAnimator.GetComponentInChildren<Button>().onClick.RemoveAllListeners();
-                (panelItemAnimator.GetComponentInChildren<Button>().onClick as UnityEvent).AddListener(() =>
+                panelItemAnimator.GetComponentInChildren<Button>().onClick.AddListener(() =>
                 {
                     OpenPanel();
                     Show();
@@ -922,7 +922,7 @@ namespace PolicePatrol2.UI
             /// </summary>
             public void Reset()
             {
-                (panelItemAnimator.GetComponentInChildren<Button>().onClick as UnityEvent).Invoke();
+                panelItemAnimator.GetComponentInChildren<Button>().onClick.Invoke();
             }
 
         }
