@@ -371,7 +371,7 @@ namespace PolicePatrol2.UI.FX
                 // Samples every 8th frame; the truncated length kept here is what gets scored on
                 // landing.
                 if (Time.frameCount % 8 != 0) return;
-                jumplength = (float)(Truncate(vehicle.jumpingLength, 2));
+                jumplength = Truncate(vehicle.jumpingLength, 2);
                 jumplengthCounter.text = jumplength + "m";
                 Color newColor = Color.Lerp(jumpStartColor, jumpTargetColor, vehicle.jumpingLength / jumpMaxLength);
                 jumplengthCounter.color = jumplengthTitle.color = jumpLineImg.color = newColor;
