@@ -357,7 +357,7 @@ namespace PolicePatrol2.UI
                     PopUpController.Show(new MessageClass(string.Format(rewardMessage, reward)));
                     DatabaseManager.Instance.CurrencyData.AddGem(reward, AnalyticsManager.ResourceItems.AdReward, AnalyticsManager.ResourceID.UnForceAd);
                     DatabaseManager.Instance.CurrencyData.Save();
-                    DatabaseManager.Instance.ProfileData.SetVideoShownForGem(5);
+                    DatabaseManager.Instance.ProfileData.SetVideoShownForGem(neededVideoForGem);
                 }
                 else
                 {
