@@ -235,7 +235,7 @@ namespace PolicePatrol2.UI
                 MonoBehaviourMinimalUI<PopUpInfoController>.Instance.Show(new PopUpInfoController.OptionClass
                 {
                     messageSpr = items[counter].spr,
-                    message = items[counter].name,
+                    message = items[counter].message,
                     imgLocalScale = 1,
                     title = string.Format(titleMsg, currentLevel.ToString())
                 });
@@ -298,16 +298,16 @@ namespace PolicePatrol2.UI
         }
 
         /// <summary>
-        /// name holds the fully formatted message, not only the item's name.
+        /// message holds the fully formatted text, not only the item's name.
         /// </summary>
         private class UnlockedItem
         {
-            public string name;
+            public string message;
             public Sprite spr;
 
-            public UnlockedItem(string name, Sprite spr)
+            public UnlockedItem(string message, Sprite spr)
             {
-                this.name = name;
+                this.message = message;
                 this.spr = spr;
             }
         }
