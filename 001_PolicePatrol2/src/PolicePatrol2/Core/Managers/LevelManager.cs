@@ -788,15 +788,15 @@ namespace PolicePatrol2.Core.Managers
             {
                 get
                 {
-                    List<Health> count = new List<Health>();
+                    List<Health> targetsLeft = new List<Health>();
                     for (int i = 0; i < Targets.Length; i++)
                     {
                         if (!Targets[i].done)
                         {
-                            count.Add(Targets[i].Target);
+                            targetsLeft.Add(Targets[i].Target);
                         }
                     }
-                    return count.ToArray();
+                    return targetsLeft.ToArray();
                 }
             }
             /// <summary>
