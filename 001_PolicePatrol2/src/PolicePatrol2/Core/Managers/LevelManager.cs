@@ -845,19 +845,19 @@ namespace PolicePatrol2.Core.Managers
             /// zone. With no colleagues it returns true, leaving the decision to the player's
             /// distance.
             /// </summary>
-            public bool CollegueOutOfEscapeZone(EnemyAIController enemyPos)
+            public bool CollegueOutOfEscapeZone(EnemyAIController enemy)
             {
                 // Check only one time between whole Colleague (important for single and 10 enemy situation)
                 if (ColleagueManager.isExistAirCollegue)
                 {
-                    if (!(Vector3.Distance(ColleagueManager.Instance.airCollegue.transform.position, enemyPos.transform.position) > enemyPos.zones.escapeZone))
+                    if (!(Vector3.Distance(ColleagueManager.Instance.airCollegue.transform.position, enemy.transform.position) > enemy.zones.escapeZone))
                         return false;
                 }
                 if (ColleagueManager.isExistCollegue)
                 {
                     for (int i = 0; i < ColleagueManager.Instance.colleagueCounter; i++)
                     {
-                        if (!(Vector3.Distance(ColleagueManager.Instance.Colleague[i].transform.position, enemyPos.transform.position) > enemyPos.zones.escapeZone))
+                        if (!(Vector3.Distance(ColleagueManager.Instance.Colleague[i].transform.position, enemy.transform.position) > enemy.zones.escapeZone))
                             return false;
                     }
                 }
