@@ -72,15 +72,15 @@ namespace PolicePatrol2.Core.Managers
             rooter.Rotate(Vector3.up, rooterSpeed);
             if (Time.frameCount % 20 == 0)
             {
-                calculateDistance = Vector3.Distance(tr.position, SetEnemy().position);
+                calculateDistance = Vector3.Distance(tr.position, GetEnemy().position);
                 audioSource.volume = DatabaseManager.Instance.ProfileData.SFXVolume;
             }
             if (calculateDistance < distanceFromEnemy) // go to enemy
             {
                 // Height is recomputed only every 30th frame here and every 80th frame on the
                 // path; other frames reuse nowHeight.
-                tr.position = Vector3.Lerp(tr.position, SetEnemy().position + Vector3.up * (Time.frameCount % 30 == 0 ? CheckingHeight() : nowHeight) + ZOffset(true), lerpSpeed * Time.deltaTime);
-                tr.rotation = Quaternion.Lerp(tr.rotation, Quaternion.LookRotation(SetEnemy().position - tr.position), lerpSpeed * Time.deltaTime);
+                tr.position = Vector3.Lerp(tr.position, GetEnemy().position + Vector3.up * (Time.frameCount % 30 == 0 ? CheckingHeight() : nowHeight) + ZOffset(true), lerpSpeed * Time.deltaTime);
+                tr.rotation = Quaternion.Lerp(tr.rotation, Quaternion.LookRotation(GetEnemy().position - tr.position), lerpSpeed * Time.deltaTime);
                 return;
             }
             if (Vector3.Distance(tr.position, target) <= pathMeetRadius && calculateDistance > distanceFromEnemy) // go to new pathfinding
@@ -88,7 +88,7 @@ namespace PolicePatrol2.Core.Managers
                 MoveToNextPath();
             }
             tr.position = Vector3.Lerp(tr.position, target + Vector3.up * (Time.frameCount % 80 == 0 ? CheckingHeight() : nowHeight) + ZOffset(), lerpSpeed * Time.deltaTime);
-            tr.rotation = Quaternion.Lerp(tr.rotation, Quaternion.LookRotation(SetEnemy().position - tr.position), lerpSpeed * Time.deltaTime);
+            tr.rotation = Quaternion.Lerp(tr.rotation, Quaternion.LookRotation(GetEnemy().position - tr.position), lerpSpeed * Time.deltaTime);
             UsingGun();
         }
 
@@ -105,7 +105,7 @@ namespace PolicePatrol2.Core.Managers
             // [nearHeight, farHeight]. With the defaults 10 and 5, a distance of 100 gives 5, 300
             // gives 10 and 40 gives 5. The result is cached in nowHeight for frames that skip this
             // call.
-            return nowHeight = Mathf.Clamp(Mathf.Clamp01(Vector3.Distance(player.position, SetEnemy().position) / 200) * farHeight, nearHeight, farHeight);
+            return nowHeight = Mathf.Clamp(Mathf.Clamp01(Vector3.Distance(player.position, GetEnemy().position) / 200) * farHeight, nearHeight, farHeight);
         }
         PolicePatrol2.Core.Managers.LevelManager.EnemyPathFindingStruct pathFindingStruct;
         void MoveToNextPath()
@@ -121,7 +121,7 @@ namespace PolicePatrol2.Core.Managers
             target = pathFindingStruct.pos;
         }
         Vector3 target;
-        public Transform SetEnemy()
+        public Transform GetEnemy()
         {
             if (!levelMode)
             {
