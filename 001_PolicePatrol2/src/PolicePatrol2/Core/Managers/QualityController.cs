@@ -17,7 +17,7 @@ namespace PolicePatrol2.Core.Managers
         /// assets assigned in the scene stay in place.
         /// </summary>
         DatabaseManager.ProfileDataClass.QualityTypeEnum tempQuality = DatabaseManager.ProfileDataClass.QualityTypeEnum.Normal;
-        bool flag = true;
+        bool firstStart = true;
 
         [SerializeField]
         ShaderQuality materials;
@@ -53,10 +53,10 @@ namespace PolicePatrol2.Core.Managers
         {
             // Registers in GameManager.ObjectsList once; the cleared flag also lets OnEnable run
             // its visibility check from then on.
-            if (flag)
+            if (firstStart)
             {
                 GameManager.Instance.ObjectsList.Add(this);
-                flag = false;
+                firstStart = false;
             }
             // Visibility is judged first against the last applied level, then again inside
             // SetQuality against the profile level.
@@ -89,7 +89,7 @@ namespace PolicePatrol2.Core.Managers
         private void OnEnable()
         {
             // Before Start has run the flag is still set, so visibility is left to Start.
-            if (!flag) SetActiveCheck((int)DatabaseManager.Instance.ProfileData.QualityType);
+            if (!firstStart) SetActiveCheck((int)DatabaseManager.Instance.ProfileData.QualityType);
         }
 
         public void SetQuality(int QualityIndex)
