@@ -137,11 +137,11 @@ namespace PolicePatrol2.Core.Managers
             }
         }
 
-        void SetActiveCheck(int QualitySettings)
+        void SetActiveCheck(int qualityLevel)
         {
             // Compares the enum's integer values: shown when SetActiveQuality is at or below the
             // given level, hidden otherwise.
-            if ((int)SetActiveQuality <= QualitySettings) gameObject.SetActive(true);
+            if ((int)SetActiveQuality <= qualityLevel) gameObject.SetActive(true);
             else gameObject.SetActive(false);
         }
 
