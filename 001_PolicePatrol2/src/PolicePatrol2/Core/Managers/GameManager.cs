@@ -213,16 +213,16 @@ namespace PolicePatrol2.Core.Managers
             // The camera must carry a SleekRenderPostProcess component; settings are only swapped
             // when it already has some.
             if (cam.GetComponent<SleekRenderPostProcess>().settings) {
-                var setting = cam.GetComponent<SleekRenderPostProcess>();
+                var postProcess = cam.GetComponent<SleekRenderPostProcess>();
 
                 if (!dynamicWeather) {
-                    setting.settings = weatherClass.PostProcessSetting;
+                    postProcess.settings = weatherClass.PostProcessSetting;
                 }
                 else {
                     // Dynamic mode copies the target values into sleekTemp so later tweens can
                     // animate it.
                     SetSleekTemp(weatherClass.PostProcessSetting);
-                    setting.settings = sleekTemp;
+                    postProcess.settings = sleekTemp;
                 }
             }
 
@@ -306,8 +306,8 @@ namespace PolicePatrol2.Core.Managers
                 skyMaterial.SetColor("_Color", weatherClass.SkyboxColor);
 
             if (cam.GetComponent<SleekRenderPostProcess>().settings) {
-                var setting = cam.GetComponent<SleekRenderPostProcess>();
-                setting.settings = weatherClass.PostProcessSetting;
+                var postProcess = cam.GetComponent<SleekRenderPostProcess>();
+                postProcess.settings = weatherClass.PostProcessSetting;
             }
 
             // Stops both effects at once instead of letting them fade out.
