@@ -368,15 +368,15 @@ namespace PolicePatrol2.Core.Server
         public void CommandSetCurrency(int coin,int gem,int xp, UnityAction<ServerCallback<PointSystemStruct[]>> callback)
         {
             Dictionary<string, string> body = new Dictionary<string, string>();
-            Dictionary<string, int> rrr = new Dictionary<string, int>();
+            Dictionary<string, int> actionData = new Dictionary<string, int>();
             ServerCallback<PointSystemStruct[]> respond = new ServerCallback<PointSystemStruct[]>();
-            rrr.Add("coin", coin);
-            rrr.Add("gem", gem);
-            rrr.Add("playerXp", xp);
+            actionData.Add("coin", coin);
+            actionData.Add("gem", gem);
+            actionData.Add("playerXp", xp);
             body.Add("sessionId", lastSessionID);
             body.Add("actionKey", "SetScore");
 
-            body.Add("actionData", JsonConvert.SerializeObject(rrr));
+            body.Add("actionData", JsonConvert.SerializeObject(actionData));
             RunNewRequest(
                 URL_BASE + "api/v2/game/actions/raise", RequestType.Normal, RequestMethod.Post, body, null,
                 vaslRespond =>
@@ -900,13 +900,13 @@ namespace PolicePatrol2.Core.Server
         public void CommandSendAddInviteFriendCount(int score, UnityAction<ServerCallback> callback)
         {
             Dictionary<string, string> body = new Dictionary<string, string>();
-            Dictionary<string, int> rrr = new Dictionary<string, int>();
+            Dictionary<string, int> actionData = new Dictionary<string, int>();
             ServerCallback respond = new ServerCallback();
-            rrr.Add("score", score);
+            actionData.Add("score", score);
             body.Add("sessionId", lastSessionID);
             body.Add("actionKey", "SetScore");
 
-            body.Add("actionData", JsonConvert.SerializeObject(rrr));
+            body.Add("actionData", JsonConvert.SerializeObject(actionData));
             RunNewRequest(
                 URL_BASE + "api/v2/game/actions/raise", RequestType.Normal, RequestMethod.Post, body, null,
                 vaslRespond =>
@@ -1013,13 +1013,13 @@ namespace PolicePatrol2.Core.Server
         public void CommandSendLeaderboardScore(int score, UnityAction<ServerCallback> callback)
         {
             Dictionary<string, string> body = new Dictionary<string, string>();
-            Dictionary<string, int> rrr = new Dictionary<string, int>();
+            Dictionary<string, int> actionData = new Dictionary<string, int>();
             ServerCallback respond = new ServerCallback();
-            rrr.Add("score", score);
+            actionData.Add("score", score);
             body.Add("sessionId", lastSessionID);
             body.Add("actionKey", "SetScore");
 
-            body.Add("actionData", JsonConvert.SerializeObject(rrr));
+            body.Add("actionData", JsonConvert.SerializeObject(actionData));
             RunNewRequest(
                 URL_BASE + "api/v2/game/actions/raise", RequestType.Normal, RequestMethod.Post, body, null,
                 vaslRespond =>
@@ -1046,15 +1046,15 @@ namespace PolicePatrol2.Core.Server
         public void CommandSendTimeTrialLeaderboardScore(int record, string carKey, int PistNumber, UnityAction<ServerCallback> callback)
         {
             Dictionary<string, string> body = new Dictionary<string, string>();
-            Dictionary<string, int> rrr = new Dictionary<string, int>();
+            Dictionary<string, int> actionData = new Dictionary<string, int>();
             ServerCallback respond = new ServerCallback();
             carKey = carKey.Replace(" ", ""); ;
             body.Add("actionKey",  "SetScore"+ carKey);
             carKey = carKey.ToLower();
-            rrr.Add("timetrial"+PistNumber+carKey, record);
+            actionData.Add("timetrial"+PistNumber+carKey, record);
             body.Add("sessionId", lastSessionID);
 
-            body.Add("actionData", JsonConvert.SerializeObject(rrr));
+            body.Add("actionData", JsonConvert.SerializeObject(actionData));
             RunNewRequest(
                 URL_BASE + "api/v2/game/actions/raise", RequestType.Normal, RequestMethod.Post, body, null,
                 vaslRespond =>
