@@ -691,8 +691,8 @@ namespace PolicePatrol2.Core.Server
         private void DyanamicTableFindRequest<T>(string tableName, string bodyJson, UnityAction<FindCallback<T>> callback)
         {
             FindCallback<T> respond = new FindCallback<T>();
-            var ss = new UTF8Encoding();
-            byte[] bodyRaw = ss.GetBytes(bodyJson);
+            var encoding = new UTF8Encoding();
+            byte[] bodyRaw = encoding.GetBytes(bodyJson);
             RunNewRequest(URL_BASE + "/api/v1/dynamictable/endpoints/"+ tableName+ "/find", RequestType.RawBody, RequestMethod.Post, null, bodyRaw,
                 vaslRespond =>
                 {
@@ -930,12 +930,12 @@ namespace PolicePatrol2.Core.Server
             JsonSerializerSettings setting = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
             FindDynamicData body = new FindDynamicData() ;
             body.sessionId = lastSessionID;
-            DyanamicTableFindRequest<MessageBoxDataClass>("messagebox", JsonConvert.SerializeObject(body, setting), (ss) =>
+            DyanamicTableFindRequest<MessageBoxDataClass>("messagebox", JsonConvert.SerializeObject(body, setting), (found) =>
             {
-                respond.msg = ss.msg;
-                respond.status = ss.status;
-                respond.code = (RequestResult)ss.code;
-                respond.data = ss.findData;
+                respond.msg = found.msg;
+                respond.status = found.status;
+                respond.code = (RequestResult)found.code;
+                respond.data = found.findData;
                 callback.Invoke(respond);
             });
         }
@@ -946,12 +946,12 @@ namespace PolicePatrol2.Core.Server
             JsonSerializerSettings setting = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
             FindDynamicData body = new FindDynamicData();
             body.sessionId = lastSessionID;
-            DyanamicTableFindRequest<StaticMesssageDataClass>("staticmessage", JsonConvert.SerializeObject(body, setting), (ss) =>
+            DyanamicTableFindRequest<StaticMesssageDataClass>("staticmessage", JsonConvert.SerializeObject(body, setting), (found) =>
             {
-                respond.msg = ss.msg;
-                respond.status = ss.status;
-                respond.code = (RequestResult)ss.code;
-                respond.data = ss.findData;
+                respond.msg = found.msg;
+                respond.status = found.status;
+                respond.code = (RequestResult)found.code;
+                respond.data = found.findData;
                 callback.Invoke(respond);
             });
         }
@@ -963,14 +963,14 @@ namespace PolicePatrol2.Core.Server
             JsonSerializerSettings setting = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
             FindDynamicData body = new FindDynamicData();
             body.sessionId = lastSessionID;
-            DyanamicTableFindRequest<GameVersionDataClass>("releasedata", JsonConvert.SerializeObject(body, setting), (ss) =>
+            DyanamicTableFindRequest<GameVersionDataClass>("releasedata", JsonConvert.SerializeObject(body, setting), (found) =>
             {
-                respond.msg = ss.msg;
-                respond.status = ss.status;
-                respond.code = (RequestResult)ss.code;
-                if (ss.findData != null && ss.findData.Length > 0)
+                respond.msg = found.msg;
+                respond.status = found.status;
+                respond.code = (RequestResult)found.code;
+                if (found.findData != null && found.findData.Length > 0)
                 {
-                    respond.data = ss.findData[0];
+                    respond.data = found.findData[0];
                 }
 
                 callback.Invoke(respond);
@@ -984,12 +984,12 @@ namespace PolicePatrol2.Core.Server
             JsonSerializerSettings setting = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
             FindDynamicData body = new FindDynamicData();
             body.sessionId = lastSessionID;
-            DyanamicTableFindRequest<CalendarEventDataClass>("eventcalendar", JsonConvert.SerializeObject(body, setting), (ss) =>
+            DyanamicTableFindRequest<CalendarEventDataClass>("eventcalendar", JsonConvert.SerializeObject(body, setting), (found) =>
             {
-                respond.msg = ss.msg;
-                respond.status = ss.status;
-                respond.code = (RequestResult)ss.code;
-                respond.data = ss.findData;
+                respond.msg = found.msg;
+                respond.status = found.status;
+                respond.code = (RequestResult)found.code;
+                respond.data = found.findData;
                 callback.Invoke(respond);
             });
         }
