@@ -717,12 +717,12 @@ namespace PolicePatrol2.Core.Server
             accessToken = "";
             byte[] utfByte = Encoding.UTF8.GetBytes(OAUTH_CLIENTID + ":" + OAUTH_SECRET);
             string authorization = "Basic " + Convert.ToBase64String(utfByte);
-            var www = new Dictionary<string, string>()
+            var form = new Dictionary<string, string>()
             {
                 {"grant_type", "password"}, {"username", OAUTH_USERNAME},
                 {"password", OAUTH_PASSWORD}
             };
-            var req = UnityWebRequest.Post(URL_BASE + OAUTH_TOKEN_URL, www);
+            var req = UnityWebRequest.Post(URL_BASE + OAUTH_TOKEN_URL, form);
             req.SetRequestHeader("accept", "application/json");
             req.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
             req.SetRequestHeader("appid", APP_ID);
@@ -754,15 +754,15 @@ namespace PolicePatrol2.Core.Server
             Dictionary<string, string> reqBody, byte[] rawBody, UnityAction<string> success,
             UnityAction<RequestResult, string> failed)
         {
-            RequestStruct a = new RequestStruct();
-            a.url = url;
-            a.reqBody = reqBody;
-            a.rawBody = rawBody;
-            a.requestMethod = requestMethod;
-            a.requestType = requestType;
-            a.successRespond = success;
-            a.failedRespond = failed;
-            allRequests.Add(a);
+            RequestStruct request = new RequestStruct();
+            request.url = url;
+            request.reqBody = reqBody;
+            request.rawBody = rawBody;
+            request.requestMethod = requestMethod;
+            request.requestType = requestType;
+            request.successRespond = success;
+            request.failedRespond = failed;
+            allRequests.Add(request);
 
             if (!isRequestsProccessing)
             {
