@@ -703,7 +703,7 @@ namespace PolicePatrol2.Core.Server
                 {
                     respond.status = 0;
                     respond.msg = "Success (Free To Use)";
-                    respond.code = 200;
+                    respond.code = (int)RequestResult.Seccess;
                     callback.Invoke(respond);
                 });
         }
