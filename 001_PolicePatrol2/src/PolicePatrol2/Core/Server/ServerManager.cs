@@ -368,15 +368,15 @@ namespace PolicePatrol2.Core.Server
         public void CommandSetCurrency(int coin,int gem,int xp, UnityAction<ServerCallback<PointSystemStruct[]>> callback)
         {
             Dictionary<string, string> body = new Dictionary<string, string>();
-            Dictionary<string, int> rrr = new Dictionary<string, int>();
+            Dictionary<string, int> actionData = new Dictionary<string, int>();
             ServerCallback<PointSystemStruct[]> respond = new ServerCallback<PointSystemStruct[]>();
-            rrr.Add("coin", coin);
-            rrr.Add("gem", gem);
-            rrr.Add("playerXp", xp);
+            actionData.Add("coin", coin);
+            actionData.Add("gem", gem);
+            actionData.Add("playerXp", xp);
             body.Add("sessionId", lastSessionID);
             body.Add("actionKey", "SetScore");
 
-            body.Add("actionData", JsonConvert.SerializeObject(rrr));
+            body.Add("actionData", JsonConvert.SerializeObject(actionData));
             RunNewRequest(
                 URL_BASE + "api/v2/game/actions/raise", RequestType.Normal, RequestMethod.Post, body, null,
                 vaslRespond =>
@@ -691,8 +691,8 @@ namespace PolicePatrol2.Core.Server
         private void DyanamicTableFindRequest<T>(string tableName, string bodyJson, UnityAction<FindCallback<T>> callback)
         {
             FindCallback<T> respond = new FindCallback<T>();
-            var ss = new UTF8Encoding();
-            byte[] bodyRaw = ss.GetBytes(bodyJson);
+            var encoding = new UTF8Encoding();
+            byte[] bodyRaw = encoding.GetBytes(bodyJson);
             RunNewRequest(URL_BASE + "/api/v1/dynamictable/endpoints/"+ tableName+ "/find", RequestType.RawBody, RequestMethod.Post, null, bodyRaw,
                 vaslRespond =>
                 {
@@ -703,7 +703,7 @@ namespace PolicePatrol2.Core.Server
                 {
                     respond.status = 0;
                     respond.msg = "Success (Free To Use)";
-                    respond.code = 200;
+                    respond.code = (int)RequestResult.Seccess;
                     callback.Invoke(respond);
                 });
         }
@@ -717,12 +717,12 @@ namespace PolicePatrol2.Core.Server
             accessToken = "";
             byte[] utfByte = Encoding.UTF8.GetBytes(OAUTH_CLIENTID + ":" + OAUTH_SECRET);
             string authorization = "Basic " + Convert.ToBase64String(utfByte);
-            var www = new Dictionary<string, string>()
+            var form = new Dictionary<string, string>()
             {
                 {"grant_type", "password"}, {"username", OAUTH_USERNAME},
                 {"password", OAUTH_PASSWORD}
             };
-            var req = UnityWebRequest.Post(URL_BASE + OAUTH_TOKEN_URL, www);
+            var req = UnityWebRequest.Post(URL_BASE + OAUTH_TOKEN_URL, form);
             req.SetRequestHeader("accept", "application/json");
             req.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
             req.SetRequestHeader("appid", APP_ID);
@@ -754,15 +754,15 @@ namespace PolicePatrol2.Core.Server
             Dictionary<string, string> reqBody, byte[] rawBody, UnityAction<string> success,
             UnityAction<RequestResult, string> failed)
         {
-            RequestStruct a = new RequestStruct();
-            a.url = url;
-            a.reqBody = reqBody;
-            a.rawBody = rawBody;
-            a.requestMethod = requestMethod;
-            a.requestType = requestType;
-            a.successRespond = success;
-            a.failedRespond = failed;
-            allRequests.Add(a);
+            RequestStruct request = new RequestStruct();
+            request.url = url;
+            request.reqBody = reqBody;
+            request.rawBody = rawBody;
+            request.requestMethod = requestMethod;
+            request.requestType = requestType;
+            request.successRespond = success;
+            request.failedRespond = failed;
+            allRequests.Add(request);
 
             if (!isRequestsProccessing)
             {
@@ -900,13 +900,13 @@ namespace PolicePatrol2.Core.Server
         public void CommandSendAddInviteFriendCount(int score, UnityAction<ServerCallback> callback)
         {
             Dictionary<string, string> body = new Dictionary<string, string>();
-            Dictionary<string, int> rrr = new Dictionary<string, int>();
+            Dictionary<string, int> actionData = new Dictionary<string, int>();
             ServerCallback respond = new ServerCallback();
-            rrr.Add("score", score);
+            actionData.Add("score", score);
             body.Add("sessionId", lastSessionID);
             body.Add("actionKey", "SetScore");
 
-            body.Add("actionData", JsonConvert.SerializeObject(rrr));
+            body.Add("actionData", JsonConvert.SerializeObject(actionData));
             RunNewRequest(
                 URL_BASE + "api/v2/game/actions/raise", RequestType.Normal, RequestMethod.Post, body, null,
                 vaslRespond =>
@@ -930,12 +930,12 @@ namespace PolicePatrol2.Core.Server
             JsonSerializerSettings setting = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
             FindDynamicData body = new FindDynamicData() ;
             body.sessionId = lastSessionID;
-            DyanamicTableFindRequest<MessageBoxDataClass>("messagebox", JsonConvert.SerializeObject(body, setting), (ss) =>
+            DyanamicTableFindRequest<MessageBoxDataClass>("messagebox", JsonConvert.SerializeObject(body, setting), (found) =>
             {
-                respond.msg = ss.msg;
-                respond.status = ss.status;
-                respond.code = (RequestResult)ss.code;
-                respond.data = ss.findData;
+                respond.msg = found.msg;
+                respond.status = found.status;
+                respond.code = (RequestResult)found.code;
+                respond.data = found.findData;
                 callback.Invoke(respond);
             });
         }
@@ -946,12 +946,12 @@ namespace PolicePatrol2.Core.Server
             JsonSerializerSettings setting = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
             FindDynamicData body = new FindDynamicData();
             body.sessionId = lastSessionID;
-            DyanamicTableFindRequest<StaticMesssageDataClass>("staticmessage", JsonConvert.SerializeObject(body, setting), (ss) =>
+            DyanamicTableFindRequest<StaticMesssageDataClass>("staticmessage", JsonConvert.SerializeObject(body, setting), (found) =>
             {
-                respond.msg = ss.msg;
-                respond.status = ss.status;
-                respond.code = (RequestResult)ss.code;
-                respond.data = ss.findData;
+                respond.msg = found.msg;
+                respond.status = found.status;
+                respond.code = (RequestResult)found.code;
+                respond.data = found.findData;
                 callback.Invoke(respond);
             });
         }
@@ -963,14 +963,14 @@ namespace PolicePatrol2.Core.Server
             JsonSerializerSettings setting = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
             FindDynamicData body = new FindDynamicData();
             body.sessionId = lastSessionID;
-            DyanamicTableFindRequest<GameVersionDataClass>("releasedata", JsonConvert.SerializeObject(body, setting), (ss) =>
+            DyanamicTableFindRequest<GameVersionDataClass>("releasedata", JsonConvert.SerializeObject(body, setting), (found) =>
             {
-                respond.msg = ss.msg;
-                respond.status = ss.status;
-                respond.code = (RequestResult)ss.code;
-                if (ss.findData != null && ss.findData.Length > 0)
+                respond.msg = found.msg;
+                respond.status = found.status;
+                respond.code = (RequestResult)found.code;
+                if (found.findData != null && found.findData.Length > 0)
                 {
-                    respond.data = ss.findData[0];
+                    respond.data = found.findData[0];
                 }
 
                 callback.Invoke(respond);
@@ -984,12 +984,12 @@ namespace PolicePatrol2.Core.Server
             JsonSerializerSettings setting = new JsonSerializerSettings() { NullValueHandling = NullValueHandling.Ignore };
             FindDynamicData body = new FindDynamicData();
             body.sessionId = lastSessionID;
-            DyanamicTableFindRequest<CalendarEventDataClass>("eventcalendar", JsonConvert.SerializeObject(body, setting), (ss) =>
+            DyanamicTableFindRequest<CalendarEventDataClass>("eventcalendar", JsonConvert.SerializeObject(body, setting), (found) =>
             {
-                respond.msg = ss.msg;
-                respond.status = ss.status;
-                respond.code = (RequestResult)ss.code;
-                respond.data = ss.findData;
+                respond.msg = found.msg;
+                respond.status = found.status;
+                respond.code = (RequestResult)found.code;
+                respond.data = found.findData;
                 callback.Invoke(respond);
             });
         }
@@ -1013,13 +1013,13 @@ namespace PolicePatrol2.Core.Server
         public void CommandSendLeaderboardScore(int score, UnityAction<ServerCallback> callback)
         {
             Dictionary<string, string> body = new Dictionary<string, string>();
-            Dictionary<string, int> rrr = new Dictionary<string, int>();
+            Dictionary<string, int> actionData = new Dictionary<string, int>();
             ServerCallback respond = new ServerCallback();
-            rrr.Add("score", score);
+            actionData.Add("score", score);
             body.Add("sessionId", lastSessionID);
             body.Add("actionKey", "SetScore");
 
-            body.Add("actionData", JsonConvert.SerializeObject(rrr));
+            body.Add("actionData", JsonConvert.SerializeObject(actionData));
             RunNewRequest(
                 URL_BASE + "api/v2/game/actions/raise", RequestType.Normal, RequestMethod.Post, body, null,
                 vaslRespond =>
@@ -1046,15 +1046,15 @@ namespace PolicePatrol2.Core.Server
         public void CommandSendTimeTrialLeaderboardScore(int record, string carKey, int PistNumber, UnityAction<ServerCallback> callback)
         {
             Dictionary<string, string> body = new Dictionary<string, string>();
-            Dictionary<string, int> rrr = new Dictionary<string, int>();
+            Dictionary<string, int> actionData = new Dictionary<string, int>();
             ServerCallback respond = new ServerCallback();
             carKey = carKey.Replace(" ", ""); ;
             body.Add("actionKey",  "SetScore"+ carKey);
             carKey = carKey.ToLower();
-            rrr.Add("timetrial"+PistNumber+carKey, record);
+            actionData.Add("timetrial"+PistNumber+carKey, record);
             body.Add("sessionId", lastSessionID);
 
-            body.Add("actionData", JsonConvert.SerializeObject(rrr));
+            body.Add("actionData", JsonConvert.SerializeObject(actionData));
             RunNewRequest(
                 URL_BASE + "api/v2/game/actions/raise", RequestType.Normal, RequestMethod.Post, body, null,
                 vaslRespond =>
