@@ -334,7 +334,7 @@ namespace PolicePatrol2
                 currentFreeRide.mission.enemyAI.GetStartRot(transform);
             }
 
-            carController.SetSpeed(carController.defaultStartSpeed / 2.7f);
+            carController.SetSpeed(carController.defaultStartSpeed / EnemyCarController.SpeedFactor);
             MoveToNextPath();
         }
 
@@ -741,12 +741,12 @@ namespace PolicePatrol2
                             //if hittin' to other traffics
                             if (hit.collider.transform.root.tag == trafficTag)
                             {
-                                Rigidbody target = hit.collider.transform.root.GetComponent<Rigidbody>();
+                                Rigidbody trafficBody = hit.collider.transform.root.GetComponent<Rigidbody>();
                                 // Scales avoidance by the other car's velocity weighted by how far
                                 // its heading differs from the sensor. Example: own speed 50,
                                 // other car at 10 moving at 90 degrees to the sensor gives (50 +
                                 // 10 * 2.7 * 0.5) / 50 = 1.27, clamped to 0..2.
-                                float speedBasedFactor = Mathf.Clamp(Mathf.Abs(carController.currentSpeed + (target.velocity * 2.7f * Vector3.Angle(sensors[i].forward, target.velocity) / 180).magnitude) / carController.currentSpeed, 0, 2);
+                                float speedBasedFactor = Mathf.Clamp(Mathf.Abs(carController.currentSpeed + (trafficBody.velocity * EnemyCarController.SpeedFactor * Vector3.Angle(sensors[i].forward, trafficBody.velocity) / 180).magnitude) / carController.currentSpeed, 0, 2);
                                 //find signed angle between center sensor and collectd vector
                                 angle = Vector3.SignedAngle(sensors[i].forward, lastSteerVect, Vector3.up);
                                 // Sensors pointing along the steering direction count most: ((90 -
@@ -761,7 +761,7 @@ namespace PolicePatrol2
                                 // At wildnessEfficiency 1 the car no longer steers around traffic,
                                 // and the full value goes into spinning the other car instead.
                                 _weightedCollisionVector *= (1 - wildnessEfficiency);
-                                target.AddTorque(Vector3.up * wildnessEfficiency);
+                                trafficBody.AddTorque(Vector3.up * wildnessEfficiency);
                             }
                             //if hitting otherthings (like roadblock, object, other enemy or gaurdrail)
                             else
