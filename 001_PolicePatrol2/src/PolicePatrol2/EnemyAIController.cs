@@ -693,7 +693,7 @@ namespace PolicePatrol2
         {
             Vector3 _weightedCollisionVector = Vector3.zero;
             float angle = 0f;
-            float angle2 = 0f;
+            float sensorSteerAngle = 0f;
             lastSteerVect = (transform.forward + steerVector).normalized;
             bool didHit = false;
             float distance = 0f;
@@ -713,12 +713,12 @@ namespace PolicePatrol2
                     //adapt detection length due to sensors directions
                     distance = (limitersAndInfluencers.detectionLength + carController.currentSpeed * limitersAndInfluencers.velocitySensorMultiplier) * sensors[i].localScale.z * reverseControl.lastReverseCount;
 
-                    angle2 = Vector3.Angle(sensors[i].forward, lastSteerVect);
+                    sensorSteerAngle = Vector3.Angle(sensors[i].forward, lastSteerVect);
                     // Sensors more than 45 degrees off the steering direction are shortened. At 90
                     // degrees the length is divided by 4.5, so 36 becomes 8.
-                    if (angle2 > 45)
+                    if (sensorSteerAngle > 45)
                     {
-                        distance /= angle2 / 20;
+                        distance /= sensorSteerAngle / 20;
                     }
 
                     //if sensor notice us something
@@ -766,12 +766,12 @@ namespace PolicePatrol2
                             //if hitting otherthings (like roadblock, object, other enemy or gaurdrail)
                             else
                             {
-                                angle2 = Vector3.Angle(sensors[i].forward, lastSteerVect);
+                                sensorSteerAngle = Vector3.Angle(sensors[i].forward, lastSteerVect);
                                 avoidObstacleWeight += (distance - hitDistance) / distance;
                                 // Only the first sensor, when it points within 5 degrees of the
                                 // steering direction, doubles the obstacle weight and probes
                                 // diagonally for a free side.
-                                if (angle2 < 5f && i == 0)
+                                if (sensorSteerAngle < 5f && i == 0)
                                 {
                                     avoidObstacleWeight += (distance - hitDistance) / distance * 2;
                                     _weightedCollisionVector = transform.right * RayCheckStucked((hitDistance + 4f)) * 2;
@@ -963,12 +963,12 @@ namespace PolicePatrol2
         {
             int direction = 1;
             Vector3 targetDif = target.position - transform.position;
-            RaycastHit hit_;
+            RaycastHit hit;
 
             // A blocked line of sight to the target rebuilds the lane path. The counter then drops
             // to -1, so the next rebuild needs the deltaTime of blocked calls to sum above 1.
             // Calls happen only every sixth frame.
-            if (Physics.Raycast(this.transform.position, targetDif.normalized, out hit_, targetDif.magnitude, obstacleSensorsOn))
+            if (Physics.Raycast(this.transform.position, targetDif.normalized, out hit, targetDif.magnitude, obstacleSensorsOn))
             {
                 if (!avoidingGaruard)
                 {
