@@ -177,7 +177,7 @@ namespace PolicePatrol2
 
             // The int overload excludes the max, so r is in 0..Length-1 and exactly one camera
             // stays active.
-            var r = (int)UnityEngine.Random.Range(0, Cameras.Length);
+            var r = UnityEngine.Random.Range(0, Cameras.Length);
             for (int i = 0; i < Cameras.Length; i++)
                 Cameras[i].gameObject.SetActive(r == i);
             // Copies post-processing settings from the main camera so the cutscene camera looks
