@@ -189,11 +189,11 @@ namespace PolicePatrol2
             // StartGameOffset needs at least one entry.
             int offsetNumber = Random.Range(0, StartGameOffset.Length);
 
-            Vector3 excitedTargetEuler = target.eulerAngles;
+            Vector3 targetEuler = target.eulerAngles;
             // Only the car's yaw is kept, so its pitch and roll don't tilt the start rotation.
-            excitedTargetEuler = new Vector3(0, excitedTargetEuler.y, 0);
+            targetEuler = new Vector3(0, targetEuler.y, 0);
 
-            transform.eulerAngles = StartGameOffset[offsetNumber].StartOffsetRoation + excitedTargetEuler;
+            transform.eulerAngles = StartGameOffset[offsetNumber].StartOffsetRoation + targetEuler;
             tempOffsetDistance = StartGameOffset[offsetNumber].StartOffsetDistance;
 
             // The clamps in Vibrate turn these zeros into amount 5 for 0.2 s.
@@ -225,11 +225,11 @@ namespace PolicePatrol2
             LookTargetObject.localPosition = Vector3.zero;
             LookTargetObject.rotation = Quaternion.identity;
 
-            float CalcX = 0f;
+            float height = 0f;
 
-            CalcX = Mathf.Abs(currentPoint.localPosition.y);
+            height = Mathf.Abs(currentPoint.localPosition.y);
 
-            if (CalcX == 0f)
+            if (height == 0f)
             {
                 OffsetDistance = Vector3.Distance(currentPoint.position, target.position);
             }
@@ -237,7 +237,7 @@ namespace PolicePatrol2
             {
                 // The distance is sqrt(h² + (h·tan(90 − x))²), where h is the view point's
                 // absolute local height.
-                OffsetDistance = Mathf.Pow(Mathf.Pow(CalcX, 2f) + Mathf.Pow(CalcX * Mathf.Tan(90f - LookTargetObject.eulerAngles.x), 2f), 0.5f);
+                OffsetDistance = Mathf.Pow(Mathf.Pow(height, 2f) + Mathf.Pow(height * Mathf.Tan(90f - LookTargetObject.eulerAngles.x), 2f), 0.5f);
             }
 
             // The camera is placed this far back from the look target, so the look target sits
@@ -317,7 +317,7 @@ namespace PolicePatrol2
             if (!DirectorMode)
             {
                 RaycastHit hit;
-                int _Cursor = 0;
+                int attempts = 0;
                 Vector3 _Direction = Vector3.zero;
                 if (OffsetDirectorPos == Vector3.zero)
                 {
@@ -328,15 +328,15 @@ namespace PolicePatrol2
                         // for at most 20 tries.
                         DirectorPos = VehicleController.transform.position + VehicleController.transform.right * Random.Range(-20, 20) + VehicleController.transform.forward * Random.Range(-20, 40) + VehicleController.transform.up * Random.Range(-4, 8);
                         _Direction = DirectorPos - VehicleController.transform.position;
-                        _Cursor++;
-                    } while ((Physics.Raycast(VehicleController.transform.position + VehicleController.transform.forward, _Direction.normalized, out hit, _Direction.magnitude, -11) || Vector3.Distance(transform.position, DirectorPos) < 4) && _Cursor < 20);
+                        attempts++;
+                    } while ((Physics.Raycast(VehicleController.transform.position + VehicleController.transform.forward, _Direction.normalized, out hit, _Direction.magnitude, -11) || Vector3.Distance(transform.position, DirectorPos) < 4) && attempts < 20);
                 }
                 else DirectorPos = OffsetDirectorPos;
 
                 if (OffsetDirectorPos == Vector3.zero)
                     defaultpDirectorFOV = FOV = _Direction.magnitude < 10 ? (int)(10 + (10 - _Direction.magnitude) * 10) : FOV;
 
-                if (_Cursor >= 20)
+                if (attempts >= 20)
                 {
                     DirectorCameraOff();
                     return;
