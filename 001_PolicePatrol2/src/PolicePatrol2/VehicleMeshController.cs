@@ -892,8 +892,8 @@ namespace PolicePatrol2 {
         }
 
         public void InitCostumzieKit(DatabaseManager.VehiclesDataClass.VehicleDataClass.CustomizeCategoryClass<DatabaseManager.VehiclesDataClass.VehicleDataClass.CustomizeItemClass> Custom) {
-            DatabaseManager.VehiclesDataClass.VehicleDataClass.ItemType tt = Custom.type;
-            switch (tt) {
+            DatabaseManager.VehiclesDataClass.VehicleDataClass.ItemType type = Custom.type;
+            switch (type) {
                 case DatabaseManager.VehiclesDataClass.VehicleDataClass.ItemType.Ring:
                     print("");
                     break;
