@@ -100,7 +100,7 @@ public class VideoRewardPopupController : MonoBehaviourSinglton<VideoRewardPopup
     public void PlayVideo()
     {
         AdsManager.Instance.RequestPlayVideo(zoneAd, false
-                , onError: (onError) =>
+                , onError: (error) =>
                 {
                     return;
                 },
