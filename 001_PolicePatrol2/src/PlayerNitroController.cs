@@ -13,7 +13,7 @@ public class PlayerNitroController : MonoBehaviour
 	/// <summary>
 	/// True above 2 particles per second; Update copies it onto the flares only when it changes.
 	/// </summary>
-	private bool emitRate{ get { return nitroParticle.emissionRate > 2;}}
+	private bool isEmitting{ get { return nitroParticle.emissionRate > 2;}}
 
 	private void OnEnable()
 	{
@@ -22,14 +22,14 @@ public class PlayerNitroController : MonoBehaviour
 
 	private void Update()
 	{
-		if(flagEnableFlare && !emitRate)
+		if(flagEnableFlare && !isEmitting)
 		{
 			FlareObjects.SetActive(false);
 			flagEnableFlare = false;
 			return;
 		}
 		
-		if(!flagEnableFlare && emitRate)
+		if(!flagEnableFlare && isEmitting)
 		{
 			FlareObjects.SetActive(true);
 			flagEnableFlare = true;
