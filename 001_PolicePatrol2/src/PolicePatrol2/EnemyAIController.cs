@@ -334,7 +334,7 @@ namespace PolicePatrol2
                 currentFreeRide.mission.enemyAI.GetStartRot(transform);
             }
 
-            carController.SetSpeed(carController.defaultStartSpeed / 2.7f);
+            carController.SetSpeed(carController.defaultStartSpeed / EnemyCarController.SpeedFactor);
             MoveToNextPath();
         }
 
@@ -693,7 +693,7 @@ namespace PolicePatrol2
         {
             Vector3 _weightedCollisionVector = Vector3.zero;
             float angle = 0f;
-            float angle2 = 0f;
+            float sensorSteerAngle = 0f;
             lastSteerVect = (transform.forward + steerVector).normalized;
             bool didHit = false;
             float distance = 0f;
@@ -713,12 +713,12 @@ namespace PolicePatrol2
                     //adapt detection length due to sensors directions
                     distance = (limitersAndInfluencers.detectionLength + carController.currentSpeed * limitersAndInfluencers.velocitySensorMultiplier) * sensors[i].localScale.z * reverseControl.lastReverseCount;
 
-                    angle2 = Vector3.Angle(sensors[i].forward, lastSteerVect);
+                    sensorSteerAngle = Vector3.Angle(sensors[i].forward, lastSteerVect);
                     // Sensors more than 45 degrees off the steering direction are shortened. At 90
                     // degrees the length is divided by 4.5, so 36 becomes 8.
-                    if (angle2 > 45)
+                    if (sensorSteerAngle > 45)
                     {
-                        distance /= angle2 / 20;
+                        distance /= sensorSteerAngle / 20;
                     }
 
                     //if sensor notice us something
@@ -741,12 +741,12 @@ namespace PolicePatrol2
                             //if hittin' to other traffics
                             if (hit.collider.transform.root.tag == trafficTag)
                             {
-                                Rigidbody target = hit.collider.transform.root.GetComponent<Rigidbody>();
+                                Rigidbody trafficBody = hit.collider.transform.root.GetComponent<Rigidbody>();
                                 // Scales avoidance by the other car's velocity weighted by how far
                                 // its heading differs from the sensor. Example: own speed 50,
                                 // other car at 10 moving at 90 degrees to the sensor gives (50 +
                                 // 10 * 2.7 * 0.5) / 50 = 1.27, clamped to 0..2.
-                                float speedBasedFactor = Mathf.Clamp(Mathf.Abs(carController.currentSpeed + (target.velocity * 2.7f * Vector3.Angle(sensors[i].forward, target.velocity) / 180).magnitude) / carController.currentSpeed, 0, 2);
+                                float speedBasedFactor = Mathf.Clamp(Mathf.Abs(carController.currentSpeed + (trafficBody.velocity * EnemyCarController.SpeedFactor * Vector3.Angle(sensors[i].forward, trafficBody.velocity) / 180).magnitude) / carController.currentSpeed, 0, 2);
                                 //find signed angle between center sensor and collectd vector
                                 angle = Vector3.SignedAngle(sensors[i].forward, lastSteerVect, Vector3.up);
                                 // Sensors pointing along the steering direction count most: ((90 -
@@ -761,17 +761,17 @@ namespace PolicePatrol2
                                 // At wildnessEfficiency 1 the car no longer steers around traffic,
                                 // and the full value goes into spinning the other car instead.
                                 _weightedCollisionVector *= (1 - wildnessEfficiency);
-                                target.AddTorque(Vector3.up * wildnessEfficiency);
+                                trafficBody.AddTorque(Vector3.up * wildnessEfficiency);
                             }
                             //if hitting otherthings (like roadblock, object, other enemy or gaurdrail)
                             else
                             {
-                                angle2 = Vector3.Angle(sensors[i].forward, lastSteerVect);
+                                sensorSteerAngle = Vector3.Angle(sensors[i].forward, lastSteerVect);
                                 avoidObstacleWeight += (distance - hitDistance) / distance;
                                 // Only the first sensor, when it points within 5 degrees of the
                                 // steering direction, doubles the obstacle weight and probes
                                 // diagonally for a free side.
-                                if (angle2 < 5f && i == 0)
+                                if (sensorSteerAngle < 5f && i == 0)
                                 {
                                     avoidObstacleWeight += (distance - hitDistance) / distance * 2;
                                     _weightedCollisionVector = transform.right * RayCheckStucked((hitDistance + 4f)) * 2;
@@ -963,12 +963,12 @@ namespace PolicePatrol2
         {
             int direction = 1;
             Vector3 targetDif = target.position - transform.position;
-            RaycastHit hit_;
+            RaycastHit hit;
 
             // A blocked line of sight to the target rebuilds the lane path. The counter then drops
             // to -1, so the next rebuild needs the deltaTime of blocked calls to sum above 1.
             // Calls happen only every sixth frame.
-            if (Physics.Raycast(this.transform.position, targetDif.normalized, out hit_, targetDif.magnitude, obstacleSensorsOn))
+            if (Physics.Raycast(this.transform.position, targetDif.normalized, out hit, targetDif.magnitude, obstacleSensorsOn))
             {
                 if (!avoidingGaruard)
                 {
