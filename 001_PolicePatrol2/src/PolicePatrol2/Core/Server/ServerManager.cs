@@ -426,8 +426,8 @@ namespace PolicePatrol2.Core.Server
             body.data = new BannedUserInsertClass();
             body.data.username = username;
             body.data.reason = reason;
-            var ss = new UTF8Encoding();
-            byte[] bodyRaw = ss.GetBytes(JsonConvert.SerializeObject(body, setting));
+            var encoding = new UTF8Encoding();
+            byte[] bodyRaw = encoding.GetBytes(JsonConvert.SerializeObject(body, setting));
             RunNewRequest(URL_BASE + "/api/v1/dynamictable/endpoints/bannedusers/insert", RequestType.ForceRawBody, RequestMethod.Post, null, bodyRaw,
                 vaslRespond =>
                 {
@@ -446,8 +446,8 @@ namespace PolicePatrol2.Core.Server
             body.sessionId = lastSessionID;
             body.find = new BannedUserQueryClass();
             body.find.username = username;
-            var ss = new UTF8Encoding();
-            byte[] bodyRaw = ss.GetBytes(JsonConvert.SerializeObject(body, setting));
+            var encoding = new UTF8Encoding();
+            byte[] bodyRaw = encoding.GetBytes(JsonConvert.SerializeObject(body, setting));
 
             RunNewRequest(URL_BASE + "/api/v1/dynamictable/endpoints/bannedusers/find", RequestType.ForceRawBody, RequestMethod.Post, null, bodyRaw,
                 vaslRespond =>
