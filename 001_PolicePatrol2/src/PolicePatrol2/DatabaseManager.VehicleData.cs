@@ -175,12 +175,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].maxSpeed;
+                            total += parameters[i].maxSpeed;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -188,12 +188,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].maxSpeed;
+                            total += parametersPreview[i].maxSpeed;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -201,12 +201,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].maxSpeedNitro;
+                            total += parameters[i].maxSpeedNitro;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -214,12 +214,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].maxSpeedNitro;
+                            total += parametersPreview[i].maxSpeedNitro;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -227,12 +227,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].driftEffeciency;
+                            total += parameters[i].driftEffeciency;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -240,12 +240,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].driftEffeciency;
+                            total += parametersPreview[i].driftEffeciency;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -253,12 +253,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].carPower;
+                            total += parameters[i].carPower;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -266,12 +266,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].carPower;
+                            total += parametersPreview[i].carPower;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -279,12 +279,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].shiftPower;
+                            total += parameters[i].shiftPower;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -292,12 +292,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].shiftPower;
+                            total += parametersPreview[i].shiftPower;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -305,12 +305,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        int num = 0;
+                        int total = 0;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].handBrake;
+                            total += parameters[i].handBrake;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -318,12 +318,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        int num = 0;
+                        int total = 0;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].handBrake;
+                            total += parametersPreview[i].handBrake;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -331,12 +331,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        int num = 0;
+                        int total = 0;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].autoBrake;
+                            total += parameters[i].autoBrake;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -344,12 +344,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        int num = 0;
+                        int total = 0;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].autoBrake;
+                            total += parametersPreview[i].autoBrake;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -357,12 +357,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].nitroTime;
+                            total += parameters[i].nitroTime;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -370,12 +370,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].nitroTime;
+                            total += parametersPreview[i].nitroTime;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -383,12 +383,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].nitroCoolTime;
+                            total += parameters[i].nitroCoolTime;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -396,12 +396,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].nitroCoolTime;
+                            total += parametersPreview[i].nitroCoolTime;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -409,12 +409,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].shieldPowerFront;
+                            total += parameters[i].shieldPowerFront;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -422,12 +422,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].shieldPowerFront;
+                            total += parametersPreview[i].shieldPowerFront;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -435,12 +435,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].shieldPowerSide;
+                            total += parameters[i].shieldPowerSide;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -448,12 +448,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].shieldPowerSide;
+                            total += parametersPreview[i].shieldPowerSide;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -461,12 +461,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].shieldPowerBack;
+                            total += parameters[i].shieldPowerBack;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -474,12 +474,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].shieldPowerBack;
+                            total += parametersPreview[i].shieldPowerBack;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -487,12 +487,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].gearEffeciency;
+                            total += parameters[i].gearEffeciency;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -500,12 +500,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].gearEffeciency;
+                            total += parametersPreview[i].gearEffeciency;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -513,12 +513,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].maxSteerAngle;
+                            total += parameters[i].maxSteerAngle;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -526,12 +526,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].maxSteerAngle;
+                            total += parametersPreview[i].maxSteerAngle;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -539,12 +539,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].wheelDistance;
+                            total += parameters[i].wheelDistance;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -552,12 +552,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].wheelDistance;
+                            total += parametersPreview[i].wheelDistance;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -565,12 +565,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].cagePower;
+                            total += parameters[i].cagePower;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -578,12 +578,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        float num = 0f;
+                        float total = 0f;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].cagePower;
+                            total += parametersPreview[i].cagePower;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -591,12 +591,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        int num = 0;
+                        int total = 0;
                         for (int i = 0; i < parameters.Count; i++)
                         {
-                            num += parameters[i].antiBullet;
+                            total += parameters[i].antiBullet;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
@@ -604,12 +604,12 @@ namespace PolicePatrol2
                 {
                     get
                     {
-                        int num = 0;
+                        int total = 0;
                         for (int i = 0; i < parametersPreview.Count; i++)
                         {
-                            num += parametersPreview[i].antiBullet;
+                            total += parametersPreview[i].antiBullet;
                         }
-                        return num;
+                        return total;
                     }
                 }
 
