@@ -308,26 +308,26 @@ namespace PolicePatrol2
 						// and with disscount 20 this becomes 4800. A sum under about 1585 gives 0.
 						// The result is also cached in priceStatic, and ParameterBase.gears needs
 						// at least two entries.
-						return priceStatic = (int)(2000f * Mathf.Floor(Mathf.Pow(MaxSpeed * 10f +
-							MaxSpeedNitro * 3f +
-							CarPower * 11f +
-							ShiftPower * 4f +
+						return priceStatic = (int)(2000f * Mathf.Floor(Mathf.Pow(MaxSpeed * multiplyPriceMaxSpeed +
+							MaxSpeedNitro * multiplyPriceMaxSpeedNitro +
+							CarPower * multiplyPriceCarPower +
+							ShiftPower * multiplyPriceShiftPower +
 							HandBrake * multiplyPriceHandBrake +
 							AutoBrake * multiplyPriceAutoBrake +
-							DriftEffeciency * 300f +
-							NitroTime * 150f +
-							NitroCoolTime * -30f +
-							MaxSteerAngle * 15f +
-							ShieldPowerFront * 20f +
-							ShieldPowerSide * 20f +
-							ShieldPowerBack * 20f +
-							GearEffeciency * 50f +
-							ParameterBase.wheelDistance * -100f +
-							ParameterBase.bodyPower * 12f +
-							ParameterBase.enterDriftTime * 50f +
+							DriftEffeciency * multiplyPriceDriftEffeciency +
+							NitroTime * multiplyPriceNitroTime +
+							NitroCoolTime * multiplyPriceNitroCoolTime +
+							MaxSteerAngle * multiplyPriceMaxSteerAngle +
+							ShieldPowerFront * multiplyPriceShieldPower +
+							ShieldPowerSide * multiplyPriceShieldPower +
+							ShieldPowerBack * multiplyPriceShieldPower +
+							GearEffeciency * multiplyPriceGearEffeciency +
+							ParameterBase.wheelDistance * multiplyPriceWheelDistance +
+							ParameterBase.bodyPower * multiplyPriceBodyPower +
+							ParameterBase.enterDriftTime * multiplyPriceEnterDriftTime +
 							ParameterBase.rigidBodyWeight * multiplyPriceRigidBodyWeight +
-							ParameterBase.backwardMaxSpeed * 0.5f +
-							ParameterBase.gears[1] * 50f,
+							ParameterBase.backwardMaxSpeed * multiplyPriceBackwardMaxSpeed +
+							ParameterBase.gears[1] * multiplyPriceGear,
 							5f
 
 							) / 1e+16f) / 100f * (100 - disscount));
@@ -341,26 +341,26 @@ namespace PolicePatrol2
 						// Same formula as Price but over ParameterBase alone, so upgrades do not
 						// change it. Reading it is what sets priceStaticBase, which the repair
 						// time and repair cost below depend on.
-						return priceStaticBase = (int)(2000f * Mathf.Floor(Mathf.Pow(ParameterBase.maxSpeed * 10f +
-							ParameterBase.maxSpeedNitro * 3f +
-							ParameterBase.carPower * 11f +
-							ParameterBase.shiftPower * 4f +
+						return priceStaticBase = (int)(2000f * Mathf.Floor(Mathf.Pow(ParameterBase.maxSpeed * multiplyPriceMaxSpeed +
+							ParameterBase.maxSpeedNitro * multiplyPriceMaxSpeedNitro +
+							ParameterBase.carPower * multiplyPriceCarPower +
+							ParameterBase.shiftPower * multiplyPriceShiftPower +
 							ParameterBase.handBrake * multiplyPriceHandBrake +
 							ParameterBase.autoBrake * multiplyPriceAutoBrake +
-							ParameterBase.driftEffeciency * 300f +
-							ParameterBase.nitroTime * 150f +
-							ParameterBase.nitroCoolTime * -30f +
-							ParameterBase.maxSteerAngle * 15f +
-							ParameterBase.shieldPowerFront * 20f +
-							ParameterBase.shieldPowerSide * 20f +
-							ParameterBase.shieldPowerBack * 20f +
-							ParameterBase.gearEffeciency * 50f +
-							ParameterBase.wheelDistance * -100f +
-							ParameterBase.bodyPower * 12f +
-							ParameterBase.enterDriftTime * 50f +
+							ParameterBase.driftEffeciency * multiplyPriceDriftEffeciency +
+							ParameterBase.nitroTime * multiplyPriceNitroTime +
+							ParameterBase.nitroCoolTime * multiplyPriceNitroCoolTime +
+							ParameterBase.maxSteerAngle * multiplyPriceMaxSteerAngle +
+							ParameterBase.shieldPowerFront * multiplyPriceShieldPower +
+							ParameterBase.shieldPowerSide * multiplyPriceShieldPower +
+							ParameterBase.shieldPowerBack * multiplyPriceShieldPower +
+							ParameterBase.gearEffeciency * multiplyPriceGearEffeciency +
+							ParameterBase.wheelDistance * multiplyPriceWheelDistance +
+							ParameterBase.bodyPower * multiplyPriceBodyPower +
+							ParameterBase.enterDriftTime * multiplyPriceEnterDriftTime +
 							ParameterBase.rigidBodyWeight * multiplyPriceRigidBodyWeight +
-							ParameterBase.backwardMaxSpeed * 0.5f +
-							ParameterBase.gears[1] * 50f,
+							ParameterBase.backwardMaxSpeed * multiplyPriceBackwardMaxSpeed +
+							ParameterBase.gears[1] * multiplyPriceGear,
 							5f
 
 							) / 1e+16f) / 100f * (100 - disscount));
