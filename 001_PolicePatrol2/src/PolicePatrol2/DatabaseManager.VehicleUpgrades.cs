@@ -76,20 +76,20 @@ namespace PolicePatrol2
                             // and disscount 25 that is 100 * 200 * 1 / 100 * 75 = 15000 coins plus
                             // priceExtra. A disscount of 100 leaves only priceExtra. nitroCoolTime
                             // has a negative weight, so a longer cooldown lowers the price.
-                            return priceExtra + (int)(Mathf.Pow(parameters.maxSpeed * 10
-                                + parameters.maxSpeedNitro * 3
-                                + parameters.carPower * 11
-                                + parameters.shiftPower * 4
+                            return priceExtra + (int)(Mathf.Pow(parameters.maxSpeed * multiplyPriceMaxSpeed
+                                + parameters.maxSpeedNitro * multiplyPriceMaxSpeedNitro
+                                + parameters.carPower * multiplyPriceCarPower
+                                + parameters.shiftPower * multiplyPriceShiftPower
                                 + parameters.handBrake * multiplyPriceHandBrake
                                 + parameters.autoBrake * multiplyPriceAutoBrake
-                                + parameters.driftEffeciency * 300
-                                + parameters.nitroTime * 150
-                                + parameters.nitroCoolTime * -30
-                                + parameters.maxSteerAngle * 15
+                                + parameters.driftEffeciency * multiplyPriceDriftEffeciency
+                                + parameters.nitroTime * multiplyPriceNitroTime
+                                + parameters.nitroCoolTime * multiplyPriceNitroCoolTime
+                                + parameters.maxSteerAngle * multiplyPriceMaxSteerAngle
                                 + parameters.shieldPowerFront * 4
-                                + parameters.shieldPowerSide * 20
-                                + parameters.shieldPowerBack * 20
-                                + parameters.gearEffeciency * 50
+                                + parameters.shieldPowerSide * multiplyPriceShieldPower
+                                + parameters.shieldPowerBack * multiplyPriceShieldPower
+                                + parameters.gearEffeciency * multiplyPriceGearEffeciency
                                 , 1)
                                 * 200 * weight / 100 * (100 - disscount));
                         }
@@ -375,20 +375,20 @@ namespace PolicePatrol2
                         get
                         {
                             // Same formula and scaling as UpgradeClass.Price.
-                            return priceExtra + (int)(Mathf.Pow(parameters.maxSpeed * 10
-                            + parameters.maxSpeedNitro * 3
-                            + parameters.carPower * 11
-                            + parameters.shiftPower * 4
+                            return priceExtra + (int)(Mathf.Pow(parameters.maxSpeed * multiplyPriceMaxSpeed
+                            + parameters.maxSpeedNitro * multiplyPriceMaxSpeedNitro
+                            + parameters.carPower * multiplyPriceCarPower
+                            + parameters.shiftPower * multiplyPriceShiftPower
                             + parameters.handBrake * multiplyPriceHandBrake
                             + parameters.autoBrake * multiplyPriceAutoBrake
-                            + parameters.driftEffeciency * 300
-                            + parameters.nitroTime * 150
-                            + parameters.nitroCoolTime * -30
-                            + parameters.maxSteerAngle * 15
+                            + parameters.driftEffeciency * multiplyPriceDriftEffeciency
+                            + parameters.nitroTime * multiplyPriceNitroTime
+                            + parameters.nitroCoolTime * multiplyPriceNitroCoolTime
+                            + parameters.maxSteerAngle * multiplyPriceMaxSteerAngle
                             + parameters.shieldPowerFront * 4
-                            + parameters.shieldPowerSide * 20
-                            + parameters.shieldPowerBack * 20
-                            + parameters.gearEffeciency * 50
+                            + parameters.shieldPowerSide * multiplyPriceShieldPower
+                            + parameters.shieldPowerBack * multiplyPriceShieldPower
+                            + parameters.gearEffeciency * multiplyPriceGearEffeciency
                             , 1) * 200 * weight / 100 * (100 - disscount));
                         }
 
