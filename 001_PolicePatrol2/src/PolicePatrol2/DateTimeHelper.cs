@@ -71,33 +71,28 @@ namespace PolicePatrol2
         {
             // Works on ticks, so the fields carry; a negative result (Mines with a later b) or one
             // past year 9999 makes the DateTime constructor throw, here and in the methods below.
-            var time = new DateTime(Math.Abs(a.Ticks - b.Ticks));
-            return time;
+            return new DateTime(Math.Abs(a.Ticks - b.Ticks));
         }
         
         public static DateTime Mines(DateTime a, DateTime b)
         {
-            var time = new DateTime(a.Ticks - b.Ticks);
-            return time;
+            return new DateTime(a.Ticks - b.Ticks);
         }
         
         public static DateTime Plus(DateTime a, DateTime b)
         {
-            var time = new DateTime(a.Ticks + b.Ticks);
-            return time;
+            return new DateTime(a.Ticks + b.Ticks);
         }
         
         public static DateTime Multiply(DateTime a, int multiply)
         {
-            var time = new DateTime(a.Ticks*multiply);
-            return time;
+            return new DateTime(a.Ticks*multiply);
         }
 
-        public static DateTime Devide(DateTime a, int Devide)
+        public static DateTime Devide(DateTime a, int divisor)
         {
-            // A Devide of zero throws a division error before any DateTime is built.
-            var time = new DateTime(a.Ticks/Devide);
-            return time;
+            // A divisor of zero throws a division error before any DateTime is built.
+            return new DateTime(a.Ticks/divisor);
         }
 
         
