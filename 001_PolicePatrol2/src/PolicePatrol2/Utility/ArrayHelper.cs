@@ -37,7 +37,7 @@ namespace PolicePatrol2.Utility
 
                     // The int overload of Random.Range excludes the maximum, so rIndex stays
                     // within 0..Length-1.
-                    rIndex = (int)UnityEngine.Random.Range(0, myArray.Length);
+                    rIndex = UnityEngine.Random.Range(0, myArray.Length);
 
                     if (similar[rIndex])
                     {
