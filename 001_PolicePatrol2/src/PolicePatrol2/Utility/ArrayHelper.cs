@@ -21,9 +21,9 @@ namespace PolicePatrol2.Utility
         public static T[] GetUnSortArray<T>(T[] myArray)
         {
 
-            T[] sortedArray = new T[myArray.Length];
+            T[] shuffled = new T[myArray.Length];
             int rIndex = -1;
-            bool[] similar = new bool[myArray.Length];
+            bool[] used = new bool[myArray.Length];
 
             for (int i = 0; i < myArray.Length; i++)
             {
@@ -39,18 +39,18 @@ namespace PolicePatrol2.Utility
                     // within 0..Length-1.
                     rIndex = UnityEngine.Random.Range(0, myArray.Length);
 
-                    if (similar[rIndex])
+                    if (used[rIndex])
                     {
 
                         rIndex = -1;
                     }
                 }
 
-                similar[rIndex] = true;
-                sortedArray[i] = myArray[rIndex];
+                used[rIndex] = true;
+                shuffled[i] = myArray[rIndex];
 
             }
-            return sortedArray;
+            return shuffled;
         }
 
         /// <summary>
