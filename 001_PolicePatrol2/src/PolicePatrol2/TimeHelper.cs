@@ -38,16 +38,16 @@ namespace PolicePatrol2
             seconds = Mathf.Max(0f, seconds);
             int minutes = (int)seconds / 60;
             int secs = (int)seconds % 60;
-            string text;
+            string clock;
             if (minutes > 0)
             {
-                text = minutes + ":" + GetZeroValue(secs);
+                clock = minutes + ":" + GetZeroValue(secs);
             }
             else
             {
-                text = zeroSeconds ? GetZeroValue(secs) : secs.ToString();
+                clock = zeroSeconds ? GetZeroValue(secs) : secs.ToString();
             }
-            return miliSec ? text + "." + Hundredths(seconds) : text;
+            return miliSec ? clock + "." + Hundredths(seconds) : clock;
         }
 
         /// <summary>
