@@ -98,13 +98,13 @@ namespace PolicePatrol2
                  // parents before their children.
                  if (child.childCount > 0)
                     {
-                        var result2 = FindChilds<T>(child);
+                        var nestedResults = FindChilds<T>(child);
 
-                        if (result2 != null && result2.Length > 0)
+                        if (nestedResults != null && nestedResults.Length > 0)
                         {
-                            for (int j = 0; j < result2.Length; j++)
+                            for (int j = 0; j < nestedResults.Length; j++)
                             {
-                                list.Add(result2[j]);
+                                list.Add(nestedResults[j]);
                             }
                         }
                     }
