@@ -791,24 +791,24 @@ namespace PolicePatrol2
             public VehicleDataClass[] GetSorted(VehicleDataClass[] vehicles)
             {
                 VehicleDataClass[] result = new VehicleDataClass[vehicles.Length];
-                int minus = int.MaxValue;
+                int lowestOrder = int.MaxValue;
                 for (int i = 0; i < vehicles.Length; i++)
                 {
-                    if (vehicles[i].order < minus)
+                    if (vehicles[i].order < lowestOrder)
                     {
-                        minus = vehicles[i].order;
+                        lowestOrder = vehicles[i].order;
                         result[0] = vehicles[i];
                     }
                 }
                 for (int j = 1; j < result.Length; j++)
                 {
-                    minus = int.MaxValue;
+                    lowestOrder = int.MaxValue;
                     for (int i = 0; i < vehicles.Length; i++)
                     {
-                        if (vehicles[i].order < minus && vehicles[i].order > result[j - 1].order)
+                        if (vehicles[i].order < lowestOrder && vehicles[i].order > result[j - 1].order)
                         {
                             result[j] = vehicles[i];
-                            minus = vehicles[i].order;
+                            lowestOrder = vehicles[i].order;
                         }
                     }
                 }
