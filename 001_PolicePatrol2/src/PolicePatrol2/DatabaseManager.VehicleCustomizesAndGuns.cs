@@ -695,11 +695,11 @@ namespace PolicePatrol2 {
             /// </summary>
             public string[] GunsName {
                 get {
-                    string[] list = new string[Guns.Length];
+                    string[] names = new string[Guns.Length];
                     for (int i = 0; i < Guns.Length; i++) {
-                        list[i] = Guns[i].name;
+                        names[i] = Guns[i].name;
                     }
-                    return list;
+                    return names;
                 }
             }
 
