@@ -276,12 +276,11 @@ namespace PolicePatrol2
             {
                 get
                 {
-                    var newData = new ExtraData
+                    return new ExtraData
                     {
                         key = JsonKEY,
                         value = Json
                     };
-                    return newData;
                 }
             }
 
