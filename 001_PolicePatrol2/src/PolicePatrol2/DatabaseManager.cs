@@ -213,8 +213,8 @@ namespace PolicePatrol2
             /// </summary>
             public string DecodeIntVal(string encodedData)
             {
-                byte[] todecode_byte = Convert.FromBase64String(encodedData);
-                return Encoding.UTF8.GetString(todecode_byte);
+                byte[] bytes = Convert.FromBase64String(encodedData);
+                return Encoding.UTF8.GetString(bytes);
             }
 
             public void Init()
