@@ -252,7 +252,7 @@ namespace PolicePatrol2
             NitroActiveFactor = vibrateAmount > 1f ? 1 : NitroActiveFactor;
 
             Vector3 PosRan = new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1.5f, 1.5f), Random.Range(-1f, 1f));
-            vibrateOffsetPos = Vector3.Slerp(vibrateOffsetPos, PosRan * speedFactor * (float)NitroActiveFactor * 0.01f, Time.deltaTime / 500f * NitroActiveFactor * speedFactor);
+            vibrateOffsetPos = Vector3.Slerp(vibrateOffsetPos, PosRan * speedFactor * NitroActiveFactor * 0.01f, Time.deltaTime / 500f * NitroActiveFactor * speedFactor);
 
             // The X range is asymmetric (-0.17 to 0.11), so the pitch shake leans slightly one way
             // on average.
@@ -275,7 +275,7 @@ namespace PolicePatrol2
         void VibrateDirector(float ShakeDomain = 1f)
         {
             Vector3 PosRan = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f), Random.Range(-1f, 1f));
-            vibrateOffsetPos = Vector3.Slerp(vibrateOffsetPos, PosRan * (VehicleController.speed / VehicleController.carSetting.limitForwardSpeed) * (float)NitroActiveFactor * 0.005f * vibrateAmount, Time.deltaTime / 1000f * NitroActiveFactor * vibrateAmount);
+            vibrateOffsetPos = Vector3.Slerp(vibrateOffsetPos, PosRan * (VehicleController.speed / VehicleController.carSetting.limitForwardSpeed) * NitroActiveFactor * 0.005f * vibrateAmount, Time.deltaTime / 1000f * NitroActiveFactor * vibrateAmount);
 
 
             PosRan = new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f),Random.Range(-0.01f, 0.01f)) * ShakeDomain;
@@ -373,7 +373,7 @@ namespace PolicePatrol2
 
             cam.fieldOfView = Mathf.Lerp(cam.fieldOfView, FOV, Time.deltaTime * viewsPoint[viewIndex].LerpSpeedFOV);
 
-            if (TimeManager.slowmotionStateCheck() || CutCamera) cam.fieldOfView = (float)FOV;
+            if (TimeManager.slowmotionStateCheck() || CutCamera) cam.fieldOfView = FOV;
 
             // This is set last so the placement above runs only on the first call.
             DirectorMode = true;

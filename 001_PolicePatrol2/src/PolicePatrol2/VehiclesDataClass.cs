@@ -464,7 +464,7 @@ namespace PolicePatrol2
                     {
                         // Float division, so a defaultHealth of 0 yields infinity or NaN rather
                         // than an exception.
-                        return (float)curHealth / (float)defaultHealth;
+                        return (float)curHealth / defaultHealth;
                     }
                 }
 
@@ -477,7 +477,7 @@ namespace PolicePatrol2
 						// adds 50 points, which is 0.5. The result is clamped to 0..1. When
 						// PriceToMinutesForFullRepair is 0, any elapsed second gives float
 						// infinity and clamps to full health.
-						return Mathf.Clamp(SecondsPastForFullRepair == 0 ? HealthState : HealthState + (float)SecondsPastForFullRepair / ((float)PriceToMinutesForFullRepair * 60f / 100f / CanPlayAfterFullRepairValue) / 100f, 0f, 1f);
+						return Mathf.Clamp(SecondsPastForFullRepair == 0 ? HealthState : HealthState + SecondsPastForFullRepair / (PriceToMinutesForFullRepair * 60f / 100f / CanPlayAfterFullRepairValue) / 100f, 0f, 1f);
                     }
                 }
 
@@ -637,7 +637,7 @@ namespace PolicePatrol2
 					Debug.Log("curHealth: " + curHealth + " / NeedToFix: " + NeedToFix + " / ForceToFix: " + ForceToFix + " / ForceToFixInGarage: " + ForceToFixInGarage);
 					Debug.Log("Price: " + priceStatic + " / PriceToMinutesForFullRepair: " + PriceToMinutesForFullRepair + " / GemToRepairNow: " + GemToRepairNow + " / PriceToIncreaseFullRepair: " + PriceToIncreaseFullRepair);
 					Debug.Log("repairing: " + repairing + " / CanPlayAfterFullRepair: " + CanPlayAfterFullRepair + " / startRepairingTime: " + startRepairingTime + " / SecondsPastForFullRepair: " + SecondsPastForFullRepair + " / SecondsLeftToRepair: " + SecondsLeftToRepair);
-					Debug.Log("HealthState: " + HealthState + " / HealthStateInGarage: " + HealthStateInGarage + " / Get Health From Repair: " + (float)SecondsPastForFullRepair / ((float)PriceToMinutesForFullRepair * 60f / 100f / CanPlayAfterFullRepairValue) + "Pre Health Need Time: " + (float)PriceToMinutesForFullRepair / 100f / CanPlayAfterFullRepairValue);
+					Debug.Log("HealthState: " + HealthState + " / HealthStateInGarage: " + HealthStateInGarage + " / Get Health From Repair: " + SecondsPastForFullRepair / (PriceToMinutesForFullRepair * 60f / 100f / CanPlayAfterFullRepairValue) + "Pre Health Need Time: " + PriceToMinutesForFullRepair / 100f / CanPlayAfterFullRepairValue);
                 }
 				#endregion
 

@@ -308,13 +308,13 @@ namespace PolicePatrol2.UI
             // sliderSpeed 5 and a 0.02 s frame it closes 10% of the gap. Unscaled time keeps the
             // bars moving even when Time.timeScale is 0. The float cast comes before the division,
             // so the ratio is not truncated to 0 or 1 for integer stats.
-            Power.slider.value = Mathf.Lerp(Power.slider.value, (float)itemNow.Power.Now.value / DatabaseManager.Instance.GunsData.maxPower, sliderSpeed * Time.unscaledDeltaTime);
+            Power.slider.value = Mathf.Lerp(Power.slider.value, itemNow.Power.Now.value / DatabaseManager.Instance.GunsData.maxPower, sliderSpeed * Time.unscaledDeltaTime);
             Power.txt.text = itemNow.Power.Now.value.ToString();
             showUpgradeSliderTemp = upgradePanelSelected == PowerUpgradePanel && itemNow.Power.allowUpgrade;
             // The upgrade bar previews the next level only for the stat whose panel is selected,
             // and only while that stat can still be upgraded. Otherwise it eases back to the
             // current value and sits under the main bar.
-            Power.upgradeSlider.value = Mathf.Lerp(Power.upgradeSlider.value, showUpgradeSliderTemp ? (float) itemNow.Power.NextUpgrade.value / DatabaseManager.Instance.GunsData.maxPower : (float) itemNow.Power.Now.value / DatabaseManager.Instance.GunsData.maxPower, sliderSpeed * Time.unscaledDeltaTime);
+            Power.upgradeSlider.value = Mathf.Lerp(Power.upgradeSlider.value, showUpgradeSliderTemp ? itemNow.Power.NextUpgrade.value / DatabaseManager.Instance.GunsData.maxPower : itemNow.Power.Now.value / DatabaseManager.Instance.GunsData.maxPower, sliderSpeed * Time.unscaledDeltaTime);
 
             // Rate is inverted so that a lower value fills more of the bar. The bar shows (maxRate
             // - value) / maxRate, so with maxRate 10 a Rate of 4 shows 0.6 and a Rate of 0 shows a

@@ -45,7 +45,7 @@ namespace PolicePatrol2.UI
             float XPSliderValue =
                 1 - (float) (DatabaseManager.Instance.CurrencyData.LeveNextXPNeeded -
                              DatabaseManager.Instance.CurrencyData.XP) /
-                (float) (DatabaseManager.Instance.CurrencyData.LeveNextXPNeeded -
+                (DatabaseManager.Instance.CurrencyData.LeveNextXPNeeded -
                          DatabaseManager.Instance.CurrencyData.LevelNowXPValue);
             // By position, LevelNow goes to badgeIndex and picks the badge sprite, while
             // LevelNowVisual goes to lvl and is the number shown as text.
